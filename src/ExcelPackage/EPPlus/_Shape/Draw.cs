@@ -1,0 +1,1603 @@
+namespace JalvoRia.ExcelCreator.Xls
+{
+    using System;
+    using System.Drawing;
+
+    public class DrawShape
+    {
+        private Draw draw;
+        private readonly double dblPai = 3.141592654;
+        private static int[] lineNormal = new int[] { 0, 152400, 635000, 254000, 0 };
+
+        public DrawShape(Draw parent)
+        {
+            this.draw = parent;
+        }
+
+        internal void Draw(ViewGraphics g, Rectangle rc, ShapeInfo shapeInfo, bool flg)
+        {
+            if ((rc.X == rc.Width) || (rc.Y == rc.Height))
+            {
+                if ((shapeInfo.shapeLine.backColor.A == 0) && (shapeInfo.shapeLine.foreColor.A == 0))
+                {
+                    return;
+                }
+            }
+            if (this.draw.ExcelFileType == ExcelFileType.XLS)
+            {
+                this.XlsShapeDraw(g, rc, shapeInfo, flg);
+            }
+            else
+            {
+                this.XlsxShapeDraw(g, rc, shapeInfo, flg);
+            }
+        }
+
+        private void ArrowHead(ShapeInfo shapeInfo, Point[] pt, int pos1, int pos2, double angle, bool flg)
+        {
+            double num = (180.0 * this.dblPai) / 360.0;
+            if (!flg)
+            {
+                angle += num * 2.0;
+            }
+            Point[] pointArray = new Point[5];
+            switch ((0xf & (flg ? shapeInfo.shapeLine.arrowStyleE : shapeInfo.shapeLine.arrowStyleS)))
+            {
+                case 1:
+                    pointArray[0] = new Point(((int) (Math.Cos(angle - num) * (((double) pos2) / 2.0))) + pt[0].X, ((int) (Math.Sin(angle - num) * (((double) pos2) / 2.0))) + pt[0].Y);
+                    pointArray[2] = new Point(((int) (Math.Cos(angle + num) * (((double) pos2) / 2.0))) + pt[0].X, ((int) (Math.Sin(angle + num) * (((double) pos2) / 2.0))) + pt[0].Y);
+                    pointArray[1] = pt[1];
+                    pointArray[3] = pt[0];
+                    this.draw.PolygonEx(pointArray, 4, shapeInfo.shapeLine.style & 0x7ff00, shapeInfo.shapeLine.foreColor, shapeInfo.shapeLine.backColor);
+                    break;
+
+                case 5:
+                    pointArray[0] = new Point(((int) (Math.Cos(angle - num) * (((double) pos2) / 2.0))) + pt[0].X, ((int) (Math.Sin(angle - num) * (((double) pos2) / 2.0))) + pt[0].Y);
+                    pointArray[2] = new Point(((int) (Math.Cos(angle + num) * (((double) pos2) / 2.0))) + pt[0].X, ((int) (Math.Sin(angle + num) * (((double) pos2) / 2.0))) + pt[0].Y);
+                    pointArray[1] = pt[1];
+                    pointArray[3] = pt[0];
+                    this.draw.PolylineEx(pointArray, 3, shapeInfo.shapeLine.width, (shapeInfo.shapeLine.style & 0x3f00) | 9, shapeInfo.shapeLine.foreColor, shapeInfo.shapeLine.backColor, null);
+                    break;
+
+                case 2:
+                    pointArray[0] = new Point(((int) (Math.Cos(angle - num) * (((double) pos2) / 2.0))) + pt[0].X, ((int) (Math.Sin(angle - num) * (((double) pos2) / 2.0))) + pt[0].Y);
+                    pointArray[2] = new Point(((int) (Math.Cos(angle + num) * (((double) pos2) / 2.0))) + pt[0].X, ((int) (Math.Sin(angle + num) * (((double) pos2) / 2.0))) + pt[0].Y);
+                    pointArray[3] = new Point(((int) (Math.Cos(angle) * (((double) pos1) / 3.0))) + pt[0].X, ((int) (Math.Sin(angle) * (((double) pos1) / 3.0))) + pt[0].Y);
+                    pointArray[1] = pt[1];
+                    pointArray[4] = pointArray[0];
+                    this.draw.PolygonEx(pointArray, 5, shapeInfo.shapeLine.style & 0x7ff00, shapeInfo.shapeLine.foreColor, shapeInfo.shapeLine.backColor);
+                    break;
+
+                case 3:
+                    pointArray[0] = new Point(((int) (Math.Cos(angle - num) * (((double) pos2) / 2.0))) + pt[1].X, ((int) (Math.Sin(angle - num) * (((double) pos2) / 2.0))) + pt[1].Y);
+                    pointArray[1] = new Point(((int) (Math.Cos(angle) * (((double) pos1) / 2.0))) + pt[1].X, ((int) (Math.Sin(angle) * (((double) pos1) / 2.0))) + pt[1].Y);
+                    pointArray[2] = new Point(((int) (Math.Cos(angle + num) * (((double) pos2) / 2.0))) + pt[1].X, ((int) (Math.Sin(angle + num) * (((double) pos2) / 2.0))) + pt[1].Y);
+                    pointArray[3] = new Point(pt[1].X - ((int) (Math.Cos(angle) * (((double) pos1) / 2.0))), pt[1].Y - ((int) (Math.Sin(angle) * (((double) pos1) / 2.0))));
+                    pointArray[4] = pointArray[0];
+                    this.draw.PolygonEx(pointArray, 5, shapeInfo.shapeLine.style & 0x7ff00, shapeInfo.shapeLine.foreColor, shapeInfo.shapeLine.backColor);
+                    break;
+
+                case 4:
+                {
+                    int count = 0;
+                    Point[] points = new Point[80];
+                    this.draw.MakeCircleArc(points, new Rectangle(pt[1].X - (pos1 / 2), pt[1].Y - (pos2 / 2), pt[1].X + (pos1 / 2), pt[1].Y + (pos2 / 2)), ref count, 0, 360);
+                    this.PointCheck(points, ref count);
+                    this.draw.PolygonEx(points, count, shapeInfo.shapeLine.style & 0x7ff00, shapeInfo.shapeLine.foreColor, shapeInfo.shapeLine.backColor);
+                    break;
+                }
+            }
+        }
+
+        private void Brackets(Point pos, Size siz, ShapeInfo shapeInfo)
+        {
+            int count = 0;
+            int nFill = 0;
+            int nLeft = 0;
+            int nRight = 0;
+            int num = ((siz.Width < siz.Height) ? siz.Width : siz.Height) * shapeInfo.yellowPoint1;
+            num /= 0x5460;
+            Rectangle rcPie = new Rectangle(0, 0, num * 2, num * 2);
+            Point[] fillPoint = new Point[80];
+            Point[] leftPoint = new Point[80];
+            Point[] rightPoint = new Point[80];
+            Point[] arcPoint = new Point[80];
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 90, 180);
+            for (int i = 0; i < count; i++)
+            {
+                fillPoint[nFill].X = leftPoint[nLeft].X = arcPoint[i].X;
+                fillPoint[nFill].Y = leftPoint[nLeft].Y = arcPoint[i].Y + (siz.Height - (num * 2));
+                nFill++;
+                nLeft++;
+            }
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 180, 270);
+            for (int i = 0; i < count; i++)
+            {
+                fillPoint[nFill].X = leftPoint[nLeft].X = arcPoint[i].X;
+                fillPoint[nFill].Y = leftPoint[nLeft].Y = arcPoint[i].Y;
+                nFill++;
+                nLeft++;
+            }
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 270, 360);
+            for (int i = 0; i < count; i++)
+            {
+                fillPoint[nFill].X = rightPoint[nRight].X = arcPoint[i].X + (siz.Width - (num * 2));
+                fillPoint[nFill].Y = rightPoint[nRight].Y = arcPoint[i].Y;
+                nFill++;
+                nRight++;
+            }
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 0, 90);
+            for (int i = 0; i < count; i++)
+            {
+                fillPoint[nFill].X = rightPoint[nRight].X = arcPoint[i].X + (siz.Width - (num * 2));
+                fillPoint[nFill].Y = rightPoint[nRight].Y = arcPoint[i].Y + (siz.Height - (num * 2));
+                nFill++;
+                nRight++;
+            }
+            this.PointCheck(fillPoint, ref nFill);
+            this.SegmentDraw(pos, siz, fillPoint, nFill, shapeInfo, 1, 100);
+            this.PointCheck(leftPoint, ref nLeft);
+            this.SegmentDraw(pos, siz, leftPoint, nLeft, shapeInfo, 2, 100);
+            this.PointCheck(rightPoint, ref nRight);
+            this.SegmentDraw(pos, siz, rightPoint, nRight, shapeInfo, 2, 100);
+        }
+
+        private void Broach(Point pos, Size siz, ShapeInfo shapeInfo)
+        {
+            int num2 = 0;
+            int count = 0;
+            int num = ((siz.Width < siz.Height) ? siz.Width : siz.Height) * shapeInfo.yellowPoint1;
+            num /= 0x5460;
+            Rectangle rcPie = new Rectangle(0, 0, num * 2, num * 2);
+            Point[] currentPoint = new Point[80];
+            Point[] pointArray2 = new Point[80];
+            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 0, 90);
+            for (int i = 0; i < count; i++)
+            {
+                currentPoint[num2].X = pointArray2[i].X - num;
+                currentPoint[num2].Y = pointArray2[i].Y - num;
+                num2++;
+            }
+            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 270, 360);
+            for (int i = 0; i < count; i++)
+            {
+                currentPoint[num2].X = pointArray2[i].X - num;
+                currentPoint[num2].Y = (pointArray2[i].Y + siz.Height) - num;
+                num2++;
+            }
+            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 180, 270);
+            for (int i = 0; i < count; i++)
+            {
+                currentPoint[num2].X = (pointArray2[i].X + siz.Width) - num;
+                currentPoint[num2].Y = (pointArray2[i].Y + siz.Height) - num;
+                num2++;
+            }
+            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 90, 180);
+            for (int i = 0; i < count; i++)
+            {
+                currentPoint[num2].X = (pointArray2[i].X + siz.Width) - num;
+                currentPoint[num2].Y = pointArray2[i].Y - num;
+                num2++;
+            }
+            currentPoint[num2] = currentPoint[0];
+            num2++;
+            this.PointCheck(currentPoint, ref num2);
+            Point[] reversePoint = new Point[80];
+            for (int i = 0; i < num2; i++)
+            {
+                reversePoint[i] = currentPoint[(num2 - i) - 1];
+            }
+            this.SegmentDraw(pos, siz, reversePoint, num2, shapeInfo, 0xff, 100);
+        }
+
+        private void CornerQuadrangle(Point pos, Size siz, ShapeInfo shapeInfo)
+        {
+            int count = 0;
+            Rectangle rect = new Rectangle(0, 0, siz.Width, siz.Height);
+            int num = ((rect.Width < rect.Height) ? rect.Width : rect.Height) / 2;
+            Point[] currentPoint = this.draw.MakeRoundRect(rect, (num * shapeInfo.yellowPoint1) / 0x2a30, ref count);
+            this.SegmentDraw(pos, siz, currentPoint, count, shapeInfo, 0xff, 100);
+        }
+
+        private void CrissCross(Point pos, Size siz, ShapeInfo shapeInfo)
+        {
+            int nCount = 13;
+            int num = ((siz.Width < siz.Height) ? siz.Width : siz.Height) / 2;
+            num *= shapeInfo.yellowPoint1;
+            num /= 0x2a30;
+            Point[] currentPoint = new Point[nCount];
+            currentPoint[0].X = 0;
+            currentPoint[0].Y = num;
+            currentPoint[1].X = num;
+            currentPoint[1].Y = num;
+            currentPoint[2].X = num;
+            currentPoint[2].Y = 0;
+            currentPoint[3].X = siz.Width - num;
+            currentPoint[3].Y = 0;
+            currentPoint[4].X = siz.Width - num;
+            currentPoint[4].Y = num;
+            currentPoint[5].X = siz.Width;
+            currentPoint[5].Y = num;
+            currentPoint[6].X = siz.Width;
+            currentPoint[6].Y = siz.Height - num;
+            currentPoint[7].X = siz.Width - num;
+            currentPoint[7].Y = siz.Height - num;
+            currentPoint[8].X = siz.Width - num;
+            currentPoint[8].Y = siz.Height;
+            currentPoint[9].X = num;
+            currentPoint[9].Y = siz.Height;
+            currentPoint[10].X = num;
+            currentPoint[10].Y = siz.Height - num;
+            currentPoint[11].X = 0;
+            currentPoint[11].Y = siz.Height - num;
+            currentPoint[12].X = 0;
+            currentPoint[12].Y = num;
+            this.PointCheck(currentPoint, ref nCount);
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 0xff, 100);
+        }
+
+        private void CurlyBrace(Point pos, Size siz, ShapeInfo shapeInfo)
+        {
+            int count = 0;
+            int nFill = 0;
+            int nLeft = 0;
+            int nRight = 0;
+            int num = ((siz.Width < siz.Height) ? siz.Width : siz.Height) * shapeInfo.yellowPoint1;
+            num /= 0x5460;
+            Rectangle rcPie = new Rectangle(0, 0, num * 2, num * 2);
+            Point[] fillPoint = new Point[400];
+            Point[] leftPoint = new Point[200];
+            Point[] rightPoint = new Point[200];
+            Point[] arcPoint = new Point[80];
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 90, 180);
+            for (int i = 0; i < count; i++)
+            {
+                fillPoint[nFill].X = leftPoint[nLeft].X = arcPoint[i].X + (num * 2);
+                fillPoint[nFill].Y = leftPoint[nLeft].Y = (arcPoint[i].Y + siz.Height) - (num * 2);
+                nFill++;
+                nLeft++;
+            }
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 270, 360);
+            for (int i = count - 1; i >= 0; i--)
+            {
+                fillPoint[nFill].X = leftPoint[nLeft].X = arcPoint[i].X;
+                fillPoint[nFill].Y = leftPoint[nLeft].Y = arcPoint[i].Y + (siz.Height / 2);
+                nFill++;
+                nLeft++;
+            }
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 0, 90);
+            for (int i = count - 1; i >= 0; i--)
+            {
+                fillPoint[nFill].X = leftPoint[nLeft].X = arcPoint[i].X;
+                fillPoint[nFill].Y = leftPoint[nLeft].Y = (arcPoint[i].Y + (siz.Height / 2)) - (num * 2);
+                nFill++;
+                nLeft++;
+            }
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 180, 270);
+            for (int i = 0; i < count; i++)
+            {
+                fillPoint[nFill].X = leftPoint[nLeft].X = arcPoint[i].X + (num * 2);
+                fillPoint[nFill].Y = leftPoint[nLeft].Y = arcPoint[i].Y;
+                nFill++;
+                nLeft++;
+            }
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 270, 360);
+            for (int i = 0; i < count; i++)
+            {
+                fillPoint[nFill].X = rightPoint[nRight].X = (arcPoint[i].X + siz.Width) - (num * 2);
+                fillPoint[nFill].Y = rightPoint[nRight].Y = arcPoint[i].Y;
+                nFill++;
+                nRight++;
+            }
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 90, 180);
+            for (int i = count - 1; i >= 0; i--)
+            {
+                fillPoint[nFill].X = rightPoint[nRight].X = arcPoint[i].X + siz.Width;
+                fillPoint[nFill].Y = rightPoint[nRight].Y = (arcPoint[i].Y + (siz.Height / 2)) - (num * 2);
+                nFill++;
+                nRight++;
+            }
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 180, 270);
+            for (int i = count - 1; i >= 0; i--)
+            {
+                fillPoint[nFill].X = rightPoint[nRight].X = arcPoint[i].X + siz.Width;
+                fillPoint[nFill].Y = rightPoint[nRight].Y = arcPoint[i].Y + (siz.Height / 2);
+                nFill++;
+                nRight++;
+            }
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 0, 90);
+            for (int i = 0; i < count; i++)
+            {
+                fillPoint[nFill].X = rightPoint[nRight].X = (arcPoint[i].X + siz.Width) - (num * 2);
+                fillPoint[nFill].Y = rightPoint[nRight].Y = (arcPoint[i].Y + siz.Height) - (num * 2);
+                nFill++;
+                nRight++;
+            }
+            fillPoint[nFill] = fillPoint[0];
+            nFill++;
+            this.PointCheck(fillPoint, ref nFill);
+            this.SegmentDraw(pos, siz, fillPoint, nFill, shapeInfo, 1, 100);
+            this.PointCheck(leftPoint, ref nLeft);
+            this.SegmentDraw(pos, siz, leftPoint, nLeft, shapeInfo, 2, 100);
+            this.PointCheck(rightPoint, ref nRight);
+            this.SegmentDraw(pos, siz, rightPoint, nRight, shapeInfo, 2, 100);
+        }
+
+        private void Cylinder(Point pos, Size siz, ShapeInfo shapeInfo)
+        {
+            int count = 0;
+            Rectangle rcPie = new Rectangle(0, 0, siz.Width, (siz.Height * shapeInfo.yellowPoint1) / 0x5460);
+            int num2 = 0;
+            Point[] currentPoint = new Point[80];
+            currentPoint[num2].X = siz.Width;
+            currentPoint[num2].Y = rcPie.Height / 2;
+            num2++;
+            Point[] pointArray2 = new Point[80];
+            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 0, 180);
+            for (int i = 0; i < count; i++)
+            {
+                currentPoint[num2].X = pointArray2[i].X;
+                currentPoint[num2].Y = pointArray2[i].Y + (siz.Height - rcPie.Height);
+                num2++;
+            }
+            currentPoint[num2].X = 0;
+            currentPoint[num2].Y = rcPie.Height / 2;
+            num2++;
+            this.PointCheck(currentPoint, ref num2);
+            this.SegmentDraw(pos, siz, currentPoint, num2, shapeInfo, 1, 100);
+            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 0, 360);
+            this.PointCheck(pointArray2, ref count);
+            this.SegmentDraw(pos, siz, pointArray2, count, shapeInfo, 1, 120);
+            this.SegmentDraw(pos, siz, currentPoint, num2, shapeInfo, 2, 100);
+            this.SegmentDraw(pos, siz, pointArray2, count, shapeInfo, 2, 100);
+        }
+
+        private void Ellipse(Point pos, Size siz, ShapeInfo shapeInfo)
+        {
+            int count = 0;
+            Rectangle rcPie = new Rectangle(0, 0, siz.Width, siz.Height);
+            Point[] currentPoint = new Point[80];
+            this.draw.MakeCircleArc(currentPoint, rcPie, ref count, 0, 360);
+            this.SegmentDraw(pos, siz, currentPoint, count, shapeInfo, 0xff, 100);
+        }
+
+        private System.Drawing.Point GetAnglePoint(System.Drawing.Point pos, Size siz, ShapeInfo shapeInfo)
+        {
+            System.Drawing.Point pointAngle = pos;
+            if (shapeInfo.angle != 0)
+            {
+                System.Drawing.Point[] currentPoint = new System.Drawing.Point[2];
+                currentPoint[0].X = siz.Width / 2;
+                currentPoint[0].Y = siz.Height / 2;
+                currentPoint[1].X = 0;
+                currentPoint[1].Y = 0;
+                double num = this.draw.GetRadian(currentPoint, 0) + (((shapeInfo.angle * 2) * this.dblPai) / 360.0);
+                int num2 = (int) (Math.Sqrt((double) (Math.Abs((int) (currentPoint[0].X * currentPoint[0].X)) + Math.Abs((int) (currentPoint[0].Y * currentPoint[0].Y)))) + 0.5);
+                pointAngle.X = (((int) (Math.Cos(num) * num2)) + currentPoint[0].X) + pos.X;
+                pointAngle.Y = (((int) (Math.Sin(num) * num2)) + currentPoint[0].Y) + pos.Y;
+            }
+            return pointAngle;
+        }
+
+        private void GetArrowPos(byte ArrowSize, int nWidth, ref double pos)
+        {
+            switch (ArrowSize)
+            {
+                case 0x10:
+                case 0x40:
+                    pos = 23.88 + ((10.41 * ((double) nWidth)) / 12700.0);
+                    if (pos < 31.0)
+                    {
+                        pos = 31.0;
+                    }
+                    break;
+
+                case 0x20:
+                case 0x80:
+                    pos = 32.55 + ((18.74 * ((double) nWidth)) / 12700.0);
+                    if (pos < 46.0)
+                    {
+                        pos = 46.0;
+                    }
+                    break;
+
+                default:
+                    pos = 15.6 + ((6.24 * ((double) nWidth)) / 12700.0);
+                    if (pos < 19.0)
+                    {
+                        pos = 19.0;
+                    }
+                    break;
+            }
+        }
+
+        private void Hexagon(Point pos, Size siz, ShapeInfo shapeInfo)
+        {
+            int nCount = 7;
+            int num = (siz.Width * shapeInfo.yellowPoint1) / 0x5460;
+            Point[] currentPoint = new Point[nCount];
+            currentPoint[0].X = 0;
+            currentPoint[0].Y = siz.Height / 2;
+            currentPoint[1].X = num;
+            currentPoint[1].Y = 0;
+            currentPoint[2].X = siz.Width - num;
+            currentPoint[2].Y = 0;
+            currentPoint[3].X = siz.Width;
+            currentPoint[3].Y = siz.Height / 2;
+            currentPoint[4].X = siz.Width - num;
+            currentPoint[4].Y = siz.Height;
+            currentPoint[5].X = num;
+            currentPoint[5].Y = siz.Height;
+            currentPoint[6].X = 0;
+            currentPoint[6].Y = siz.Height / 2;
+            this.PointCheck(currentPoint, ref nCount);
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 0xff, 100);
+        }
+
+        private void IsoscelesTriangle(Point pos, Size siz, ShapeInfo shapeInfo)
+        {
+            int nCount = 4;
+            Point[] currentPoint = new Point[nCount];
+            currentPoint[0].X = 0;
+            currentPoint[0].Y = siz.Height;
+            currentPoint[1].X = (siz.Width * shapeInfo.yellowPoint1) / 0x5460;
+            currentPoint[1].Y = 0;
+            currentPoint[2].X = siz.Width;
+            currentPoint[2].Y = siz.Height;
+            currentPoint[3].X = 0;
+            currentPoint[3].Y = siz.Height;
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 0xff, 100);
+        }
+
+        private void LeftBrackets(Point pos, Size siz, ShapeInfo shapeInfo)
+        {
+            int count = 0;
+            int num2 = 0;
+            int num3 = siz.Height * shapeInfo.yellowPoint1;
+            num3 /= 0x5460;
+            Rectangle rcPie = new Rectangle(0, 0, siz.Width * 2, num3 * 2);
+            Point[] currentPoint = new Point[80];
+            Point[] pointArray2 = new Point[80];
+            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 90, 180);
+            for (int i = 0; i < count; i++)
+            {
+                currentPoint[num2].X = pointArray2[i].X;
+                currentPoint[num2].Y = pointArray2[i].Y + (siz.Height - (num3 * 2));
+                num2++;
+            }
+            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 180, 270);
+            for (int i = 0; i < count; i++)
+            {
+                currentPoint[num2].X = pointArray2[i].X;
+                currentPoint[num2].Y = pointArray2[i].Y;
+                num2++;
+            }
+            this.PointCheck(currentPoint, ref num2);
+            this.SegmentDraw(pos, siz, currentPoint, num2, shapeInfo, 0xff, 100);
+        }
+
+        private void LeftCurlyBrace(Point pos, Size siz, ShapeInfo shapeInfo)
+        {
+            int num2 = 0;
+            int count = 0;
+            int num3 = (siz.Height * shapeInfo.yellowPoint1) / 0x5460;
+            Rectangle rcPie = new Rectangle(0, 0, siz.Width, num3 * 2);
+            Point[] currentPoint = new Point[80];
+            Point[] pointArray2 = new Point[80];
+            int num4 = (siz.Height * shapeInfo.yellowPoint2) / 0x5460;
+            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 90, 180);
+            for (int i = 0; i < count; i++)
+            {
+                currentPoint[num2].X = pointArray2[i].X + (siz.Width / 2);
+                currentPoint[num2].Y = (pointArray2[i].Y + siz.Height) - (num3 * 2);
+                num2++;
+            }
+            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 270, 360);
+            for (int i = count - 1; i >= 0; i--)
+            {
+                currentPoint[num2].X = pointArray2[i].X - (siz.Width / 2);
+                currentPoint[num2].Y = pointArray2[i].Y + num4;
+                num2++;
+            }
+            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 0, 90);
+            for (int i = count - 1; i >= 0; i--)
+            {
+                currentPoint[num2].X = pointArray2[i].X - (siz.Width / 2);
+                currentPoint[num2].Y = (pointArray2[i].Y + num4) - (num3 * 2);
+                num2++;
+            }
+            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 180, 270);
+            for (int i = 0; i < count; i++)
+            {
+                currentPoint[num2].X = pointArray2[i].X + (siz.Width / 2);
+                currentPoint[num2].Y = pointArray2[i].Y;
+                num2++;
+            }
+            this.PointCheck(currentPoint, ref num2);
+            this.SegmentDraw(pos, siz, currentPoint, num2, shapeInfo, 0xff, 100);
+        }
+
+        private void Memo(Point pos, Size siz, ShapeInfo shapeInfo)
+        {
+            int nCount = 6;
+            int num2 = (siz.Width * shapeInfo.yellowPoint1) / 0x5460;
+            int num3 = (siz.Height * shapeInfo.yellowPoint1) / 0x5460;
+            Point[] currentPoint = new Point[80];
+            currentPoint[0] = new Point(0, 0);
+            currentPoint[1] = new Point(siz.Width, 0);
+            currentPoint[2] = new Point(siz.Width, num3);
+            currentPoint[3] = new Point(num2, siz.Height);
+            currentPoint[4] = new Point(0, siz.Height);
+            currentPoint[5] = new Point(0, 0);
+            this.PointCheck(currentPoint, ref nCount);
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 1, 100);
+            nCount = 0;
+            num2 = siz.Width - num2;
+            num3 = siz.Height - num3;
+            int num4 = siz.Width - num2;
+            int num5 = siz.Height - num3;
+            currentPoint[nCount] = new Point(siz.Width, num5);
+            nCount++;
+            currentPoint[nCount] = new Point(num4 + ((num2 * 704) / 756), num5 + ((num3 * 26) / 756));
+            nCount++;
+            currentPoint[nCount] = new Point(num4 + ((num2 * 646) / 756), num5 + ((num3 * 51) / 756));
+            nCount++;
+            currentPoint[nCount] = new Point(num4 + ((num2 * 599) / 756), num5 + ((num3 * 68) / 756));
+            nCount++;
+            currentPoint[nCount] = new Point(num4 + ((num2 * 565) / 756), num5 + ((num3 * 79) / 756));
+            nCount++;
+            currentPoint[nCount] = new Point(num4 + ((num2 * 544) / 756), num5 + ((num3 * 85) / 756));
+            nCount++;
+            currentPoint[nCount] = new Point(num4 + ((num2 * 518) / 756), num5 + ((num3 * 92) / 756));
+            nCount++;
+            currentPoint[nCount] = new Point(num4 + ((num2 * 491) / 756), num5 + ((num3 * 98) / 756));
+            nCount++;
+            currentPoint[nCount] = new Point(num4 + ((num2 * 482) / 756), num5 + ((num3 * 100) / 756));
+            nCount++;
+            currentPoint[nCount] = new Point(num4 + ((num2 * 453) / 756), num5 + ((num3 * 105) / 756));
+            nCount++;
+            currentPoint[nCount] = new Point(num4 + ((num2 * 440) / 756), num5 + ((num3 * 107) / 756));
+            nCount++;
+            currentPoint[nCount] = new Point(num4 + ((num2 * 418) / 756), num5 + ((num3 * 109) / 756));
+            nCount++;
+            currentPoint[nCount] = new Point(num4 + ((num2 * 405) / 756), num5 + ((num3 * 111) / 756));
+            nCount++;
+            currentPoint[nCount] = new Point(num4 + ((num2 * 359) / 756), num5 + ((num3 * 110) / 756));
+            nCount++;
+            currentPoint[nCount] = new Point(num4 + ((num2 * 338) / 756), num5 + ((num3 * 108) / 756));
+            nCount++;
+            currentPoint[nCount] = new Point(num4 + ((num2 * 320) / 756), num5 + ((num3 * 105) / 756));
+            nCount++;
+            currentPoint[nCount] = new Point(num4 + ((num2 * 302) / 756), num5 + ((num3 * 101) / 756));
+            nCount++;
+            currentPoint[nCount] = new Point(num4 + ((num2 * 284) / 756), num5 + ((num3 * 95) / 756));
+            nCount++;
+            currentPoint[nCount] = new Point(num4 + ((num2 * 266) / 756), num5 + ((num3 * 87) / 756));
+            nCount++;
+            currentPoint[nCount] = new Point(num4 + ((num2 * 235) / 756), num5 + ((num3 * 68) / 756));
+            nCount++;
+            currentPoint[nCount] = new Point(num4 + ((num2 * 211) / 756), num5 + ((num3 * 45) / 756));
+            nCount++;
+            currentPoint[nCount] = new Point(num4 + ((num2 * 197) / 756), num5 + ((num3 * 27) / 756));
+            nCount++;
+            currentPoint[nCount] = new Point(num4, siz.Height);
+            nCount++;
+            currentPoint[nCount] = new Point(siz.Width, num5);
+            nCount++;
+            this.PointCheck(currentPoint, ref nCount);
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 1, 80);
+            nCount--;
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 2, 100);
+            nCount = 6;
+            num2 = (siz.Width * shapeInfo.yellowPoint1) / 0x5460;
+            num3 = (siz.Height * shapeInfo.yellowPoint1) / 0x5460;
+            currentPoint[0] = new Point(0, 0);
+            currentPoint[1] = new Point(siz.Width, 0);
+            currentPoint[2] = new Point(siz.Width, num3);
+            currentPoint[3] = new Point(num2, siz.Height);
+            currentPoint[4] = new Point(0, siz.Height);
+            currentPoint[5] = new Point(0, 0);
+            this.PointCheck(currentPoint, ref nCount);
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 2, 100);
+        }
+
+        private void Octagon(Point pos, Size siz, ShapeInfo shapeInfo)
+        {
+            int nCount = 9;
+            int num = ((siz.Width < siz.Height) ? siz.Width : siz.Height) / 2;
+            num *= shapeInfo.yellowPoint1;
+            num /= 0x2a30;
+            Point[] currentPoint = new Point[nCount];
+            currentPoint[0].X = 0;
+            currentPoint[0].Y = num;
+            currentPoint[1].X = num;
+            currentPoint[1].Y = 0;
+            currentPoint[2].X = siz.Width - num;
+            currentPoint[2].Y = 0;
+            currentPoint[3].X = siz.Width;
+            currentPoint[3].Y = num;
+            currentPoint[4].X = siz.Width;
+            currentPoint[4].Y = siz.Height - num;
+            currentPoint[5].X = siz.Width - num;
+            currentPoint[5].Y = siz.Height;
+            currentPoint[6].X = num;
+            currentPoint[6].Y = siz.Height;
+            currentPoint[7].X = 0;
+            currentPoint[7].Y = siz.Height - num;
+            currentPoint[8].X = 0;
+            currentPoint[8].Y = num;
+            this.PointCheck(currentPoint, ref nCount);
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 0xff, 100);
+        }
+
+        private void Parallelogram(Point pos, Size siz, ShapeInfo shapeInfo)
+        {
+            int nCount = 5;
+            int num = (siz.Width * shapeInfo.yellowPoint1) / 0x5460;
+            Point[] currentPoint = new Point[nCount];
+            currentPoint[0].X = 0;
+            currentPoint[0].Y = siz.Height;
+            currentPoint[1].X = num;
+            currentPoint[1].Y = 0;
+            currentPoint[2].X = siz.Width;
+            currentPoint[2].Y = 0;
+            currentPoint[3].X = siz.Width - num;
+            currentPoint[3].Y = siz.Height;
+            currentPoint[4].X = 0;
+            currentPoint[4].Y = siz.Height;
+            this.PointCheck(currentPoint, ref nCount);
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 0xff, 100);
+        }
+
+        private void Pentagonal(Point pos, Size siz, ShapeInfo shapeInfo)
+        {
+            int nCount = 6;
+            Point[] currentPoint = new Point[nCount];
+            currentPoint[0].X = siz.Width / 2;
+            currentPoint[0].Y = 0;
+            currentPoint[1].X = siz.Width;
+            currentPoint[1].Y = (siz.Height * 0x45) / 0xb6;
+            currentPoint[2].X = siz.Width - ((siz.Width * 9) / 0x2e);
+            currentPoint[2].Y = siz.Height;
+            currentPoint[3].X = (siz.Width * 9) / 0x2e;
+            currentPoint[3].Y = siz.Height;
+            currentPoint[4].X = 0;
+            currentPoint[4].Y = (siz.Height * 0x45) / 0xb6;
+            currentPoint[5].X = siz.Width / 2;
+            currentPoint[5].Y = 0;
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 0xff, 100);
+        }
+
+        private void PictureFrame(Point pos, Size siz, ShapeInfo shapeInfo)
+        {
+            int nCount = 5;
+            int num2 = ((siz.Width < siz.Height) ? siz.Width : siz.Height) * shapeInfo.yellowPoint1;
+            num2 /= 0x5460;
+            Point[] currentPoint = new Point[5];
+            currentPoint[0] = new Point(num2, num2);
+            currentPoint[1] = new Point(siz.Width - num2, num2);
+            currentPoint[2] = new Point(siz.Width - num2, siz.Height - num2);
+            currentPoint[3] = new Point(num2, siz.Height - num2);
+            currentPoint[4] = new Point(num2, num2);
+            this.PointCheck(currentPoint, ref nCount);
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 1, 100);
+            nCount = 5;
+            currentPoint[0] = new Point(num2, num2);
+            currentPoint[1] = new Point(0, 0);
+            currentPoint[2] = new Point(siz.Width, 0);
+            currentPoint[3] = new Point(siz.Width - num2, num2);
+            currentPoint[4] = new Point(num2, num2);
+            this.PointCheck(currentPoint, ref nCount);
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 1, 120);
+            nCount = 5;
+            currentPoint[0] = new Point(0, 0);
+            currentPoint[1] = new Point(num2, num2);
+            currentPoint[2] = new Point(num2, siz.Height - num2);
+            currentPoint[3] = new Point(0, siz.Height);
+            currentPoint[4] = new Point(0, 0);
+            this.PointCheck(currentPoint, ref nCount);
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 1, 140);
+            nCount = 5;
+            currentPoint[0] = new Point(0, siz.Height);
+            currentPoint[1] = new Point(num2, siz.Height - num2);
+            currentPoint[2] = new Point(siz.Width - num2, siz.Height - num2);
+            currentPoint[3] = new Point(siz.Width, siz.Height);
+            currentPoint[4] = new Point(0, siz.Height);
+            this.PointCheck(currentPoint, ref nCount);
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 1, 80);
+            nCount = 5;
+            currentPoint[0] = new Point(siz.Width, 0);
+            currentPoint[1] = new Point(siz.Width, siz.Height);
+            currentPoint[2] = new Point(siz.Width - num2, siz.Height - num2);
+            currentPoint[3] = new Point(siz.Width - num2, num2);
+            currentPoint[4] = new Point(siz.Width, 0);
+            this.PointCheck(currentPoint, ref nCount);
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 1, 60);
+            nCount = 5;
+            currentPoint[0] = new Point(0, 0);
+            currentPoint[1] = new Point(siz.Width, 0);
+            currentPoint[2] = new Point(siz.Width, siz.Height);
+            currentPoint[3] = new Point(0, siz.Height);
+            currentPoint[4] = new Point(0, 0);
+            this.PointCheck(currentPoint, ref nCount);
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 2, 100);
+            nCount = 5;
+            currentPoint[0] = new Point(num2, num2);
+            currentPoint[1] = new Point(siz.Width - num2, num2);
+            currentPoint[2] = new Point(siz.Width - num2, siz.Height - num2);
+            currentPoint[3] = new Point(num2, siz.Height - num2);
+            currentPoint[4] = new Point(num2, num2);
+            this.PointCheck(currentPoint, ref nCount);
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 2, 100);
+            currentPoint[0] = new Point(0, 0);
+            currentPoint[1] = new Point(num2, num2);
+            this.SegmentDraw(pos, siz, currentPoint, 2, shapeInfo, 2, 100);
+            currentPoint[0] = new Point(0, siz.Height);
+            currentPoint[1] = new Point(num2, siz.Height - num2);
+            this.SegmentDraw(pos, siz, currentPoint, 2, shapeInfo, 2, 100);
+            currentPoint[0] = new Point(siz.Width, siz.Height);
+            currentPoint[1] = new Point(siz.Width - num2, siz.Height - num2);
+            this.SegmentDraw(pos, siz, currentPoint, 2, shapeInfo, 2, 100);
+            currentPoint[0] = new Point(siz.Width, 0);
+            currentPoint[1] = new Point(siz.Width - num2, num2);
+            this.SegmentDraw(pos, siz, currentPoint, 2, shapeInfo, 2, 100);
+        }
+
+        private void PointCheck(Point[] pt, ref int count)
+        {
+            for (int i = 0; i < (count - 2); i++)
+            {
+                if ((pt[i].X == pt[i + 1].X) && (pt[i].Y == pt[i + 1].Y))
+                {
+                    for (int j = i; j < (count - 1); j++)
+                    {
+                        pt[j] = pt[j + 1];
+                    }
+                    count -= 1;
+                    i--;
+                }
+            }
+        }
+
+        private void QuadrangleDraw(Point pos, Size siz, ShapeInfo shapeInfo)
+        {
+            int nCount = 5;
+            Point[] currentPoint = new Point[nCount];
+            currentPoint[0].X = 0;
+            currentPoint[0].Y = 0;
+            currentPoint[1].X = siz.Width;
+            currentPoint[1].Y = 0;
+            currentPoint[2].X = siz.Width;
+            currentPoint[2].Y = siz.Height;
+            currentPoint[3].X = 0;
+            currentPoint[3].Y = siz.Height;
+            currentPoint[4].X = 0;
+            currentPoint[4].Y = 0;
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 0xff, 100);
+        }
+
+        private void Rectangular(Point pos, Size siz, ShapeInfo shapeInfo)
+        {
+            int nCount = 5;
+            int num2 = ((siz.Width < siz.Height) ? siz.Width : siz.Height) * shapeInfo.yellowPoint1;
+            num2 /= 0x5460;
+            Point[] currentPoint = new Point[5];
+            currentPoint[0] = new Point(0, num2);
+            currentPoint[1] = new Point(siz.Width - num2, num2);
+            currentPoint[2] = new Point(siz.Width - num2, siz.Height);
+            currentPoint[3] = new Point(0, siz.Height);
+            currentPoint[4] = new Point(0, num2);
+            this.PointCheck(currentPoint, ref nCount);
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 1, 100);
+            nCount = 5;
+            currentPoint[0] = new Point(num2, 0);
+            currentPoint[1] = new Point(siz.Width, 0);
+            currentPoint[2] = new Point(siz.Width - num2, num2);
+            currentPoint[3] = new Point(0, num2);
+            currentPoint[4] = new Point(num2, 0);
+            this.PointCheck(currentPoint, ref nCount);
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 1, 120);
+            nCount = 5;
+            currentPoint[0] = new Point(siz.Width, 0);
+            currentPoint[1] = new Point(siz.Width - num2, num2);
+            currentPoint[2] = new Point(siz.Width - num2, siz.Height);
+            currentPoint[3] = new Point(siz.Width, siz.Height - num2);
+            currentPoint[4] = new Point(siz.Width, 0);
+            this.PointCheck(currentPoint, ref nCount);
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 1, 80);
+            currentPoint[0] = new Point(0, num2);
+            currentPoint[1] = new Point(siz.Width - num2, num2);
+            currentPoint[2] = new Point(siz.Width - num2, siz.Height);
+            currentPoint[3] = new Point(0, siz.Height);
+            currentPoint[4] = new Point(0, num2);
+            this.SegmentDraw(pos, siz, currentPoint, 5, shapeInfo, 2, 100);
+            currentPoint[0] = new Point(0, num2);
+            currentPoint[1] = new Point(num2, 0);
+            currentPoint[2] = new Point(siz.Width, 0);
+            currentPoint[3] = new Point(siz.Width - num2, num2);
+            this.SegmentDraw(pos, siz, currentPoint, 4, shapeInfo, 2, 100);
+            currentPoint[0] = new Point(siz.Width, 0);
+            currentPoint[1] = new Point(siz.Width, siz.Height - num2);
+            currentPoint[2] = new Point(siz.Width - num2, siz.Height);
+            this.SegmentDraw(pos, siz, currentPoint, 3, shapeInfo, 2, 100);
+        }
+
+        private void RightBrackets(Point pos, Size siz, ShapeInfo shapeInfo)
+        {
+            int count = 0;
+            int num2 = 0;
+            int height = siz.Height;
+            height *= shapeInfo.yellowPoint1;
+            height /= 0x5460;
+            Rectangle rcPie = new Rectangle(0, 0, siz.Width * 2, height * 2);
+            Point[] currentPoint = new Point[80];
+            Point[] pointArray2 = new Point[80];
+            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 270, 360);
+            for (int i = 0; i < count; i++)
+            {
+                currentPoint[num2].X = pointArray2[i].X - siz.Width;
+                currentPoint[num2].Y = pointArray2[i].Y;
+                num2++;
+            }
+            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 0, 90);
+            for (int i = 0; i < count; i++)
+            {
+                currentPoint[num2].X = pointArray2[i].X - siz.Width;
+                currentPoint[num2].Y = (pointArray2[i].Y + siz.Height) - (height * 2);
+                num2++;
+            }
+            this.PointCheck(currentPoint, ref num2);
+            this.SegmentDraw(pos, siz, currentPoint, num2, shapeInfo, 0xff, 100);
+        }
+
+        private void RightCurlyBrace(Point pos, Size siz, ShapeInfo shapeInfo)
+        {
+            int num2 = 0;
+            int count = 0;
+            int num3 = (siz.Height * shapeInfo.yellowPoint1) / 0x5460;
+            Rectangle rcPie = new Rectangle(0, 0, siz.Width, num3 * 2);
+            Point[] currentPoint = new Point[80];
+            Point[] pointArray2 = new Point[80];
+            int num4 = (siz.Height * shapeInfo.yellowPoint2) / 0x5460;
+            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 270, 360);
+            for (int i = 0; i < count; i++)
+            {
+                currentPoint[num2].X = pointArray2[i].X - (siz.Width / 2);
+                currentPoint[num2].Y = pointArray2[i].Y;
+                num2++;
+            }
+            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 90, 180);
+            for (int i = count - 1; i >= 0; i--)
+            {
+                currentPoint[num2].X = pointArray2[i].X + (siz.Width / 2);
+                currentPoint[num2].Y = (pointArray2[i].Y + num4) - (num3 * 2);
+                num2++;
+            }
+            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 180, 270);
+            for (int i = count - 1; i >= 0; i--)
+            {
+                currentPoint[num2].X = pointArray2[i].X + (siz.Width / 2);
+                currentPoint[num2].Y = pointArray2[i].Y + num4;
+                num2++;
+            }
+            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 0, 90);
+            for (int i = 0; i < count; i++)
+            {
+                currentPoint[num2].X = pointArray2[i].X - (siz.Width / 2);
+                currentPoint[num2].Y = (pointArray2[i].Y + siz.Height) - (num3 * 2);
+                num2++;
+            }
+            this.PointCheck(currentPoint, ref num2);
+            this.SegmentDraw(pos, siz, currentPoint, num2, shapeInfo, 0xff, 100);
+        }
+
+        private void RightTriangle(Point pos, Size siz, ShapeInfo shapeInfo)
+        {
+            int nCount = 4;
+            Point[] currentPoint = new Point[nCount];
+            currentPoint[0].X = 0;
+            currentPoint[0].Y = 0;
+            currentPoint[1].X = siz.Width;
+            currentPoint[1].Y = siz.Height;
+            currentPoint[2].X = 0;
+            currentPoint[2].Y = siz.Height;
+            currentPoint[3].X = 0;
+            currentPoint[3].Y = 0;
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 0xff, 100);
+        }
+
+        private void Rhombic(Point pos, Size siz, ShapeInfo shapeInfo)
+        {
+            int nCount = 5;
+            Point[] currentPoint = new Point[nCount];
+            currentPoint[0].X = siz.Width / 2;
+            currentPoint[0].Y = 0;
+            currentPoint[1].X = siz.Width;
+            currentPoint[1].Y = siz.Height / 2;
+            currentPoint[2].X = siz.Width / 2;
+            currentPoint[2].Y = siz.Height;
+            currentPoint[3].X = 0;
+            currentPoint[3].Y = siz.Height / 2;
+            currentPoint[4].X = siz.Width / 2;
+            currentPoint[4].Y = 0;
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 0xff, 100);
+        }
+
+        private void SegmentDraw(Point pos, Size siz, Point[] pto, int cnt, ShapeInfo shapeInfo, byte mode, int per)
+        {
+            Point[] pt = new Point[cnt];
+            for (int i = 0; i < cnt; i++)
+            {
+                pt[i] = pto[i];
+            }
+            Point anglePoint = this.GetAnglePoint(pos, siz, shapeInfo);
+            this.draw.PolyOffset(anglePoint.X, anglePoint.Y, shapeInfo.angle, pt, cnt);
+            if ((shapeInfo.shapeFill.style >= 0) && ((mode & 1) != 0))
+            {
+                Color foreColor = shapeInfo.shapeFill.foreColor;
+                int nLineWide = 0;
+                int nCount = cnt;
+                if ((shapeInfo.shapeLine.style & 0xf0) != 0x10)
+                {
+                    nLineWide = this.draw.ConvertValue((uint) shapeInfo.shapeLine.width / 2u);
+                }
+                Point[] pointArray = this.draw.MakePolyPoint(pt, ref nCount, false, nLineWide, false);
+                this.draw.PolygonEx(pointArray, nCount, shapeInfo.shapeFill.style, foreColor, shapeInfo.shapeFill.backColor);
+            }
+            if ((shapeInfo.shapeLine.style >= 0) && ((mode & 2) != 0))
+            {
+                this.draw.PolylineEx(pt, cnt, shapeInfo.shapeLine.width, shapeInfo.shapeLine.style, shapeInfo.shapeLine.foreColor, shapeInfo.shapeLine.backColor, null);
+            }
+        }
+
+        private void Trapezoid(Point pos, Size siz, ShapeInfo shapeInfo, bool rotation)
+        {
+            int nCount = 5;
+            int num = (siz.Width * shapeInfo.yellowPoint1) / 0x5460;
+            Point[] currentPoint = new Point[nCount];
+            if (rotation)
+            {
+                currentPoint[0].X = num;
+                currentPoint[0].Y = 0;
+                currentPoint[1].X = siz.Width - num;
+                currentPoint[1].Y = 0;
+                currentPoint[2].X = siz.Width;
+                currentPoint[2].Y = siz.Height;
+                currentPoint[3].X = 0;
+                currentPoint[3].Y = siz.Height;
+                currentPoint[4].X = num;
+                currentPoint[4].Y = 0;
+            }
+            else
+            {
+                currentPoint[0].X = 0;
+                currentPoint[0].Y = 0;
+                currentPoint[1].X = siz.Width;
+                currentPoint[1].Y = 0;
+                currentPoint[2].X = siz.Width - num;
+                currentPoint[2].Y = siz.Height;
+                currentPoint[3].X = num;
+                currentPoint[3].Y = siz.Height;
+                currentPoint[4].X = 0;
+                currentPoint[4].Y = 0;
+            }
+            this.PointCheck(currentPoint, ref nCount);
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 0xff, 100);
+        }
+
+        private void XlsLineDraw(Point pos, Size siz, ShapeInfo shapeInfo)
+        {
+            Point[] currentPoint = new Point[2];
+            Point[] point = new Point[2];
+            Point[] pointArray5 = new Point[2];
+            currentPoint[0].X = pos.X;
+            currentPoint[0].Y = pos.Y;
+            currentPoint[1].X = pos.X + siz.Width;
+            currentPoint[1].Y = pos.Y + siz.Height;
+            double num2 = this.draw.GetRadian(currentPoint, 0);
+            int num3 = Math.Abs((int) (currentPoint[0].X - currentPoint[1].X));
+            int num4 = Math.Abs((int) (currentPoint[0].Y - currentPoint[1].Y));
+            int num5 = (int) Math.Sqrt((double) ((num3 * num3) + (num4 * num4)));
+            int angle = shapeInfo.angle;
+            if ((angle < 0) && (angle > -360))
+            {
+                angle = -angle;
+            }
+            if (angle > 0)
+            {
+                System.Drawing.Point point2 = new System.Drawing.Point((currentPoint[0].X + currentPoint[1].X) / 2, (currentPoint[0].Y + currentPoint[1].Y) / 2);
+                currentPoint[0].X = (int) ((Math.Cos(num2 + (((angle * 2) + 360) * (this.dblPai / 360.0))) * (num5 / 2)) + point2.X);
+                currentPoint[0].Y = (int) ((Math.Sin(num2 + (((angle * 2) + 360) * (this.dblPai / 360.0))) * (num5 / 2)) + point2.Y);
+                currentPoint[1].X = (int) ((Math.Cos(num2 + ((angle * 2) * (this.dblPai / 360.0))) * (num5 / 2)) + point2.X);
+                currentPoint[1].Y = (int) ((Math.Sin(num2 + ((angle * 2) * (this.dblPai / 360.0))) * (num5 / 2)) + point2.Y);
+            }
+            if (shapeInfo.shapeLine.arrowStyleS != 0)
+            {
+                double num6 = 0.0;
+                double num7 = 0.0;
+                this.GetArrowPos((byte) (shapeInfo.shapeLine.arrowSizeS & 0xc0), shapeInfo.shapeLine.width, ref num6);
+                this.GetArrowPos((byte) (shapeInfo.shapeLine.arrowSizeS & 0x30), shapeInfo.shapeLine.width, ref num7);
+                num6 = this.draw.ConvertValue((uint) (((num6 * 12700.0) / 300.0) * 72.0));
+                num7 = this.draw.ConvertValue((uint) (((num7 * 12700.0) / 300.0) * 72.0));
+                if (angle > 0)
+                {
+                    point[0] = new Point(((int) (Math.Cos(num2 + ((angle * 2) * (this.dblPai / 360.0))) * num6)) + currentPoint[0].X, ((int) (Math.Sin(num2 + ((angle * 2) * (this.dblPai / 360.0))) * num6)) + currentPoint[0].Y);
+                    point[1] = currentPoint[0];
+                    this.ArrowHead(shapeInfo, point, (int) num6, (int) num7, num2 + ((angle * 2) * (this.dblPai / 360.0)), false);
+                }
+                else
+                {
+                    point[0] = new Point(((int) (Math.Cos(num2) * num6)) + pos.X, ((int) (Math.Sin(num2) * num6)) + pos.Y);
+                    point[1] = currentPoint[0];
+                    this.ArrowHead(shapeInfo, point, (int) num6, (int) num7, num2, false);
+                }
+                switch ((shapeInfo.shapeLine.arrowStyleS & 0xf))
+                {
+                    case 1:
+                        if (angle <= 0)
+                        {
+                            pointArray5[0] = new Point((int) (Math.Cos(num2) * (num6 - 3.0)) + pos.X, (int) (Math.Sin(num2) * (num6 - 3.0)) + pos.Y);
+                        }
+                        else
+                        {
+                            pointArray5[0] = new Point(((int) (Math.Cos(num2 + ((angle * 2) * (this.dblPai / 360.0))) * (num6 - 3.0))) + currentPoint[0].X, ((int) (Math.Sin(num2 + ((angle * 2) * (this.dblPai / 360.0))) * (num6 - 3.0))) + currentPoint[0].Y);
+                        }
+                        break;
+
+                    case 5:
+                        if (angle <= 0)
+                        {
+                            pointArray5[0] = new Point((int) (Math.Cos(num2) * ((num6 * 2.0) / 3.0)) + pos.X, (int) (Math.Sin(num2) * ((num6 * 2.0) / 3.0)) + pos.Y);
+                        }
+                        else
+                        {
+                            pointArray5[0] = new Point(((int) (Math.Cos(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((num6 * 2.0) / 3.0))) + currentPoint[0].X, ((int) (Math.Sin(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((num6 * 2.0) / 3.0))) + currentPoint[0].Y);
+                        }
+                        break;
+
+                    default:
+                        pointArray5[0] = currentPoint[0];
+                        break;
+                }
+            }
+            else
+            {
+                pointArray5[0] = currentPoint[0];
+            }
+            if (shapeInfo.shapeLine.arrowStyleE != 0)
+            {
+                double num8 = 0.0;
+                double num9 = 0.0;
+                this.GetArrowPos((byte) (shapeInfo.shapeLine.arrowSizeE & 0xc0), shapeInfo.shapeLine.width, ref num8);
+                this.GetArrowPos((byte) (shapeInfo.shapeLine.arrowSizeE & 0x30), shapeInfo.shapeLine.width, ref num9);
+                num8 = this.draw.ConvertValue((uint) (((num8 * 12700.0) / 300.0) * 72.0));
+                num9 = this.draw.ConvertValue((uint) (((num9 * 12700.0) / 300.0) * 72.0));
+                if (angle > 0)
+                {
+                    point[0] = new Point(((int) (Math.Cos(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((double) (num5 - num8)))) + currentPoint[0].X, ((int) (Math.Sin(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((double) (num5 - num8)))) + currentPoint[0].Y);
+                    point[1] = currentPoint[1];
+                    this.ArrowHead(shapeInfo, point, (int) num8, (int) num9, num2 + ((angle * 2) * (this.dblPai / 360.0)), true);
+                }
+                else
+                {
+                    point[0] = new Point(((int) (Math.Cos(num2) * ((double) (num5 - num8)))) + pos.X, ((int) (Math.Sin(num2) * ((double) (num5 - num8)))) + pos.Y);
+                    point[1] = currentPoint[1];
+                    this.ArrowHead(shapeInfo, point, (int) num8, (int) num9, num2, true);
+                }
+                switch ((shapeInfo.shapeLine.arrowStyleE & 0xf))
+                {
+                    case 1:
+                        if (angle <= 0)
+                        {
+                            pointArray5[1] = new Point((int) (Math.Cos(num2) * ((double) ((num5 - num8) + 3.0))) + pos.X, (int) (Math.Sin(num2) * ((double) ((num5 - num8) + 3.0))) + pos.Y);
+                        }
+                        else
+                        {
+                            pointArray5[1] = new Point(((int) (Math.Cos(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((double) ((num5 - num8) + 3.0)))) + currentPoint[0].X, ((int) (Math.Sin(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((double) ((num5 - num8) + 3.0)))) + currentPoint[0].Y);
+                        }
+                        break;
+
+                    case 5:
+                        if (angle <= 0)
+                        {
+                            pointArray5[1] = new Point((int) (Math.Cos(num2) * ((double) (num5 - ((num8 * 2.0) / 3.0)))) + pos.X, (int) (Math.Sin(num2) * ((double) (num5 - ((num8 * 2.0) / 3.0)))) + pos.Y);
+                        }
+                        else
+                        {
+                            pointArray5[1] = new Point(((int) (Math.Cos(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((double) (num5 - ((num8 * 2.0) / 3.0))))) + currentPoint[0].X, ((int) (Math.Sin(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((double) (num5 - ((num8 * 2.0) / 3.0))))) + currentPoint[0].Y);
+                        }
+                        break;
+
+                    default:
+                        pointArray5[1] = currentPoint[1];
+                        break;
+                }
+            }
+            else
+            {
+                pointArray5[1] = currentPoint[1];
+            }
+            if ((shapeInfo.shapeLine.style & 15) != 0)
+            {
+                this.draw.PolylineEx(pointArray5, 2, shapeInfo.shapeLine.width, shapeInfo.shapeLine.style, shapeInfo.shapeLine.foreColor, shapeInfo.shapeLine.backColor, null);
+            }
+        }
+
+        private void XlsShapeDraw(ViewGraphics g, Rectangle rc, ShapeInfo shapeInfo, bool flg)
+        {
+            Size size = new Size(Math.Abs((int) (rc.Width - rc.X)), Math.Abs((int) (rc.Height - rc.Y)));
+            Point pos = new Point(Math.Min(rc.X, rc.Width), Math.Min(rc.Y, rc.Height));
+            ViewGraphics viewGraphics = this.draw.ViewGraphics;
+            this.draw.ViewGraphics = g;
+            if (shapeInfo.shapeType == 0x142)
+            {
+                pos.X = rc.X;
+                pos.Y = rc.Y;
+                size.Width = rc.Width - rc.X;
+                size.Height = rc.Height - rc.Y;
+                if ((shapeInfo.angle >= 0xfe99) && (shapeInfo.angle <= 0xffff))
+                {
+                    shapeInfo.angle = (short) (shapeInfo.angle & 65535);
+                    if ((((shapeInfo.angle <= -46) && (shapeInfo.angle >= -135)) || ((shapeInfo.angle <= -226) && (shapeInfo.angle >= -315))))
+                    {
+                        byte arrowSizeS = shapeInfo.shapeLine.arrowSizeS;
+                        byte arrowStyleS = shapeInfo.shapeLine.arrowStyleS;
+                        shapeInfo.shapeLine.arrowSizeS = shapeInfo.shapeLine.arrowSizeE;
+                        shapeInfo.shapeLine.arrowStyleS = shapeInfo.shapeLine.arrowStyleE;
+                        shapeInfo.shapeLine.arrowSizeE = arrowSizeS;
+                        shapeInfo.shapeLine.arrowStyleE = arrowStyleS;
+                    }
+                }
+            }
+            if (!flg && ((((shapeInfo.angle >= 45) && (shapeInfo.angle <= 0x86)) || ((shapeInfo.angle >= 0xe1) && (shapeInfo.angle <= 0x13a))) || ((shapeInfo.angle <= -46) && (shapeInfo.angle >= -135)) || ((shapeInfo.angle <= -226) && (shapeInfo.angle >= -315))))
+            {
+                pos.X += (size.Width / 2) - (size.Height / 2);
+                pos.Y += (size.Height / 2) - (size.Width / 2);
+                int width = size.Width;
+                size.Width = size.Height;
+                size.Height = width;
+            }
+            switch (shapeInfo.shapeType)
+            {
+                case 0x142:
+                    this.XlsLineDraw(pos, size, shapeInfo);
+                    break;
+
+                case 0x4b2:
+                    shapeInfo.shapeFill.style = 0xff;
+                    this.QuadrangleDraw(pos, size, shapeInfo);
+                    break;
+
+                case 0x12:
+                case 0xca2:
+                    this.QuadrangleDraw(pos, size, shapeInfo);
+                    break;
+
+                case 0x22:
+                    this.CornerQuadrangle(pos, size, shapeInfo);
+                    break;
+
+                case 0x72:
+                    this.Parallelogram(pos, size, shapeInfo);
+                    break;
+
+                case 130:
+                    this.Trapezoid(pos, size, shapeInfo, false);
+                    break;
+
+                case 0x42:
+                    this.Rhombic(pos, size, shapeInfo);
+                    break;
+
+                case 0xa2:
+                    this.Octagon(pos, size, shapeInfo);
+                    break;
+
+                case 0x52:
+                    this.IsoscelesTriangle(pos, size, shapeInfo);
+                    break;
+
+                case 0x62:
+                    this.RightTriangle(pos, size, shapeInfo);
+                    break;
+
+                case 0x32:
+                    this.Ellipse(pos, size, shapeInfo);
+                    break;
+
+                case 0x92:
+                    this.Hexagon(pos, size, shapeInfo);
+                    break;
+
+                case 0xb2:
+                    this.CrissCross(pos, size, shapeInfo);
+                    break;
+
+                case 0x382:
+                    this.Pentagonal(pos, size, shapeInfo);
+                    break;
+
+                case 0x162:
+                    this.Cylinder(pos, size, shapeInfo);
+                    break;
+
+                case 0x102:
+                    this.Rectangular(pos, size, shapeInfo);
+                    break;
+
+                case 0x542:
+                    this.PictureFrame(pos, size, shapeInfo);
+                    break;
+
+                case 0x412:
+                    this.Memo(pos, size, shapeInfo);
+                    break;
+
+                case 0xb92:
+                    this.Brackets(pos, size, shapeInfo);
+                    break;
+
+                case 0xba2:
+                    this.CurlyBrace(pos, size, shapeInfo);
+                    break;
+
+                case 0x152:
+                    this.Broach(pos, size, shapeInfo);
+                    break;
+
+                case 0x552:
+                    this.LeftBrackets(pos, size, shapeInfo);
+                    break;
+
+                case 0x562:
+                    this.RightBrackets(pos, size, shapeInfo);
+                    break;
+            }
+            this.draw.ViewGraphics = viewGraphics;
+        }
+
+        private void XlsxLineDraw(Point pos, Size siz, ShapeInfo shapeInfo)
+        {
+            System.Drawing.Point[] currentPoint = new System.Drawing.Point[2];
+            System.Drawing.Point[] point = new System.Drawing.Point[2];
+            System.Drawing.Point[] pointArray5 = new System.Drawing.Point[2];
+            currentPoint[0].X = pos.X;
+            currentPoint[0].Y = pos.Y;
+            currentPoint[1].X = pos.X + siz.Width;
+            currentPoint[1].Y = pos.Y + siz.Height;
+            double num2 = this.draw.GetRadian(currentPoint, 0);
+            int num3 = Math.Abs((int) (currentPoint[0].X - currentPoint[1].X));
+            int num4 = Math.Abs((int) (currentPoint[0].Y - currentPoint[1].Y));
+            int num5 = (int) Math.Sqrt((double) ((num3 * num3) + (num4 * num4)));
+            int angle = shapeInfo.angle;
+            angle %= 360;
+            if (angle < 0)
+            {
+                angle += 360;
+            }
+            if (shapeInfo.drawType == 3)
+            {
+                angle %= 90;
+                if (angle >= 45)
+                {
+                    angle -= 90;
+                }
+            }
+            if (angle != 0)
+            {
+                System.Drawing.Point point2 = new System.Drawing.Point((currentPoint[0].X + currentPoint[1].X) / 2, (currentPoint[0].Y + currentPoint[1].Y) / 2);
+                currentPoint[0].X = (int) ((Math.Cos(num2 + (((angle * 2) + 360) * (this.dblPai / 360.0))) * (num5 / 2)) + point2.X);
+                currentPoint[0].Y = (int) ((Math.Sin(num2 + (((angle * 2) + 360) * (this.dblPai / 360.0))) * (num5 / 2)) + point2.Y);
+                currentPoint[1].X = (int) ((Math.Cos(num2 + ((angle * 2) * (this.dblPai / 360.0))) * (num5 / 2)) + point2.X);
+                currentPoint[1].Y = (int) ((Math.Sin(num2 + ((angle * 2) * (this.dblPai / 360.0))) * (num5 / 2)) + point2.Y);
+            }
+            if (shapeInfo.shapeLine.arrowStyleS != 0)
+            {
+                double num6 = 0.0;
+                double num7 = 0.0;
+                this.GetArrowPos((byte) (shapeInfo.shapeLine.arrowSizeS & 0xc0), shapeInfo.shapeLine.width, ref num6);
+                this.GetArrowPos((byte) (shapeInfo.shapeLine.arrowSizeS & 0x30), shapeInfo.shapeLine.width, ref num7);
+                num6 = this.draw.ConvertValue((uint) (((num6 * 12700.0) / 300.0) * 72.0));
+                num7 = this.draw.ConvertValue((uint) (((num7 * 12700.0) / 300.0) * 72.0));
+                if (angle != 0)
+                {
+                    point[0] = new System.Drawing.Point(((int) (Math.Cos(num2 + ((angle * 2) * (this.dblPai / 360.0))) * num6)) + currentPoint[0].X, ((int) (Math.Sin(num2 + ((angle * 2) * (this.dblPai / 360.0))) * num6)) + currentPoint[0].Y);
+                    point[1] = currentPoint[0];
+                    this.ArrowHead(shapeInfo, point, (int) num6, (int) num7, num2 + ((angle * 2) * (this.dblPai / 360.0)), false);
+                }
+                else
+                {
+                    point[0] = new System.Drawing.Point(((int) (Math.Cos(num2) * num6)) + pos.X, ((int) (Math.Sin(num2) * num6)) + pos.Y);
+                    point[1] = currentPoint[0];
+                    this.ArrowHead(shapeInfo, point, (int) num6, (int) num7, num2, false);
+                }
+                switch ((shapeInfo.shapeLine.arrowStyleS & 0xf))
+                {
+                    case 1:
+                        if (angle != 0)
+                        {
+                            pointArray5[0] = new System.Drawing.Point(((int) (Math.Cos(num2 + ((angle * 2) * (this.dblPai / 360.0))) * (num6 - 3.0))) + currentPoint[0].X, ((int) (Math.Sin(num2 + ((angle * 2) * (this.dblPai / 360.0))) * (num6 - 3.0))) + currentPoint[0].Y);
+                            break;
+                        }
+                        pointArray5[0] = new System.Drawing.Point((int) (Math.Cos(num2) * (num6 - 3.0)) + pos.X, (int) (Math.Sin(num2) * (num6 - 3.0)) + pos.Y);
+                        break;
+
+                    case 5:
+                        if (angle != 0)
+                        {
+                            pointArray5[0] = new System.Drawing.Point(((int) (Math.Cos(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((num6 * 2.0) / 3.0))) + currentPoint[0].X, ((int) (Math.Sin(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((num6 * 2.0) / 3.0))) + currentPoint[0].Y);
+                            break;
+                        }
+                        pointArray5[0] = new System.Drawing.Point((int) (Math.Cos(num2) * ((num6 * 2.0) / 3.0)) + pos.X, (int) (Math.Sin(num2) * ((num6 * 2.0) / 3.0)) + pos.Y);
+                        break;
+
+                    default:
+                        pointArray5[0] = currentPoint[0];
+                        break;
+                }
+            }
+            else
+            {
+                pointArray5[0] = currentPoint[0];
+            }
+            if (shapeInfo.shapeLine.arrowStyleE != 0)
+            {
+                double num8 = 0.0;
+                double num9 = 0.0;
+                this.GetArrowPos((byte) (shapeInfo.shapeLine.arrowSizeE & 0xc0), shapeInfo.shapeLine.width, ref num8);
+                this.GetArrowPos((byte) (shapeInfo.shapeLine.arrowSizeE & 0x30), shapeInfo.shapeLine.width, ref num9);
+                num8 = this.draw.ConvertValue((uint) (((num8 * 12700.0) / 300.0) * 72.0));
+                num9 = this.draw.ConvertValue((uint) (((num9 * 12700.0) / 300.0) * 72.0));
+                if (angle != 0)
+                {
+                    point[0] = new System.Drawing.Point(((int) (Math.Cos(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((double) (num5 - num8)))) + currentPoint[0].X, ((int) (Math.Sin(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((double) (num5 - num8)))) + currentPoint[0].Y);
+                    point[1] = currentPoint[1];
+                    this.ArrowHead(shapeInfo, point, (int) num8, (int) num9, num2 + ((angle * 2) * (this.dblPai / 360.0)), true);
+                }
+                else
+                {
+                    point[0] = new System.Drawing.Point(((int) (Math.Cos(num2) * ((double) (num5 - num8)))) + pos.X, ((int) (Math.Sin(num2) * ((double) (num5 - num8)))) + pos.Y);
+                    point[1] = currentPoint[1];
+                    this.ArrowHead(shapeInfo, point, (int) num8, (int) num9, num2, true);
+                }
+                switch ((shapeInfo.shapeLine.arrowStyleE & 15))
+                {
+                    case 1:
+                        if (angle != 0)
+                        {
+                            pointArray5[1] = new System.Drawing.Point(((int) (Math.Cos(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((double) ((num5 - num8) + 3.0)))) + currentPoint[0].X, ((int) (Math.Sin(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((double) ((num5 - num8) + 3.0)))) + currentPoint[0].Y);
+                            break;
+                        }
+                        pointArray5[1] = new System.Drawing.Point((int) (Math.Cos(num2) * ((double) ((num5 - num8) + 3.0))) + pos.X, (int) (Math.Sin(num2) * ((double) ((num5 - num8) + 3.0))) + pos.Y);
+                        break;
+
+                    case 5:
+                        if (angle != 0)
+                        {
+                            pointArray5[1] = new System.Drawing.Point(((int) (Math.Cos(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((double) (num5 - ((num8 * 2.0) / 3.0))))) + currentPoint[0].X, ((int) (Math.Sin(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((double) (num5 - ((num8 * 2.0) / 3.0))))) + currentPoint[0].Y);
+                            break;
+                        }
+                        pointArray5[1] = new System.Drawing.Point((int) (Math.Cos(num2) * ((double) (num5 - ((num8 * 2.0) / 3.0)))) + pos.X, (int) (Math.Sin(num2) * ((double) (num5 - ((num8 * 2.0) / 3.0)))) + pos.Y);
+                        break;
+
+                    default:
+                        pointArray5[1] = currentPoint[1];
+                        break;
+                }
+            }
+            else
+            {
+                pointArray5[1] = currentPoint[1];
+            }
+            if ((shapeInfo.shapeLine.style & 15) != 0)
+            {
+                this.draw.PolylineEx(pointArray5, 2, shapeInfo.shapeLine.width, shapeInfo.shapeLine.style, shapeInfo.shapeLine.foreColor, shapeInfo.shapeLine.backColor, null);
+            }
+        }
+
+        private void XlsxShapeDraw(ViewGraphics g, Rectangle rc, ShapeInfo shapeInfo, bool flg)
+        {
+            Point pos = new Point(Math.Min(rc.X, rc.Width), Math.Min(rc.Y, rc.Height));
+            Size size = new Size(Math.Abs((int) (rc.Width - rc.X)), Math.Abs((int) (rc.Height - rc.Y)));
+            ViewGraphics viewGraphics = this.draw.ViewGraphics;
+            this.draw.ViewGraphics = g;
+            if ((shapeInfo.shapeType == 1) && (shapeInfo.drawType != 3))
+            {
+                pos.X = rc.X;
+                pos.Y = rc.Y;
+                size.Width = rc.Width - rc.X;
+                size.Height = rc.Height - rc.Y;
+                if (shapeInfo.angle <= 0xffff)
+                {
+                    int angle = (short) (shapeInfo.angle & 65535);
+                    angle %= 360;
+                    if (!flg && ((((angle <= -46) && (angle >= -135)) || ((angle <= -226) && (angle >= -315)))))
+                    {
+                        byte arrowSizeS = shapeInfo.shapeLine.arrowSizeS;
+                        byte arrowStyleS = shapeInfo.shapeLine.arrowStyleS;
+                        shapeInfo.shapeLine.arrowSizeS = shapeInfo.shapeLine.arrowSizeE;
+                        shapeInfo.shapeLine.arrowStyleS = shapeInfo.shapeLine.arrowStyleE;
+                        shapeInfo.shapeLine.arrowSizeE = arrowSizeS;
+                        shapeInfo.shapeLine.arrowStyleE = arrowStyleS;
+                    }
+                }
+            }
+            if (!flg)
+            {
+                int angle = shapeInfo.angle;
+                angle %= 360;
+                if (angle < 0)
+                {
+                    angle += 360;
+                }
+                if ((shapeInfo.shapeType == 1) && (shapeInfo.drawType == 3))
+                {
+                    if (((angle >= 45) && (angle <= 0x86)) && (shapeInfo.flipH == shapeInfo.flipV))
+                    {
+                        pos.X = rc.Width;
+                        size.Width *= -1;
+                    }
+                    else if ((angle >= 0x87) && (angle <= 0xe0))
+                    {
+                        pos.X = rc.Width;
+                        pos.Y = rc.Height;
+                        size.Width *= -1;
+                        size.Height *= -1;
+                    }
+                    else if ((angle >= 0xe1) && (angle <= 0x13a))
+                    {
+                        if (shapeInfo.flipH == shapeInfo.flipV)
+                        {
+                            pos.Y = rc.Height;
+                            size.Height *= -1;
+                        }
+                        else
+                        {
+                            pos.X = rc.Width;
+                            pos.Y = rc.Height;
+                            size.Width *= -1;
+                            size.Height *= -1;
+                        }
+                    }
+                    if (((angle >= 0x87) && (angle <= 0xe0)) || ((angle >= 0x13b) || (angle <= 0x2c)))
+                    {
+                        if (shapeInfo.flipH)
+                        {
+                            pos.X += size.Width;
+                            size.Width *= -1;
+                        }
+                        if (shapeInfo.flipV)
+                        {
+                            pos.Y += size.Height;
+                            size.Height *= -1;
+                        }
+                    }
+                    else if (shapeInfo.flipH && shapeInfo.flipV)
+                    {
+                        pos.X += size.Width;
+                        size.Width *= -1;
+                        pos.Y += size.Height;
+                        size.Height *= -1;
+                    }
+                }
+                else
+                {
+                    if (((angle >= 45) && (angle <= 0x86)) || ((angle >= 0xe1) && (angle <= 0x13a)))
+                    {
+                        pos.X += (size.Width / 2) - (size.Height / 2);
+                        pos.Y += (size.Height / 2) - (size.Width / 2);
+                        int width = size.Width;
+                        size.Width = size.Height;
+                        size.Height = width;
+                    }
+                    if (shapeInfo.flipH && ((size.Width < 0) || (shapeInfo.shapeType == 1)))
+                    {
+                        pos.X += size.Width;
+                        size.Width *= -1;
+                    }
+                    if (shapeInfo.flipV && ((size.Height < 0) || (shapeInfo.shapeType == 1)))
+                    {
+                        pos.Y += size.Height;
+                        size.Height *= -1;
+                    }
+                }
+            }
+            switch (shapeInfo.shapeType)
+            {
+                case 1:
+                    this.XlsxLineDraw(pos, size, shapeInfo);
+                    break;
+
+                case 0x4b2:
+                    shapeInfo.shapeFill.style = 0xff;
+                    this.QuadrangleDraw(pos, size, shapeInfo);
+                    break;
+
+                case 5:
+                    this.QuadrangleDraw(pos, size, shapeInfo);
+                    break;
+
+                case 0x1a:
+                    this.CornerQuadrangle(pos, size, shapeInfo);
+                    break;
+
+                case 7:
+                    this.Parallelogram(pos, size, shapeInfo);
+                    break;
+
+                case 8:
+                    this.Trapezoid(pos, size, shapeInfo, true);
+                    break;
+
+                case 6:
+                    this.Rhombic(pos, size, shapeInfo);
+                    break;
+
+                case 13:
+                    this.Octagon(pos, size, shapeInfo);
+                    break;
+
+                case 3:
+                    this.IsoscelesTriangle(pos, size, shapeInfo);
+                    break;
+
+                case 4:
+                    this.RightTriangle(pos, size, shapeInfo);
+                    break;
+
+                case 0x23:
+                    this.Ellipse(pos, size, shapeInfo);
+                    break;
+
+                case 11:
+                    this.Hexagon(pos, size, shapeInfo);
+                    break;
+
+                case 0x83:
+                    this.CrissCross(pos, size, shapeInfo);
+                    break;
+
+                case 10:
+                    this.Pentagonal(pos, size, shapeInfo);
+                    break;
+
+                case 0x4a:
+                    this.Cylinder(pos, size, shapeInfo);
+                    break;
+
+                case 0x49:
+                    this.Rectangular(pos, size, shapeInfo);
+                    break;
+
+                case 0x53:
+                    this.PictureFrame(pos, size, shapeInfo);
+                    break;
+
+                case 0x52:
+                    this.Memo(pos, size, shapeInfo);
+                    break;
+
+                case 0x5e:
+                    this.Brackets(pos, size, shapeInfo);
+                    break;
+
+                case 0x5f:
+                    this.CurlyBrace(pos, size, shapeInfo);
+                    break;
+
+                case 0x22:
+                    this.Broach(pos, size, shapeInfo);
+                    break;
+
+                case 90:
+                    this.LeftBrackets(pos, size, shapeInfo);
+                    break;
+
+                case 0x5b:
+                    this.RightBrackets(pos, size, shapeInfo);
+                    break;
+            }
+            this.draw.ViewGraphics = viewGraphics;
+        }
+    }
+}
