@@ -8,6 +8,7 @@ using System.Drawing.Drawing2D;
 using System.Runtime.InteropServices;
 using System.Threading;
 using JalvoRia.ExcelCreator;
+using ImageType = JalvoRia.PDF.Objects.StreamObject.ImageObject.ImageType;
 
 namespace JalvoRia.ExcelCreator.Xls
 {

@@ -6,6 +6,9 @@ using System.IO;
 using System.Drawing;
 using JalvoRia.ExcelCreator;
 using JalvoRia.ExcelCreator.Xls;
+using ImageType = JalvoRia.PDF.Objects.StreamObject.ImageObject.ImageType;
+using PdfEncryptionType = JalvoRia.PDF.PdfEncryptionType;
+using PdfPermit = JalvoRia.PDF.PdfPermit;
 
 namespace JalvoRia.ExcelCreator.Xls
 {
