@@ -17,7 +17,7 @@ namespace JalvoRia.ExcelCreator.Xls
 	/// <summary>
 	/// ブック（.xls, .xlsx）を読み込み、シートごとの ViewData とセルの文字の格納領域を持つクラスです。
 	/// </summary>
-	public class Document : IDisposable
+	public partial class Document : IDisposable
 	{
 		private string name;
 		private StreamMode streamMode;
@@ -222,6 +222,8 @@ namespace JalvoRia.ExcelCreator.Xls
 				}
 			}
 			vd.dataCount = vd.cellData.Count;
+
+			ReadShapes(sheet, vd, ref columnCount, ref rowCount);
 
 			foreach (Rectangle rect in vd.mergeRectArray)
 			{
