@@ -683,6 +683,15 @@ namespace JalvoRia.ExcelCreator.Xls
 			string[] ends = text.Split(':');
 			Point first = ParseCell(ends[0]);
 			Point last = ParseCell(ends[ends.Length - 1]);
+			// 行全体（$A$1:$IV$2）・列全体（$A$1:$B$65536）は列・行の指定なしとする
+			if (first.X == 0 && (last.X == 255 || last.X == 16383))
+			{
+				first.X = last.X = -1;
+			}
+			if (first.Y == 0 && (last.Y == 65535 || last.Y == 1048575))
+			{
+				first.Y = last.Y = -1;
+			}
 			return new Rectangle(first.X, first.Y, last.X, last.Y);
 		}
 
