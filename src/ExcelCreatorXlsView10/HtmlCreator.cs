@@ -86,6 +86,7 @@ namespace JalvoRia.ExcelCreator.Xls
         /// </summary>
         /// <param name="fileName">ファイル名</param>
         public HtmlCreator(string fileName)
+            : this(new XlsCore(fileName))
         {
         }
 

@@ -343,10 +343,10 @@ namespace JalvoRia.ExcelCreator.Xls
 			CellAttrInfo attr = new CellAttrInfo();
 			attr.ifnt = style.FontIndex;
 			attr.ifmt = style.DataFormat;
-			attr.fLocked = style.IsLocked;
+			attr.fLocked = (short)(style.IsLocked ? 1 : 0);
 			attr.alc = (int)style.Alignment;
 			attr.alcV = (int)style.VerticalAlignment;
-			attr.fWrap = style.WrapText ? 1 : 0;
+			attr.fWrap = (short)(style.WrapText ? 1 : 0);
 			attr.fShrinkToFit = style.ShrinkToFit ? 1 : 0;
 			attr.cIndent = style.Indention;
 			attr.trot = style.Rotation < 0 ? 90 - style.Rotation : style.Rotation;
@@ -748,10 +748,14 @@ namespace JalvoRia.ExcelCreator.Xls
 
 		#region 色
 		/// <summary>
-		/// パレット番号の色を返します。
+		/// パレット番号の色を返します（RgbColorFlag の印の付いた値は BGR の色です）。
 		/// </summary>
 		public Color GetPalette(int index)
 		{
+			if ((index >> 24) == 1)
+			{
+				return Color.FromArgb(255, Color.FromArgb(Tools.GetColorRGB(index)));
+			}
 			HSSFWorkbook hssf = workbook as HSSFWorkbook;
 			if (hssf != null)
 			{

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Text.RegularExpressions;
+using NPOI.SS.UserModel;
 
 namespace JalvoRia.ExcelCreator.Xls
 {
@@ -10,6 +12,88 @@ namespace JalvoRia.ExcelCreator.Xls
 	public static class Format
 	{
 		private static readonly string[] colorNames = { "black", "white", "red", "green", "blue", "yellow", "magenta", "cyan" };
+		private static readonly DataFormatter formatter = new DataFormatter();
+
+		/// <summary>
+		/// セルの値を表示形式で文字列にします。
+		/// </summary>
+		/// <param name="text">セルの文字列です。先頭が \u0001 のときは数値で、value を書式化します。</param>
+		/// <param name="value">数値（日付はシリアル値）です。</param>
+		/// <param name="format">表示形式です。</param>
+		/// <param name="formatIndex">表示形式の番号です。</param>
+		/// <param name="color">使った区分の色のパレット番号（指定がないときは 0）を返します。</param>
+		/// <param name="isDate">日付の表示形式かどうかを返します。</param>
+		/// <param name="withMark">先頭に値の種類の印（数値は \u0001、文字列は \u0002）を付けるかどうかです。</param>
+		/// <returns>書式化した文字列です。text が空のときは空文字列です。</returns>
+		public static string FormatString(string text, double value, string format, int formatIndex, ref int color, ref bool isDate, bool withMark)
+		{
+			if (string.IsNullOrEmpty(text))
+			{
+				return "";
+			}
+			string[] sections = (format ?? "").Split(';');
+			bool isNumber = text[0] == '\u0001';
+			int section;
+			string result;
+			if (isNumber)
+			{
+				// NPOI は \文字 を読めないことがあり、日付の形式では "文字" を引用符ごと出すので、引用符にそろえて日付では後で除く
+				format = Regex.Replace(format ?? "", @"\\(.)", "\"$1\"");
+				isDate = DateUtil.IsADateFormat(formatIndex, format);
+				result = formatter.FormatRawCellContents(value, formatIndex, format);
+				result = isDate ? result.Replace("\"", "") : result;
+				section = (value < 0 && sections.Length > 1) ? 1 : ((value == 0 && sections.Length > 2) ? 2 : 0);
+			}
+			else
+			{
+				section = sections.Length > 3 ? 3 : (sections[0].Contains("@") ? 0 : -1);
+				result = section < 0 ? text : FormatText(sections[section], text);
+			}
+			color = section >= 0 ? GetFormatColor(sections[section]) : 0;
+			return withMark ? (isNumber ? "\u0001" : "\u0002") + result : result;
+		}
+
+		/// <summary>
+		/// 文字列の区分（@、@"様" など）で文字列を書式化します。
+		/// </summary>
+		private static string FormatText(string section, string text)
+		{
+			StringBuilder result = new StringBuilder();
+			bool quoted = false;
+			for (int i = 0; i < section.Length; i++)
+			{
+				char c = section[i];
+				if (c == '"')
+				{
+					quoted = !quoted;
+				}
+				else if (quoted)
+				{
+					result.Append(c);
+				}
+				else if (c == '@')
+				{
+					result.Append(text);
+				}
+				else if (c == '[' && section.IndexOf(']', i) > 0)
+				{
+					i = section.IndexOf(']', i);
+				}
+				else if (c == '\\' || c == '_' || c == '*')
+				{
+					if (c != '*' && i + 1 < section.Length)
+					{
+						result.Append(c == '_' ? ' ' : section[i + 1]);
+					}
+					i++;
+				}
+				else
+				{
+					result.Append(c);
+				}
+			}
+			return result.ToString();
+		}
 
 		/// <summary>
 		/// ヘッダー・フッターの文字列（&amp;L, &amp;C, &amp;R の区分）の 1 区分を、コードを展開した文字列に変換します。

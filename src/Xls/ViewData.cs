@@ -153,12 +153,12 @@ namespace JalvoRia.ExcelCreator.Xls
 		public int ifnt;
 		/// <summary>表示形式の番号です。</summary>
 		public int ifmt;
-		/// <summary>ロックされているかどうかです。</summary>
-		public bool fLocked = true;
+		/// <summary>ロックされているかどうか（1 ロック、0 なし）です。</summary>
+		public short fLocked = 1;
 		/// <summary>横位置（Halign）です。</summary>
 		public int alc;
 		/// <summary>折り返して全体を表示するかどうかです。</summary>
-		public int fWrap;
+		public short fWrap;
 		/// <summary>縦位置（Valign）です。</summary>
 		public int alcV = 2;
 		/// <summary>文字の方向（1 縦書き、2 左 90 度、3 右 90 度）です。</summary>
@@ -170,13 +170,13 @@ namespace JalvoRia.ExcelCreator.Xls
 		/// <summary>縮小して全体を表示するかどうかです。</summary>
 		public int fShrinkToFit;
 		/// <summary>左罫線の種類です。</summary>
-		public int dgLeft;
+		public short dgLeft;
 		/// <summary>右罫線の種類です。</summary>
-		public int dgRight;
+		public short dgRight;
 		/// <summary>上罫線の種類です。</summary>
-		public int dgTop;
+		public short dgTop;
 		/// <summary>下罫線の種類です。</summary>
-		public int dgBottom;
+		public short dgBottom;
 		/// <summary>斜線の種類です。</summary>
 		public int dgDiag;
 		/// <summary>斜線の方向（1 右下がり、2 右上がり、3 両方）です。</summary>
