@@ -411,6 +411,8 @@ namespace JalvoRia.ExcelCreator.Xls
 			bool isNumber = false;
 			IRichTextString richText = null;
 			CellValue value = null;
+			int colorIndex = 0;
+			bool isDate = false;
 			if (evaluator != null && cell.CellType == CellType.Formula)
 			{
 				try
@@ -428,11 +430,11 @@ namespace JalvoRia.ExcelCreator.Xls
 				case CellType.Numeric:
 					number = value != null ? value.NumberValue : cell.NumericCellValue;
 					isNumber = true;
-					text = formatter.FormatRawCellContents(number, style.DataFormat, data.fmt);
+					text = Format.FormatString("\u0001", number, data.fmt, style.DataFormat, ref colorIndex, ref isDate, false);
 					data.sign = Math.Sign(number);
 					if (data.type == 0)
 					{
-						data.type = DateUtil.IsADateFormat(style.DataFormat, data.fmt) ? 4 : 2;
+						data.type = isDate ? 4 : 2;
 					}
 					break;
 				case CellType.String:
@@ -444,6 +446,10 @@ namespace JalvoRia.ExcelCreator.Xls
 					{
 						richText = cell.RichStringCellValue;
 						text = richText.String;
+					}
+					if (richText == null || richText.NumFormattingRuns == 0)
+					{
+						text = Format.FormatString(text, 0, data.fmt, style.DataFormat, ref colorIndex, ref isDate, false);
 					}
 					break;
 				case CellType.Boolean:
@@ -509,21 +515,11 @@ namespace JalvoRia.ExcelCreator.Xls
 			}
 
 			// 表示形式の色
-			if (isNumber || type == CellType.String)
+			if (colorIndex > 0)
 			{
-				string[] sections = (data.fmt ?? "").Split(';');
-				int section = (number < 0 && sections.Length > 1) ? 1 : ((number == 0 && isNumber && sections.Length > 2) ? 2 : 0);
-				if (type == CellType.String)
+				foreach (TextInfo run in runs)
 				{
-					section = sections.Length > 3 ? 3 : -1;
-				}
-				int colorIndex = section >= 0 ? Format.GetFormatColor(sections[section]) : 0;
-				if (colorIndex > 0)
-				{
-					foreach (TextInfo run in runs)
-					{
-						run.textColor = GetPalette(colorIndex);
-					}
+					run.textColor = GetPalette(colorIndex);
 				}
 			}
 

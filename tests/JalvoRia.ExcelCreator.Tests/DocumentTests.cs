@@ -54,7 +54,7 @@ namespace JalvoRia.ExcelCreator.Tests
             IWorkbook book = Books.Create(xlsx);
             ISheet sheet = book.CreateSheet("Data");
             Books.Set(sheet, 0, 0, -1234.5).CellStyle = Books.Style(book, "#,##0.00;[Red]-#,##0.00");
-            Books.Set(sheet, 0, 1, new DateTime(2024, 3, 9)).CellStyle = Books.Style(book, "yyyy/mm/dd");
+            Books.Set(sheet, 0, 1, new DateTime(2024, 3, 9)).CellStyle = Books.Style(book, "yyyy\"年\"m\"月\"d\"日\"");
             Books.Set(sheet, 0, 2, 0.25).CellStyle = Books.Style(book, "0%");
             Books.Set(sheet, 0, 3, true);
             ICell rich = Books.Set(sheet, 1, 0, "plain bold");
@@ -82,7 +82,7 @@ namespace JalvoRia.ExcelCreator.Tests
             Assert.Equal("-1,234.50", number[0].text);
             Assert.Equal(1, number[0].type);
             Assert.Equal(Color.FromArgb(255, 0, 0).ToArgb(), number[0].textColor.ToArgb());
-            Assert.Equal("2024/03/09", Text(document, Cell(document, 1, 0), out attr)[0].text);
+            Assert.Equal("2024年3月9日", Text(document, Cell(document, 1, 0), out attr)[0].text);
             Assert.Equal("25%", Text(document, Cell(document, 2, 0), out attr)[0].text);
             Assert.Equal("TRUE", Text(document, Cell(document, 3, 0), out attr)[0].text);
 
