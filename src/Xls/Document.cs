@@ -465,6 +465,37 @@ namespace JalvoRia.ExcelCreator.Xls
 			}
 
 			IFont cellFont = workbook.GetFontAt(style.FontIndex);
+			List<TextInfo> runs = MakeRuns(text, richText, cellFont, isNumber);
+
+			// 表示形式の色
+			if (isNumber || type == CellType.String)
+			{
+				string[] sections = (data.fmt ?? "").Split(';');
+				int section = (number < 0 && sections.Length > 1) ? 1 : ((number == 0 && isNumber && sections.Length > 2) ? 2 : 0);
+				if (type == CellType.String)
+				{
+					section = sections.Length > 3 ? 3 : -1;
+				}
+				int colorIndex = section >= 0 ? Format.GetFormatColor(sections[section]) : 0;
+				if (colorIndex > 0)
+				{
+					foreach (TextInfo run in runs)
+					{
+						run.textColor = GetPalette(colorIndex);
+					}
+				}
+			}
+
+			writer.Write(1);
+			WriteTextInfo(runs);
+			return data;
+		}
+
+		/// <summary>
+		/// 文字列を書式の区間に分けます（区間のないときは 1 つの区間です）。
+		/// </summary>
+		private List<TextInfo> MakeRuns(string text, IRichTextString richText, IFont cellFont, bool isNumber)
+		{
 			List<TextInfo> runs = new List<TextInfo>();
 			if (richText != null && richText.NumFormattingRuns > 0)
 			{
@@ -507,29 +538,7 @@ namespace JalvoRia.ExcelCreator.Xls
 			{
 				runs.Add(MakeTextInfo(text, cellFont, isNumber));
 			}
-
-			// 表示形式の色
-			if (isNumber || type == CellType.String)
-			{
-				string[] sections = (data.fmt ?? "").Split(';');
-				int section = (number < 0 && sections.Length > 1) ? 1 : ((number == 0 && isNumber && sections.Length > 2) ? 2 : 0);
-				if (type == CellType.String)
-				{
-					section = sections.Length > 3 ? 3 : -1;
-				}
-				int colorIndex = section >= 0 ? Format.GetFormatColor(sections[section]) : 0;
-				if (colorIndex > 0)
-				{
-					foreach (TextInfo run in runs)
-					{
-						run.textColor = GetPalette(colorIndex);
-					}
-				}
-			}
-
-			writer.Write(1);
-			WriteTextInfo(runs);
-			return data;
+			return runs;
 		}
 
 		private TextInfo MakeTextInfo(string text, IFont font, bool isNumber)

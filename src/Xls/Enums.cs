@@ -138,7 +138,7 @@ namespace JalvoRia.ExcelCreator.Xls
 	/// </summary>
 	public enum MsoShapeType
 	{
-		/// <summary>四角形です。</summary>
-		msoShapeTypeRectangle = 1,
+		/// <summary>四角形です（.xls の図形の種類 msosptRectangle の 1 を spt &lt;&lt; 4 | 2 にした値）。</summary>
+		msoShapeTypeRectangle = 0x12,
 	}
 }

@@ -244,19 +244,19 @@ namespace JalvoRia.ExcelCreator.Xls
 	/// </summary>
 	public class ShapeLine
 	{
-		/// <summary>線の太さです。</summary>
+		/// <summary>線の太さ（EMU）です。</summary>
 		public int width;
-		/// <summary>線の形式です。</summary>
+		/// <summary>線の形式（下位 4 ビットが線種、0x10～0x50 が一重・二重などの線、0 は線なし）です。</summary>
 		public uint style;
 		/// <summary>線の色です。</summary>
 		public Color foreColor;
 		/// <summary>線の背景色です。</summary>
 		public Color backColor;
-		/// <summary>始点の矢印の形式です。</summary>
+		/// <summary>始点の矢印の形式（1 三角、2 ステルス、3 ひし形、4 円、5 開いた矢印）です。</summary>
 		public byte arrowStyleS;
 		/// <summary>終点の矢印の形式です。</summary>
 		public byte arrowStyleE;
-		/// <summary>始点の矢印のサイズです。</summary>
+		/// <summary>始点の矢印のサイズ（0xC0 のビットが長さ、0x30 が幅: 0 小、1 中、2 大）です。</summary>
 		public byte arrowSizeS;
 		/// <summary>終点の矢印のサイズです。</summary>
 		public byte arrowSizeE;
@@ -267,7 +267,7 @@ namespace JalvoRia.ExcelCreator.Xls
 	/// </summary>
 	public class ShapeFill
 	{
-		/// <summary>塗りつぶしの形式です。</summary>
+		/// <summary>塗りつぶしの形式（0 単色、0xFF なし、0x3F00 はパターン、4 | 0x10 | GradationType はグラデーション）です。</summary>
 		public uint style;
 		/// <summary>前景色です。</summary>
 		public Color foreColor;
@@ -306,21 +306,21 @@ namespace JalvoRia.ExcelCreator.Xls
 	/// </summary>
 	public class ShapeInfo
 	{
-		/// <summary>図形の種類です。</summary>
+		/// <summary>図形の種類（.xls は spt &lt;&lt; 4 | 2、.xlsx は ST_ShapeType、画像は 0x4B2）です。</summary>
 		public int shapeType;
-		/// <summary>描画の種類です。</summary>
+		/// <summary>描画の種類（.xlsx のコネクタは 3）です。</summary>
 		public int drawType;
 		/// <summary>位置（X, Y が先頭、Width, Height が最終の列・行）です。</summary>
 		public Rectangle rect;
-		/// <summary>セル内の位置です。</summary>
+		/// <summary>セル内の位置（.xls は列の 1/1024 と行の 1/256、.xlsx は 96 dpi のピクセル）です。</summary>
 		public Rectangle rectRelative;
-		/// <summary>回転角度です。</summary>
+		/// <summary>回転角度（度、時計回り）です。</summary>
 		public int angle;
 		/// <summary>左右反転です。</summary>
 		public bool flipH;
 		/// <summary>上下反転です。</summary>
 		public bool flipV;
-		/// <summary>調整ハンドル 1 です。</summary>
+		/// <summary>調整ハンドル 1（図形の 1/21600）です。</summary>
 		public int yellowPoint1;
 		/// <summary>調整ハンドル 2 です。</summary>
 		public int yellowPoint2;
