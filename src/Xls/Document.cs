@@ -471,6 +471,27 @@ namespace JalvoRia.ExcelCreator.Xls
 			}
 
 			IFont cellFont = workbook.GetFontAt(style.FontIndex);
+			List<TextInfo> runs = MakeRuns(text, richText, cellFont, isNumber);
+
+			// 表示形式の色
+			if (colorIndex > 0)
+			{
+				foreach (TextInfo run in runs)
+				{
+					run.textColor = GetPalette(colorIndex);
+				}
+			}
+
+			writer.Write(1);
+			WriteTextInfo(runs);
+			return data;
+		}
+
+		/// <summary>
+		/// 文字列を書式の区間に分けます（区間のないときは 1 つの区間です）。
+		/// </summary>
+		private List<TextInfo> MakeRuns(string text, IRichTextString richText, IFont cellFont, bool isNumber)
+		{
 			List<TextInfo> runs = new List<TextInfo>();
 			if (richText != null && richText.NumFormattingRuns > 0)
 			{
@@ -513,19 +534,7 @@ namespace JalvoRia.ExcelCreator.Xls
 			{
 				runs.Add(MakeTextInfo(text, cellFont, isNumber));
 			}
-
-			// 表示形式の色
-			if (colorIndex > 0)
-			{
-				foreach (TextInfo run in runs)
-				{
-					run.textColor = GetPalette(colorIndex);
-				}
-			}
-
-			writer.Write(1);
-			WriteTextInfo(runs);
-			return data;
+			return runs;
 		}
 
 		private TextInfo MakeTextInfo(string text, IFont font, bool isNumber)
