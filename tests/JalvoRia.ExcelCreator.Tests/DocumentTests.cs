@@ -11,16 +11,6 @@ namespace JalvoRia.ExcelCreator.Tests
 {
     public class DocumentTests
     {
-        private static Document Read(IWorkbook book, bool applyFormula = false)
-        {
-            Document document = new Document("test");
-            document.ExcelFileType = book is XSSFWorkbook ? ExcelFileType.Xlsx : ExcelFileType.Xls;
-            document.ApplyFormula = applyFormula;
-            Assert.Equal(book.NumberOfSheets, document.SetViewData(Books.Save(book)));
-            document.Close();
-            return document;
-        }
-
         private static TextInfo[] Text(Document document, CellData cell, out CellAttrInfo attr)
         {
             int index = 0, hasText = 0;
@@ -74,7 +64,7 @@ namespace JalvoRia.ExcelCreator.Tests
             sheet.SetColumnHidden(3, true);
             sheet.GetRow(1).HeightInPoints = 30;
 
-            Document document = Read(book);
+            Document document = Books.Read(book);
             ViewData vd = document.ViewData[0];
             CellAttrInfo attr;
 
@@ -120,9 +110,9 @@ namespace JalvoRia.ExcelCreator.Tests
             sheet.CreateRow(2).CreateCell(0).SetCellFormula("SUM(A1:A2)");
 
             CellAttrInfo attr;
-            Document cached = Read(book);
+            Document cached = Books.Read(book);
             Assert.Equal("0", Text(cached, Cell(cached, 0, 2), out attr)[0].text);
-            Document recalculated = Read(book, true);
+            Document recalculated = Books.Read(book, true);
             Assert.Equal("5", Text(recalculated, Cell(recalculated, 0, 2), out attr)[0].text);
             Assert.Equal("SUM(A1:A2)", Cell(recalculated, 0, 2).formula);
         }

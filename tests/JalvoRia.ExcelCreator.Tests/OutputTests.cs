@@ -102,15 +102,9 @@ namespace JalvoRia.ExcelCreator.Tests
         {
             Document document = new Document("host");
             document.ExcelFileType = ExcelFileType.Xlsx;
-            int count = document.SetViewData(ThreePages());
             View view = new View();
             view.SetDpi(96, 96);
-            view.Document = document;
-            List<PageData> pages = new List<PageData>();
-            for (int i = 0; i < count; i++)
-            {
-                view.MakeItem(document.ViewData[i], i, ref pages);
-            }
+            List<PageData> pages = Books.Layout(document, view, ThreePages());
             ViewData vd = document.ViewData[0];
 
             Bitmap screen = new Bitmap(vd.paperWidth, vd.paperHeight);

@@ -5,7 +5,6 @@ using System.IO;
 using JalvoRia.ExcelCreator.Xls;
 using NPOI.SS.UserModel;
 using NPOI.SS.Util;
-using PdfSharp.Pdf.IO;
 using Xunit;
 
 namespace JalvoRia.ExcelCreator.Tests
@@ -24,7 +23,7 @@ namespace JalvoRia.ExcelCreator.Tests
         }
 
         /// <summary>
-        /// Lays the book out as PdfCreator does (Document.SetViewData, then View.MakeItem for each sheet).
+        /// Lays the book out at 96 dpi after the setup has set the document and the view.
         /// </summary>
         private static Document Layout(IWorkbook book, Action<Document, View> setup)
         {
@@ -35,22 +34,8 @@ namespace JalvoRia.ExcelCreator.Tests
             {
                 setup(document, view);
             }
-            int count = document.SetViewData(Books.Save(book));
-            view.Document = document;
-            List<PageData> pages = null;
-            for (int i = 0; i < count; i++)
-            {
-                view.MakeItem(document.ViewData[i], i, ref pages);
-            }
+            Books.Layout(document, view, Books.Save(book));
             return document;
-        }
-
-        private static PdfSharp.Pdf.PdfDocument Print(IWorkbook book)
-        {
-            MemoryStream pdf = new MemoryStream();
-            Assert.Equal(ErrorNo.OK, new PdfCreator(Books.Save(book)).SaveAs(pdf));
-            pdf.Position = 0;
-            return PdfReader.Open(pdf, PdfDocumentOpenMode.Import);
         }
 
         [Theory]
@@ -112,11 +97,11 @@ namespace JalvoRia.ExcelCreator.Tests
             Grid(book.CreateSheet("Hidden"), 2, 2);
             book.SetSheetHidden(1, SheetState.Hidden);
             book.CreateSheet("Empty");
-            Assert.Equal(1, Print(book).PageCount);
+            Assert.Equal(1, Books.Pdf(book).PageCount);
 
             IWorkbook empty = Books.Create(false);
             empty.CreateSheet("Nothing").PrintSetup.Landscape = true;
-            PdfSharp.Pdf.PdfDocument blank = Print(empty);
+            PdfSharp.Pdf.PdfDocument blank = Books.Pdf(empty);
             Assert.Equal(1, blank.PageCount);
             Assert.True(blank.Pages[0].Width.Point > blank.Pages[0].Height.Point);
         }

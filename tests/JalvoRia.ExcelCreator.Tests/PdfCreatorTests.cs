@@ -5,29 +5,12 @@ using JalvoRia.ExcelCreator.Xls;
 using NPOI.SS.UserModel;
 using NPOI.SS.Util;
 using PdfSharp.Pdf;
-using PdfSharp.Pdf.IO;
 using Xunit;
 
 namespace JalvoRia.ExcelCreator.Tests
 {
     public class PdfCreatorTests
     {
-        private static PdfDocument SavePdf(string bookPath, Action<PdfCreator> setup = null)
-        {
-            using (PdfCreator creator = new PdfCreator(bookPath))
-            {
-                if (setup != null)
-                {
-                    setup(creator);
-                }
-                MemoryStream pdf = new MemoryStream();
-                Assert.Equal(ErrorNo.OK, creator.SaveAs(pdf));
-                Assert.True(creator.IsPdfSaved);
-                pdf.Position = 0;
-                return PdfReader.Open(pdf, PdfDocumentOpenMode.Import);
-            }
-        }
-
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
@@ -47,7 +30,7 @@ namespace JalvoRia.ExcelCreator.Tests
             second.PrintSetup.Landscape = true;
             book.CreateSheet("Empty");
 
-            PdfDocument pdf = SavePdf(Books.Save(book));
+            PdfDocument pdf = Books.Pdf(book);
 
             Assert.Equal(xlsx ? 5 : 4, pdf.PageCount);
             Assert.Equal(595, (int)Math.Round(pdf.Pages[0].Width.Point));

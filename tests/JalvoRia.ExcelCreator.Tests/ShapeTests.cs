@@ -18,10 +18,7 @@ namespace JalvoRia.ExcelCreator.Tests
     {
         private static List<ShapeInfo> Read(IWorkbook book, out Document document)
         {
-            string path = Books.Save(book);
-            document = new Document("test");
-            document.ExcelFileType = book is XSSFWorkbook ? ExcelFileType.Xlsx : ExcelFileType.Xls;
-            Assert.Equal(1, document.SetViewData(path));
+            document = Books.Read(book);
             Assert.Equal(document.ViewData[0].shapeInfo.Count, document.ViewData[0].shapeCount);
             return document.ViewData[0].shapeInfo;
         }
