@@ -481,7 +481,7 @@ namespace JalvoRia.ExcelCreator.Xls
 			{
 				return GetPalette(value & 0xFF);
 			}
-			return Color.FromArgb(value & 0xFF, (value >> 8) & 0xFF, (value >> 16) & 0xFF);
+			return FromBgr(value);
 		}
 		#endregion
 

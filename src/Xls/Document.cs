@@ -549,7 +549,7 @@ namespace JalvoRia.ExcelCreator.Xls
 			info.fontColor = GetFontColor(font);
 			if (font is XSSFFont)
 			{
-				info.textColor = Color.FromArgb(255, Color.FromArgb(Tools.GetColorRGB(info.fontColor)));
+				info.textColor = FromBgr(info.fontColor);
 			}
 			return info;
 		}
@@ -768,7 +768,7 @@ namespace JalvoRia.ExcelCreator.Xls
 		{
 			if ((index >> 24) == 1)
 			{
-				return Color.FromArgb(255, Color.FromArgb(Tools.GetColorRGB(index)));
+				return FromBgr(index);
 			}
 			HSSFWorkbook hssf = workbook as HSSFWorkbook;
 			if (hssf != null)
@@ -781,6 +781,14 @@ namespace JalvoRia.ExcelCreator.Xls
 				}
 			}
 			return DefaultPalette(index);
+		}
+
+		/// <summary>
+		/// BGR の値（0x00BBGGRR）の色を返します。
+		/// </summary>
+		private static Color FromBgr(int bgr)
+		{
+			return Color.FromArgb(bgr & 0xFF, (bgr >> 8) & 0xFF, (bgr >> 16) & 0xFF);
 		}
 
 		private static Color DefaultPalette(int index)
