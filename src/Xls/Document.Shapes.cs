@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Runtime.CompilerServices;
 using NPOI.DDF;
 using NPOI.HSSF.Record;
 using NPOI.HSSF.UserModel;
@@ -49,6 +50,9 @@ namespace JalvoRia.ExcelCreator.Xls
 			0xFFFFFF, 0x000000, 0xE7E6E6, 0x44546A, 0x4472C4, 0xED7D31, 0xA5A5A5, 0xFFC000, 0x5B9BD5, 0x70AD47, 0x0563C1, 0x954F72,
 		};
 
+		/// <summary>.xls のシートの図形の形式（図形の番号ごと）です。</summary>
+		private static readonly ConditionalWeakTable<HSSFSheet, Dictionary<int, EscherOptRecord>> xlsOptions = new ConditionalWeakTable<HSSFSheet, Dictionary<int, EscherOptRecord>>();
+
 		/// <summary>
 		/// シートの図形・画像を ViewData に読み込み、使用範囲を図形の位置まで広げます。
 		/// </summary>
@@ -63,13 +67,11 @@ namespace JalvoRia.ExcelCreator.Xls
 					shapes.Add(ReadXlsxShape(shape, vd));
 				}
 			}
-			// NPOI は描画レコードを一度だけ返す（図形を組み立てる前に読む）
+			// NPOI は描画レコードを一度だけ返す（図形を組み立てる前に読み、同じブックを読み直すときのためにシートごとに覚える）
 			HSSFSheet hsheet = sheet as HSSFSheet;
-			EscherAggregate aggregate = hsheet != null ? hsheet.DrawingEscherAggregate : null;
-			if (aggregate != null)
+			Dictionary<int, EscherOptRecord> options = hsheet != null ? xlsOptions.GetValue(hsheet, ReadOptions) : null;
+			if (options != null && options.Count > 0)
 			{
-				Dictionary<int, EscherOptRecord> options = new Dictionary<int, EscherOptRecord>();
-				FindOptions(aggregate.EscherRecords, options);
 				foreach (HSSFShape shape in ((HSSFPatriarch)hsheet.DrawingPatriarch).Children)
 				{
 					EscherOptRecord opt;
@@ -348,6 +350,20 @@ namespace JalvoRia.ExcelCreator.Xls
 		#endregion
 
 		#region .xls
+		/// <summary>
+		/// シートの描画レコードを読み、図形の番号ごとのプロパティを返します（描画のないシートは空です）。
+		/// </summary>
+		private static Dictionary<int, EscherOptRecord> ReadOptions(HSSFSheet sheet)
+		{
+			Dictionary<int, EscherOptRecord> options = new Dictionary<int, EscherOptRecord>();
+			EscherAggregate aggregate = sheet.DrawingEscherAggregate;
+			if (aggregate != null)
+			{
+				FindOptions(aggregate.EscherRecords, options);
+			}
+			return options;
+		}
+
 		/// <summary>
 		/// シートの描画レコードから、図形の番号ごとのプロパティを集めます。
 		/// </summary>

@@ -158,6 +158,8 @@ namespace JalvoRia.ExcelCreator.Xls
 			IFont defFont = workbook.GetFontAt(0);
 			vd.defFontName = defFont.FontName;
 			vd.defFontPoint = defFont.FontHeightInPoints;
+			vd.defFontStyle = GetFontStyle(defFont);
+			vd.defFontULine = GetUnderline(defFont);
 
 			for (int i = 0; i < workbook.NumberOfFonts + 1; i++)
 			{

@@ -10,20 +10,13 @@ namespace JalvoRia.ExcelCreator.Xls
 	public class XlsCore
 	{
 		/// <summary>
-		/// コンストラクタです。ブックを開きます（開けないときは Workbook が null です）。
+		/// コンストラクタです。ブックを開きます（開けないときは例外が起きます）。
 		/// </summary>
 		/// <param name="fileName">ブックのファイル名です。</param>
 		public XlsCore(string fileName)
 		{
-			try
-			{
-				Workbook = WorkbookFactory.Create(new MemoryStream(File.ReadAllBytes(fileName)));
-				SheetName = Workbook.GetSheetName(Workbook.ActiveSheetIndex);
-			}
-			catch
-			{
-				Workbook = null;
-			}
+			Workbook = WorkbookFactory.Create(new MemoryStream(File.ReadAllBytes(fileName)));
+			SheetName = Workbook.GetSheetName(Workbook.ActiveSheetIndex);
 		}
 
 		/// <summary>現在のシート（アクティブなシート）の名前です。</summary>

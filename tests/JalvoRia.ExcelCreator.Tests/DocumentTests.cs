@@ -63,6 +63,8 @@ namespace JalvoRia.ExcelCreator.Tests
             sheet.SetColumnWidth(1, 20 * 256);
             sheet.SetColumnHidden(3, true);
             sheet.GetRow(1).HeightInPoints = 30;
+            book.GetFontAt(0).IsItalic = true;
+            book.GetFontAt(0).Underline = FontUnderlineType.Double;
 
             Document document = Books.Read(book);
             ViewData vd = document.ViewData[0];
@@ -98,6 +100,8 @@ namespace JalvoRia.ExcelCreator.Tests
             Assert.Equal(0, vd.widthOrg[3]);
             Assert.Equal(3000, vd.heightOrg[1]);
             Assert.Equal(4, vd.heightOrg.Length);
+            Assert.Equal(2, vd.defFontStyle);
+            Assert.Equal(2, vd.defFontULine);
         }
 
         [Fact]

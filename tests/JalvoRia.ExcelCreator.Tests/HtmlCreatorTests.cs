@@ -5,8 +5,10 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using JalvoRia.ExcelCreator.Xls;
+using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using NPOI.SS.Util;
+using NPOI.XSSF.UserModel;
 using Xunit;
 
 namespace JalvoRia.ExcelCreator.Tests
@@ -16,7 +18,7 @@ namespace JalvoRia.ExcelCreator.Tests
         /// <summary>
         /// Sheets "Ref" (values) and "Main" (current): a merged filled title, unlocked quantities 3, 6, 9 named "Qty"
         /// with a 1..100 validation, a sum, a formula NPOI cannot evaluate, a list validation, two conditional
-        /// formats, a hyperlink, a header and rows enough for two printed pages.
+        /// formats, a hyperlink, a header, a picture in C2 and rows enough for two printed pages.
         /// </summary>
         private static string Book(bool xlsx)
         {
@@ -50,6 +52,10 @@ namespace JalvoRia.ExcelCreator.Tests
                 Books.Set(sheet, r, 0, "row " + r);
             }
             sheet.Header.Center = "&A &P/&N";
+            // a picture from the middle of C2 (half the column's width right, half the row's height down)
+            sheet.SetColumnWidth(2, 20 * 256);
+            int picture = book.AddPicture(Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR4nGP4z8DwHwAFAAH/iZk9HQAAAABJRU5ErkJggg=="), PictureType.PNG);
+            sheet.CreateDrawingPatriarch().CreatePicture(xlsx ? (IClientAnchor)new XSSFClientAnchor(70 * 9525, 10 * 9525, 0, 0, 2, 1, 4, 3) : new HSSFClientAnchor(512, 128, 0, 0, 2, 1, 4, 3), picture);
 
             IName name = book.CreateName();
             name.NameName = "Qty";
@@ -113,10 +119,16 @@ namespace JalvoRia.ExcelCreator.Tests
                 Assert.StartsWith("<!DOCTYPE HTML PUBLIC \"-//W3C//DTD HTML 4.01", page);
                 Assert.Contains("<title>Orders</title>\n<meta name=\"x\" content=\"y\">\n", page);
                 Assert.Contains("<script type=\"text/javascript\" src=\"js/tablecreator.js\"></script>", page);
-                Assert.EndsWith("</table>\n</body>\n</html>\n", page);
+                Assert.Contains("</table>\n<img ", page);
+                Assert.EndsWith("px\">\n</div>\n</body>\n</html>\n", page);
                 Assert.Equal("<td colspan=\"2\" style=\"background-color:#FFFF00;border-bottom:1px solid #000000", Cell(page, 0, 0).Substring(0, 79));
                 Assert.Contains("<a href=\"https://example.com/\" target=\"_blank\">Site</a>", Cell(page, 6, 0));
                 Assert.True(creator.TableSize.Width > 0 && creator.TableSize.Height > 0);
+                int[] widths = Regex.Matches(page, "<col style=\"width:(\\d+)px").Cast<Match>().Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+                int[] heights = Regex.Matches(page, "<tr style=\"height:(\\d+)px").Cast<Match>().Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+                Match image = Regex.Match(page, "<img [^>]*left:(\\d+)px;top:(\\d+)px");
+                Assert.InRange(int.Parse(image.Groups[1].Value) - 1 - widths[0] - widths[1], widths[2] / 2 - 1, widths[2] / 2 + 1);
+                Assert.InRange(int.Parse(image.Groups[2].Value) - heights[0], heights[1] / 2 - 1, heights[1] / 2 + 1);
             }
         }
 
@@ -147,6 +159,9 @@ namespace JalvoRia.ExcelCreator.Tests
                 Assert.Contains("<table id=\"p_S1_P1\"", pages[2]);
                 Assert.Contains(">Main&nbsp;2/2</td>", pages[2].Substring(0, pages[2].IndexOf("p_S1_P1")));
                 Assert.Contains("<table id=\"p_S1_footer\"", pages[2]);
+                // the book is read again for each call: the picture comes each time
+                Assert.Contains("<img ", sheets[1]);
+                Assert.Equal(sheets, creator.GetHtmlArray("s", 0, false));
             }
         }
 
@@ -203,8 +218,9 @@ namespace JalvoRia.ExcelCreator.Tests
         }
 
         [Fact]
-        public void SaveAsReportsABadFileNameAndANullStream()
+        public void AMissingBookABadFileNameAndANullStreamAreReported()
         {
+            Assert.Throws<FileNotFoundException>(() => new HtmlCreator(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx")));
             using (HtmlCreator creator = new HtmlCreator(Book(true)))
             {
                 Assert.Equal(ErrorNo.FileOpenErrorNotExist, creator.SaveAs(""));
