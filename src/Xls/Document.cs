@@ -250,6 +250,10 @@ namespace JalvoRia.ExcelCreator.Xls
 				float height = row == null ? sheet.DefaultRowHeightInPoints : (row.ZeroHeight ? 0 : row.HeightInPoints);
 				vd.heightOrg[r] = (int)Math.Round(height * 100);
 			}
+			if (sheet.FitToPage)
+			{
+				vd.scale = FitScale(vd, sheet.PrintSetup.FitWidth, sheet.PrintSetup.FitHeight);
+			}
 			return vd;
 		}
 
@@ -655,6 +659,78 @@ namespace JalvoRia.ExcelCreator.Xls
 					}
 				}
 			}
+		}
+
+		/// <summary>
+		/// 「次のページ数に合わせて印刷」のシートの倍率を返します。印刷範囲（PdfApplyPrintArea のときは印刷範囲、ほかは使用範囲）が
+		/// 横 fitWidth ページ、縦 fitHeight ページ（0 は制限なし）に収まる 10～100 の最大の倍率です。
+		/// 列幅・行の高さ・用紙・余白は View.MakeItem と同じに数えます（解像度は PdfQuality、0 のときは 96 dpi）。
+		/// </summary>
+		private int FitScale(ViewData vd, int fitWidth, int fitHeight)
+		{
+			int dpi = PdfQuality > 0 ? PdfQuality : 96;
+			int charWidth = 0, charHeight = 0;
+			double fontRatio = View.GetSectionCharSize(vd.defFontName, vd.defFontPoint, dpi, ref charWidth, ref charHeight);
+			double heightRatio = (charHeight + fontRatio * (int)(0.014 * dpi + 2.0)) / (Tools.GetDefaultRowHeight(vd.defFontName, vd.defFontPoint) * dpi / 72.0);
+			int h0 = (int)(ExTools.GetFontHeight((int)(vd.defFontPoint * 10)) * dpi / (double)300);
+			Size paper = vd.orientation == 0 ? new Size(vd.paperInfo.Height, vd.paperInfo.Width) : vd.paperInfo;
+			int pageWidth = paper.Width * dpi / 254 - vd.marginOrg.X * 10 * dpi / 254 - vd.marginOrg.Width * 10 * dpi / 254;
+			int pageHeight = paper.Height * dpi / 254 - vd.marginOrg.Y * 10 * dpi / 254 - vd.marginOrg.Height * 10 * dpi / 254;
+			Rectangle[] areas = PdfApplyPrintArea && vd.printAreas.Length > 0 ? vd.printAreas : new[] { new Rectangle(-1, -1, -1, -1) };
+			int scale = 100;
+			for (; scale > 10; scale--)
+			{
+				int[] widths = new int[vd.widthOrg.Length];
+				for (int c = 0; c < widths.Length; c++)
+				{
+					widths[c] = Tools.Round5(vd.widthOrg[c] * charWidth, 256) * scale / 100;
+				}
+				// 行の高さは縮尺で切り捨てた端数を次の行へ繰り越す
+				int[] heights = new int[vd.heightOrg.Length];
+				double carry = 0.0;
+				for (int r = 0; r < heights.Length; r++)
+				{
+					double points = vd.heightOrg[r] / 100.0;
+					int fp = fontRatio == 1.0 ? (int)(points * heightRatio * dpi / 72) : (int)(h0 * points / 409);
+					heights[r] = fp * scale / 100;
+					if (scale != 100 && heights[r] > 1)
+					{
+						carry += fp * scale / 100.0 - heights[r];
+						heights[r] += (int)Math.Truncate(carry);
+						carry -= Math.Truncate(carry);
+					}
+				}
+				bool fits = true;
+				foreach (Rectangle area in areas)
+				{
+					fits &= (fitWidth <= 0 || CountPages(widths, area.X, area.Width, pageWidth) <= fitWidth)
+						&& (fitHeight <= 0 || CountPages(heights, area.Y, area.Height, pageHeight) <= fitHeight);
+				}
+				if (fits)
+				{
+					break;
+				}
+			}
+			return scale;
+		}
+
+		/// <summary>
+		/// 列（行）の first から last まで（first が負のときはすべて）を、View.MakeItem のように 1 ページの幅（高さ）ごとに分けたページ数を返します。
+		/// </summary>
+		private static int CountPages(int[] sizes, int first, int last, int room)
+		{
+			int pages = 1, sum = 0;
+			int end = first < 0 ? sizes.Length : Math.Min(Math.Max(first, last) + 1, sizes.Length);
+			for (int i = Math.Max(first, 0); i < end; i++)
+			{
+				if (sum > 0 && sum + sizes[i] > room)
+				{
+					pages++;
+					sum = 0;
+				}
+				sum += sizes[i];
+			}
+			return pages;
 		}
 
 		private static string JoinHeaderFooter(IHeaderFooter hf)

@@ -27,6 +27,7 @@ namespace JalvoRia.ExcelCreator.Tests
             Books.Set(other, 0, 0, 42.0);
             Books.Set(other, 1, 0, "it's");
             ISheet sheet = book.CreateSheet("Main");
+            sheet.FitToPage = false; // NPOI makes .xls sheets that fit to one page
             book.SetActiveSheet(1);
 
             ICellStyle title = book.CreateCellStyle();

@@ -46,7 +46,9 @@ namespace JalvoRia.ExcelCreator.Tests
             IWorkbook book = Books.Create(xlsx);
             Grid(book.CreateSheet("Area"), 60, 30);
             book.SetPrintArea(0, "$B$2:$D$5");
+            book.GetSheetAt(0).FitToPage = false; // NPOI makes .xls sheets that fit to one page
             ISheet titles = book.CreateSheet("Titles");
+            titles.FitToPage = false;
             Grid(titles, 150, 2);
             titles.RepeatingRows = CellRangeAddress.ValueOf("1:2");
 
@@ -60,6 +62,46 @@ namespace JalvoRia.ExcelCreator.Tests
             Assert.Equal(0, vd.pagePrintTitle[1].Y);
             Assert.Equal(1, vd.pagePrintTitle[1].Height);
             Assert.True(Layout(book, null).ViewData[0].pageRectCount > 1);
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void FitToPagesPrintsAtTheLargestScaleThatFits(bool xlsx)
+        {
+            IWorkbook book = Books.Create(xlsx);
+            ISheet one = book.CreateSheet("One");
+            Grid(one, 100, 30);
+            one.FitToPage = true;
+            one.PrintSetup.FitWidth = 1;
+            one.PrintSetup.FitHeight = 1;
+            ISheet tall = book.CreateSheet("Tall");
+            Grid(tall, 400, 30);
+            tall.FitToPage = true;
+            tall.PrintSetup.FitWidth = 1;
+            tall.PrintSetup.FitHeight = 0;
+            ISheet own = book.CreateSheet("Own");
+            Grid(own, 100, 30);
+            own.FitToPage = false;
+            own.PrintSetup.Scale = 80;
+
+            string path = Books.Save(book);
+            Document document = new Document("test");
+            View view = new View();
+            view.SetDpi(96, 96);
+            Books.Layout(document, view, path);
+
+            Assert.Equal(1, document.ViewData[0].pageRectCount);
+            Assert.True(document.ViewData[1].pageRectCount > 1);
+            Assert.All(document.ViewData[1].pageRect, page => Assert.Equal(new[] { 0, 29 }, new[] { page.X, page.Width }));
+            Assert.Equal(80, document.ViewData[2].scale);
+            // one percent more no longer fits on one page
+            Document larger = new Document("test");
+            larger.SetViewData(path);
+            larger.ViewData[0].scale++;
+            view.Document = larger;
+            List<PageData> pages = null;
+            Assert.True(view.MakeItem(larger.ViewData[0], 0, ref pages) > 1);
         }
 
         [Fact]

@@ -28,6 +28,7 @@ namespace JalvoRia.ExcelCreator.Tests
             }
             second.PrintSetup.PaperSize = 9; // A4 in Excel's numbering
             second.PrintSetup.Landscape = true;
+            second.FitToPage = false; // NPOI makes .xls sheets that fit to one page
             book.CreateSheet("Empty");
 
             PdfDocument pdf = Books.Pdf(book);
