@@ -258,11 +258,11 @@ namespace JalvoRia.ExcelCreator.Xls
 				font.fontColor |= flag;
 			}
 			// .xlsx の図形のセル内の位置（ピクセル）を .xls と同じ単位（列幅の 1/1024、行の高さの 1/255）にする
-			foreach (ShapeInfo info in flag != 0 ? vd.shapeInfo : new List<ShapeInfo>())
+			for (int i = 0; flag != 0 && i < vd.shapeInfo.Count; i++)
 			{
-				Rectangle rect = info.rect;
-				Rectangle pixels = info.rectRelative;
-				info.rectRelative = new Rectangle(Fraction(pixels.X, sheet.GetColumnWidthInPixels(rect.X), 1024), Fraction(pixels.Y, vd.heightOrg[rect.Y] * 96 / 7200.0, 255),
+				Rectangle rect = vd.shapeInfo[i].rect;
+				Rectangle pixels = vd.shapeInfo[i].rectRelative;
+				vd.shapeInfo[i].rectRelative = new Rectangle(Fraction(pixels.X, sheet.GetColumnWidthInPixels(rect.X), 1024), Fraction(pixels.Y, vd.heightOrg[rect.Y] * 96 / 7200.0, 255),
 					Fraction(pixels.Width, sheet.GetColumnWidthInPixels(rect.Width), 1024), Fraction(pixels.Height, vd.heightOrg[rect.Height] * 96 / 7200.0, 255));
 			}
 		}
