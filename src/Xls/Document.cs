@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Text;
 using NPOI.HSSF.UserModel;
 using NPOI.HSSF.Util;
@@ -662,75 +663,53 @@ namespace JalvoRia.ExcelCreator.Xls
 		}
 
 		/// <summary>
-		/// 「次のページ数に合わせて印刷」のシートの倍率を返します。印刷範囲（PdfApplyPrintArea のときは印刷範囲、ほかは使用範囲）が
+		/// 「次のページ数に合わせて印刷」のシートの倍率を返します。印刷範囲（PdfApplyPrintArea のときは印刷範囲ごと、ほかは使用範囲）が
 		/// 横 fitWidth ページ、縦 fitHeight ページ（0 は制限なし）に収まる 10～100 の最大の倍率です。
-		/// 列幅・行の高さ・用紙・余白は View.MakeItem と同じに数えます（解像度は PdfQuality、0 のときは 96 dpi）。
+		/// ページは View.MakeItem で割り付けて数えます（解像度は PdfQuality、0 のときは 96 dpi。Excel と同じく改ページは無視する）。
 		/// </summary>
 		private int FitScale(ViewData vd, int fitWidth, int fitHeight)
 		{
+			View view = new View();
 			int dpi = PdfQuality > 0 ? PdfQuality : 96;
-			int charWidth = 0, charHeight = 0;
-			double fontRatio = View.GetSectionCharSize(vd.defFontName, vd.defFontPoint, dpi, ref charWidth, ref charHeight);
-			double heightRatio = (charHeight + fontRatio * (int)(0.014 * dpi + 2.0)) / (Tools.GetDefaultRowHeight(vd.defFontName, vd.defFontPoint) * dpi / 72.0);
-			int h0 = (int)(ExTools.GetFontHeight((int)(vd.defFontPoint * 10)) * dpi / (double)300);
-			Size paper = vd.orientation == 0 ? new Size(vd.paperInfo.Height, vd.paperInfo.Width) : vd.paperInfo;
-			int pageWidth = paper.Width * dpi / 254 - vd.marginOrg.X * 10 * dpi / 254 - vd.marginOrg.Width * 10 * dpi / 254;
-			int pageHeight = paper.Height * dpi / 254 - vd.marginOrg.Y * 10 * dpi / 254 - vd.marginOrg.Height * 10 * dpi / 254;
-			Rectangle[] areas = PdfApplyPrintArea && vd.printAreas.Length > 0 ? vd.printAreas : new[] { new Rectangle(-1, -1, -1, -1) };
+			view.SetDpi(dpi, dpi);
+			view.Document = this;
+			Rectangle[] printAreas = vd.printAreas;
+			List<int> breakH = vd.breakH, breakV = vd.breakV;
+			vd.breakH = vd.breakV = new List<int> { int.MaxValue };
 			int scale = 100;
-			for (; scale > 10; scale--)
+			while (scale > 10 && !Fits(view, vd, scale, fitWidth, fitHeight, printAreas))
 			{
-				int[] widths = new int[vd.widthOrg.Length];
-				for (int c = 0; c < widths.Length; c++)
-				{
-					widths[c] = Tools.Round5(vd.widthOrg[c] * charWidth, 256) * scale / 100;
-				}
-				// 行の高さは縮尺で切り捨てた端数を次の行へ繰り越す
-				int[] heights = new int[vd.heightOrg.Length];
-				double carry = 0.0;
-				for (int r = 0; r < heights.Length; r++)
-				{
-					double points = vd.heightOrg[r] / 100.0;
-					int fp = fontRatio == 1.0 ? (int)(points * heightRatio * dpi / 72) : (int)(h0 * points / 409);
-					heights[r] = fp * scale / 100;
-					if (scale != 100 && heights[r] > 1)
-					{
-						carry += fp * scale / 100.0 - heights[r];
-						heights[r] += (int)Math.Truncate(carry);
-						carry -= Math.Truncate(carry);
-					}
-				}
-				bool fits = true;
-				foreach (Rectangle area in areas)
-				{
-					fits &= (fitWidth <= 0 || CountPages(widths, area.X, area.Width, pageWidth) <= fitWidth)
-						&& (fitHeight <= 0 || CountPages(heights, area.Y, area.Height, pageHeight) <= fitHeight);
-				}
-				if (fits)
-				{
-					break;
-				}
+				scale--;
 			}
+			vd.printAreas = printAreas;
+			vd.breakH = breakH;
+			vd.breakV = breakV;
+			vd.pageRect.Clear();
+			vd.pagePrintTitle.Clear();
+			vd.pageRectCount = 0;
 			return scale;
 		}
 
 		/// <summary>
-		/// 列（行）の first から last まで（first が負のときはすべて）を、View.MakeItem のように 1 ページの幅（高さ）ごとに分けたページ数を返します。
+		/// シートを倍率 scale で割り付け、印刷範囲ごとに横 fitWidth ページ、縦 fitHeight ページ（0 は制限なし）に収まるかどうかを返します。
 		/// </summary>
-		private static int CountPages(int[] sizes, int first, int last, int room)
+		private bool Fits(View view, ViewData vd, int scale, int fitWidth, int fitHeight, Rectangle[] printAreas)
 		{
-			int pages = 1, sum = 0;
-			int end = first < 0 ? sizes.Length : Math.Min(Math.Max(first, last) + 1, sizes.Length);
-			for (int i = Math.Max(first, 0); i < end; i++)
+			vd.scale = scale;
+			bool fits = true;
+			bool byArea = PdfApplyPrintArea && printAreas.Length > 0;
+			foreach (Rectangle area in byArea ? printAreas : new Rectangle[1])
 			{
-				if (sum > 0 && sum + sizes[i] > room)
-				{
-					pages++;
-					sum = 0;
-				}
-				sum += sizes[i];
+				vd.printAreas = byArea ? new[] { area } : printAreas;
+				vd.pageRect.Clear();
+				vd.pagePrintTitle.Clear();
+				vd.pageRectCount = 0;
+				List<PageData> pages = null;
+				view.MakeItem(vd, vd.sheetNo, ref pages);
+				fits &= (fitWidth <= 0 || vd.pageRect.ConvertAll(r => r.X).Distinct().Count() <= fitWidth)
+					&& (fitHeight <= 0 || vd.pageRect.ConvertAll(r => r.Y).Distinct().Count() <= fitHeight);
 			}
-			return pages;
+			return fits;
 		}
 
 		private static string JoinHeaderFooter(IHeaderFooter hf)
