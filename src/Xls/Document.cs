@@ -665,7 +665,8 @@ namespace JalvoRia.ExcelCreator.Xls
 		/// <summary>
 		/// 「次のページ数に合わせて印刷」のシートの倍率を返します。印刷範囲（PdfApplyPrintArea のときは印刷範囲ごと、ほかは使用範囲）が
 		/// 横 fitWidth ページ、縦 fitHeight ページ（0 は制限なし）に収まる 10～100 の最大の倍率です。
-		/// ページは View.MakeItem で割り付けて数えます（解像度は PdfQuality、0 のときは 96 dpi。Excel と同じく改ページは無視する）。
+		/// ページは View.MakeItem で割り付けて数えます（解像度は PdfQuality、0 のときは 96 dpi）。
+		/// Excel と同じく、改ページは数えるときも印刷するときも無視します。
 		/// </summary>
 		private int FitScale(ViewData vd, int fitWidth, int fitHeight)
 		{
@@ -674,7 +675,6 @@ namespace JalvoRia.ExcelCreator.Xls
 			view.SetDpi(dpi, dpi);
 			view.Document = this;
 			Rectangle[] printAreas = vd.printAreas;
-			List<int> breakH = vd.breakH, breakV = vd.breakV;
 			vd.breakH = vd.breakV = new List<int> { int.MaxValue };
 			int scale = 100;
 			while (scale > 10 && !Fits(view, vd, scale, fitWidth, fitHeight, printAreas))
@@ -682,8 +682,6 @@ namespace JalvoRia.ExcelCreator.Xls
 				scale--;
 			}
 			vd.printAreas = printAreas;
-			vd.breakH = breakH;
-			vd.breakV = breakV;
 			vd.pageRect.Clear();
 			vd.pagePrintTitle.Clear();
 			vd.pageRectCount = 0;

@@ -75,6 +75,7 @@ namespace JalvoRia.ExcelCreator.Tests
             one.FitToPage = true;
             one.PrintSetup.FitWidth = 1;
             one.PrintSetup.FitHeight = 1;
+            one.SetRowBreak(49);
             ISheet tall = book.CreateSheet("Tall");
             Grid(tall, 400, 30);
             tall.FitToPage = true;
