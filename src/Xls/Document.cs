@@ -625,8 +625,9 @@ namespace JalvoRia.ExcelCreator.Xls
 			vd.headerString = JoinHeaderFooter(sheet.Header);
 			vd.footerString = JoinHeaderFooter(sheet.Footer);
 
-			vd.breakH = MakeBreaks(sheet.RowBreaks);
-			vd.breakV = MakeBreaks(sheet.ColumnBreaks);
+			// 「次のページ数に合わせて印刷」のシートは、Excel と同じく改ページを無視する
+			vd.breakH = MakeBreaks(sheet.FitToPage ? null : sheet.RowBreaks);
+			vd.breakV = MakeBreaks(sheet.FitToPage ? null : sheet.ColumnBreaks);
 
 			List<Rectangle> areas = new List<Rectangle>();
 			string printArea = workbook.GetPrintArea(index);
@@ -665,8 +666,7 @@ namespace JalvoRia.ExcelCreator.Xls
 		/// <summary>
 		/// 「次のページ数に合わせて印刷」のシートの倍率を返します。印刷範囲（PdfApplyPrintArea のときは印刷範囲ごと、ほかは使用範囲）が
 		/// 横 fitWidth ページ、縦 fitHeight ページ（0 は制限なし）に収まる 10～100 の最大の倍率です。
-		/// ページは View.MakeItem で割り付けて数えます（解像度は PdfQuality、0 のときは 96 dpi）。
-		/// Excel と同じく、改ページは数えるときも印刷するときも無視します。
+		/// ページは View.MakeItem で割り付けて数えます（解像度は PdfQuality、0 のときは 96 dpi。改ページは ReadPageSetup が外してある）。
 		/// </summary>
 		private int FitScale(ViewData vd, int fitWidth, int fitHeight)
 		{
@@ -675,7 +675,6 @@ namespace JalvoRia.ExcelCreator.Xls
 			view.SetDpi(dpi, dpi);
 			view.Document = this;
 			Rectangle[] printAreas = vd.printAreas;
-			vd.breakH = vd.breakV = new List<int> { int.MaxValue };
 			int scale = 100;
 			while (scale > 10 && !Fits(view, vd, scale, fitWidth, fitHeight, printAreas))
 			{
