@@ -176,7 +176,7 @@ namespace JalvoRia.ExcelCreator.Xls
 					value = xlsxAdjusts[i + 1];
 				}
 			}
-			value = Math.Max(value, 0) * 21600 / 100000;
+			value = (int)((long)Math.Max(value, 0) * 21600 / 100000);
 			// 折り曲げの位置は .xls と同じく左上からにする
 			return shapeType == (int)ST_ShapeType.foldedCorner && index == 0 ? 21600 - value : value;
 		}

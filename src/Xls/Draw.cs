@@ -1567,6 +1567,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 								wtrans.RotateAt(rot, pt, MatrixOrder.Prepend);
 
 								graphics.Transform = wtrans;
+								wtrans.Dispose();
 								rtX = (int)(offset.X * Math.Cos(-rot * dblPai / 180) - offset.Y * Math.Sin(-rot * dblPai / 180));
 								rtY = (int)(offset.X * Math.Sin(-rot * dblPai / 180) + offset.Y * Math.Cos(-rot * dblPai / 180));
 							}
@@ -1664,6 +1665,9 @@ namespace JalvoRia.ExcelCreator.Xls {
 							}
 
 							graphics.ResetClip(rgnOld, CombineMode.Replace);
+							rgnTable.Dispose();
+							rgnOld.Dispose();
+							oldMatrix.Dispose();
 							if (!bCheck)
 							{
 								break;
@@ -2176,7 +2180,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 						dpoint2 = dpointD;
 						if (((fontstyle & FONT_SUPER) != 0) || ((fontstyle & FONT_SUB) != 0))
 						{
-							dpoint2 /= 2.0;
+							dpoint2 = (dpoint2 * 2.0) / 3.0;
 						}
 
 						fs = FontStyle.Regular;
@@ -2529,6 +2533,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 							wtrans.RotateAt(angle, pt, MatrixOrder.Prepend);
 
 							graphics.Transform = wtrans;
+							wtrans.Dispose();
 							rtX = (int)(offset.X * Math.Cos(-angle * dblPai / 180) - offset.Y * Math.Sin(-angle * dblPai / 180));
 							rtY = (int)(offset.X * Math.Sin(-angle * dblPai / 180) + offset.Y * Math.Cos(-angle * dblPai / 180));
 						}
@@ -2576,6 +2581,13 @@ namespace JalvoRia.ExcelCreator.Xls {
 						}
 
 						graphics.ResetClip(rgnOld, CombineMode.Replace);
+						rgnTable.Dispose();
+						rgnOld.Dispose();
+						oldMatrix.Dispose();
+						if (drawfont != font)
+						{
+							drawfont.Dispose();
+						}
 					}
 
 					pos++;
@@ -2622,6 +2634,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 				}
 				catch
 				{
+					font = new Font(FontFamily.GenericSansSerif, fontSize, fontStyle, unit, b);
 				}
 			}
 
@@ -2645,6 +2658,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 				}
 				catch
 				{
+					font = new Font(FontFamily.GenericSansSerif, fontSize, fontStyle);
 				}
 			}
 
@@ -2683,10 +2697,10 @@ namespace JalvoRia.ExcelCreator.Xls {
 				{
 					fontStyle &= ~FontStyle.Bold;
 					isBold = false;
-					break;
 				}
 				else
 				{
+					style = fontStyle;
 					break;
 				}
 			}
@@ -3604,7 +3618,15 @@ namespace JalvoRia.ExcelCreator.Xls {
 				new RectangleF(4.0f * valDpiX / 96.0f, 4.0f * valDpiY / 96.0f,
 				itWidth * valDpiX / 96.0f, itHeigh * valDpiY / 96.0f), GraphicsUnit.Pixel);
 
-			return new Bitmap(newImage, (int)dwNewWidth, (int)dwMewHeigh);
+			Bitmap result = new Bitmap(newImage, (int)dwNewWidth, (int)dwMewHeigh);
+			gp.Dispose();
+			gp2.Dispose();
+			tBwork.Dispose();
+			orgImage.Dispose();
+			fitImage.Dispose();
+			wBitmap.Dispose();
+			newImage.Dispose();
+			return result;
 		}
 
 		private void DrawPattern(Brush brush, RectangleF rc)
@@ -4780,7 +4802,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 					}
 					length += ww_wid;
 					if (length > w_spos) {
-						lpat[lpat_p] = (length - w_spos) * 600 / dpiX * zm / 96;
+						lpat[lpat_p] = (length - w_spos) * 600 * 96 / dpiX / zm;
 						length = w_spos;
 						break;
 					}

@@ -45,7 +45,17 @@ namespace JalvoRia.ExcelCreator.Xls
 		/// </summary>
 		public static double GetDefaultRowHeight(string fontName, double fontPoint)
 		{
-			using (FontFamily family = new FontFamily(string.IsNullOrEmpty(fontName) ? "Arial" : fontName))
+			FontFamily family;
+			try
+			{
+				family = new FontFamily(string.IsNullOrEmpty(fontName) ? "Arial" : fontName);
+			}
+			catch (ArgumentException)
+			{
+				// 入っていないフォントは既定のフォントで測る
+				family = FontFamily.GenericSansSerif;
+			}
+			using (family)
 			{
 				double line = fontPoint * family.GetLineSpacing(FontStyle.Regular) / family.GetEmHeight(FontStyle.Regular);
 				return Math.Ceiling((line + 1.5) * 4) / 4;

@@ -321,7 +321,7 @@ namespace JalvoRia.ExcelCreator.Xls
         {
             set
             {
-                if (canvasImages != null)
+                if (canvasImages != null && canvasImages != value)
                 {
                     canvasImages.Clear();
                 }
@@ -446,12 +446,16 @@ namespace JalvoRia.ExcelCreator.Xls
         public void CalcDraw(ViewData viewData)
         {
             CalcRect2(viewData);
+            int workZoom = zoom;
+            ViewGraphics workGraphics = draw.ViewGraphics;
             try
             {
                 MetaDraw(viewData);
             }
             catch
             {
+                zoom = workZoom;
+                draw.ViewGraphics = workGraphics;
                 CalculatePageCenter(viewData);
             }
         }
@@ -596,7 +600,7 @@ namespace JalvoRia.ExcelCreator.Xls
             int i, j = 0;
             for (i = 0; i < fileCount; i++)
             {
-                ViewData vd = document.ViewData[page];
+                ViewData vd = document.ViewData[page + i];
                 if (i == 0 || (vd.dataCount > 0 || vd.shapeCount > 0 || vd.isVisible))
                 {
                     j += vd.pageRectCount;
@@ -606,7 +610,7 @@ namespace JalvoRia.ExcelCreator.Xls
             bool stop = false;
             for (i = 0; i < fileCount; i++)
             {
-                now = SavePage(g, doc, page, now, j, writer, ref stop);
+                now = SavePage(g, doc, page + i, now, j, writer, ref stop);
                 if (stop)
                 {
                     break;
@@ -1335,12 +1339,17 @@ namespace JalvoRia.ExcelCreator.Xls
                     if (isDraw)
                     {
                         CalcRect2(viewData);
+                        int workZoom = zoom;
+                        ViewGraphics workGraphics = draw.ViewGraphics;
                         try
                         {
                             MetaDraw(viewData);
                         }
                         catch
                         {
+                            // 途中で止まった MetaDraw の倍率と描画先を戻す
+                            zoom = workZoom;
+                            draw.ViewGraphics = workGraphics;
                             if (isDraw)
                             {
                                 viewData.offset.X = viewData.offset.Y = 0;
@@ -2671,9 +2680,9 @@ namespace JalvoRia.ExcelCreator.Xls
                     int dCnX = (int)((int)(((((double)(viewData.defFontPoint / 72)) * dpiX)) + 0.5) / 2.0 + 0.5);
                     Rectangle _rectA = new Rectangle(
                         rectA.X > 0 ? rectA.X * dCnX / stCnX : 0,
-                        rectA.Y > 0 ? (int)((((double)(rectA.Y * dpiX / 96)) * heightRatio)) : 0,
+                        rectA.Y > 0 ? (int)((((double)(rectA.Y * dpiY / 96)) * heightRatio)) : 0,
                         rectA.Width > 0 ? rectA.Width * dCnX / stCnX : 0,
-                        rectA.Height > 0 ? (int)((((double)(rectA.Height * dpiX / 96)) * heightRatio)) : 0);
+                        rectA.Height > 0 ? (int)((((double)(rectA.Height * dpiY / 96)) * heightRatio)) : 0);
                     rect.X += _rectA.X * viewData.scale / 100;
                     rect.Width += _rectA.Width * viewData.scale / 100;
                     rect.Y += _rectA.Y * viewData.scale / 100;

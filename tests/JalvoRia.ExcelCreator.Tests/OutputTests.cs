@@ -135,6 +135,14 @@ namespace JalvoRia.ExcelCreator.Tests
             Assert.Equal(ErrorNo.OK, view.SavePDF2(one, 1, 2));
             one.Position = 0;
             Assert.Equal(1, PdfReader.Open(one, PdfDocumentOpenMode.Import).PageCount);
+
+            // two sheets from the second: "page 1" and "page 2", not the second sheet twice
+            MemoryStream two = new MemoryStream();
+            Assert.Equal(ErrorNo.OK, view.SavePDF2(two, 2, 1));
+            two.Position = 0;
+            PdfDocument pdf = PdfReader.Open(two, PdfDocumentOpenMode.Import);
+            Assert.Equal(2, pdf.PageCount);
+            Assert.NotEqual(pdf.Pages[0].Contents.Elements.GetDictionary(0).Stream.Value, pdf.Pages[1].Contents.Elements.GetDictionary(0).Stream.Value);
         }
     }
 }

@@ -167,6 +167,31 @@ namespace JalvoRia.ExcelCreator.Tests
             int left = vd.marginArea.X + vd.offset.X;
             Assert.InRange(left + blockWidth / 2, vd.paperWidth / 2 - blockWidth / 2, vd.paperWidth / 2 + blockWidth / 2);
             Assert.True(vd.offset.Y > vd.paperHeight / 4);
+
+            // a preview at 50 % stays at 50 % when the centring falls back to measuring (no display here)
+            view.SetZoom(50, vd.scale);
+            Bitmap screen = new Bitmap(vd.paperWidth, vd.paperHeight);
+            using (Graphics g = Graphics.FromImage(screen))
+            {
+                g.Clear(Color.White);
+                view.ViewBounds = new Rectangle(0, 0, screen.Width, screen.Height);
+                view.OnPaint(new ViewGraphics(g, GraphicsMode.Graphics), vd, 0, 0, 1, 1);
+            }
+            int right = 0;
+            for (int y = 0; y < screen.Height; y += 2)
+            {
+                for (int x = 0; x < screen.Width; x++)
+                {
+                    right = screen.GetPixel(x, y).ToArgb() != Color.White.ToArgb() ? Math.Max(right, x) : right;
+                }
+            }
+            Assert.InRange(right, 1, vd.paperWidth / 2);
+
+            // the measured bounds hold text set right in a rectangle
+            ViewGraphics calc = new ViewGraphics(Graphics.FromImage(new Bitmap(10, 10)), GraphicsMode.Calc);
+            calc.DrawString("Total", new Font("DejaVu Sans", 10), Brushes.Black, new RectangleF(0, 0, 200, 20), new StringFormat { Alignment = StringAlignment.Far });
+            Assert.InRange(calc.Bounds.Right, 199, 201);
+            Assert.True(calc.Bounds.Width > 10);
         }
 
         [Fact]

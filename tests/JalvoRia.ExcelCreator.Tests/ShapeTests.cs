@@ -126,12 +126,14 @@ namespace JalvoRia.ExcelCreator.Tests
         }
 
         [Fact]
-        public void RotationAndFlipAreRead()
+        public void RotationFlipAndAdjustValuesAreRead()
         {
             IWorkbook xbook = Books.Create(true);
             XSSFSimpleShape shape = ((XSSFDrawing)xbook.CreateSheet("S").CreateDrawingPatriarch()).CreateSimpleShape(new XSSFClientAnchor(0, 0, 0, 0, 1, 1, 3, 3));
             shape.GetCTShape().spPr.xfrm.rot = 30 * 60000;
             shape.GetCTShape().spPr.xfrm.flipV = true;
+            // an arrow's head stretched past the box: adj2 = 150000 (1/100000), 32400 in 1/21600
+            shape.GetCTShape().spPr.prstGeom.avLst = new CT_GeomGuideList { gd = new List<CT_GeomGuide> { new CT_GeomGuide { name = "adj2", fmla = "val 150000" } } };
             IWorkbook hbook = Books.Create(false);
             HSSFPatriarch patriarch = (HSSFPatriarch)hbook.CreateSheet("S").CreateDrawingPatriarch();
             patriarch.CreateSimpleShape(new HSSFClientAnchor(0, 0, 0, 0, 1, 1, 3, 3)).RotationDegree = 30;
@@ -146,6 +148,7 @@ namespace JalvoRia.ExcelCreator.Tests
             Assert.Equal(30, x.angle);
             Assert.True(x.flipV);
             Assert.False(x.flipH);
+            Assert.Equal(32400, x.yellowPoint2);
             Assert.Equal(new Rectangle(1, 1, 3, 3), x.rect);
             Assert.Equal(30, h[0].angle);
             // a line drawn from right to left starts at the right: the anchor is turned round

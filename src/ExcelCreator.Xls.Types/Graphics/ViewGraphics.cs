@@ -391,7 +391,8 @@ namespace JalvoRia.ExcelCreator.Xls
 		{
 			if (pt1.X == pt2.X && pt1.Y == pt2.Y)
 			{
-				FillRectangle(new SolidBrush(pen.Color), new Rectangle(pt1.X, pt1.Y, 1, 1));
+				using (SolidBrush brush = new SolidBrush(pen.Color))
+					FillRectangle(brush, new Rectangle(pt1.X, pt1.Y, 1, 1));
 				return;
 			}
 			switch (graphicsMode)
@@ -419,7 +420,8 @@ namespace JalvoRia.ExcelCreator.Xls
 		{
 			if (pt1.X == pt2.X && pt1.Y == pt2.Y)
 			{
-				FillRectangle(new SolidBrush(pen.Color), new RectangleF(pt1.X, pt1.Y, 1, 1));
+				using (SolidBrush brush = new SolidBrush(pen.Color))
+					FillRectangle(brush, new RectangleF(pt1.X, pt1.Y, 1, 1));
 				return;
 			}
 			switch (graphicsMode)
@@ -702,6 +704,12 @@ namespace JalvoRia.ExcelCreator.Xls
 			{
 				case GraphicsMode.Calc:
 					RectangleF textRect = GetTextArea(s, font, format);
+					// 右揃えの文字列は矩形の右端から左へ描かれる
+					if (textRect.Width < 0)
+					{
+						textRect.Width = -textRect.Width;
+						textRect.X = rect.Width - textRect.Width;
+					}
 					textRect.X += rect.X;
 					textRect.Y += rect.Y;
 					if (!textRect.IntersectsWith(rect))
@@ -1268,7 +1276,9 @@ namespace JalvoRia.ExcelCreator.Xls
             if (points == null)
                 return;
 
-            float[] matrix = viewGraphics.Transform.Elements;
+            Matrix transform = viewGraphics.Transform;
+            float[] matrix = transform.Elements;
+            transform.Dispose();
             RectangleF _clipBounds = viewGraphics.ClipBounds;
 
             PointF[] pagePoints = ConvertPagePoints(points, matrix);
@@ -1319,7 +1329,7 @@ namespace JalvoRia.ExcelCreator.Xls
 		private PointF[] ConvertPagePoints(PointF[] worldPoints, float[] affine)
 		{
             PointF[] pagePoints = new PointF[worldPoints.Length];
-            float[] matrix = viewGraphics.Transform.Elements;
+            float[] matrix = affine;
             for (int index = 0; index < pagePoints.Length; index++)
                 pagePoints[index] = ConvertPagePoint(worldPoints[index].X,
                     worldPoints[index].Y, matrix);
@@ -1391,6 +1401,8 @@ namespace JalvoRia.ExcelCreator.Xls
 				rect.Width = -rect.Width;
 			viewGraphics.Transform = affine;
 			viewGraphics.Clip = clip;
+			affine.Dispose();
+			clip.Dispose();
 			sf.Dispose();
 			sf = null;
 			return rect;
