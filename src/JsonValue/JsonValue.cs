@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization.Json;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.IO;
 using System.Drawing;
 
@@ -26,7 +27,7 @@ namespace JalvoRia.ExcelCreator.Xls
 
         public Point SetValue(String cellValues)
         {
-            cellValues = cellValues.Replace("\r\n", "<br>");
+            cellValues = Regex.Replace(cellValues, @"""(?:[^""\\]|\\.)*""", m => m.Value.Replace("\r\n", "<br>"));
             Point ret = new Point(-1, -1);
             if (cellValue != null)
             {
@@ -38,11 +39,11 @@ namespace JalvoRia.ExcelCreator.Xls
             if (cellValue != null)
             {
                 ret.Y = cellValue.Count;
-                ret.X = cellValue[0].Count;
+                ret.X = cellValue.Count > 0 ? cellValue[0].Count : 0;
 
                 for (int j = 0; j < ret.Y; j++)
                 {
-                    for (int i = 0; i < ret.X; i++)
+                    for (int i = 0; i < cellValue[j].Count; i++)
                     {
                         if (cellValue[j][i] != null)
                         {
@@ -64,7 +65,7 @@ namespace JalvoRia.ExcelCreator.Xls
             {
                 return null;
             }
-            if (x >= cellValue[0].Count)
+            if (x >= cellValue[y].Count)
             {
                 return null;
             }

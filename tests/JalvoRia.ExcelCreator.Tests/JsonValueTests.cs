@@ -32,6 +32,8 @@ namespace JalvoRia.ExcelCreator.Tests
             json.SetValue("[[1,2]]");
             Assert.Null(json.GetValue(2, 0));
             Assert.Null(json.GetValue(0, 1));
+            Assert.Equal(new System.Drawing.Point(0, 0), json.SetValue("[]"));
+            Assert.Null(json.GetValue(0, 0));
         }
     }
 }
