@@ -321,7 +321,7 @@ namespace JalvoRia.ExcelCreator.Xls
         {
             set
             {
-                if (canvasImages != null)
+                if (canvasImages != null && canvasImages != value)
                 {
                     canvasImages.Clear();
                 }

@@ -164,6 +164,7 @@ namespace JalvoRia.ExcelCreator.Xls
 				DeleteWorkFile();
                 excelFileName = value;
                 SetFileType();
+				isSetViewData = false;
 			}
 		}
 
@@ -345,7 +346,7 @@ namespace JalvoRia.ExcelCreator.Xls
 		/// </summary>
 		public List<CanvasImage> CanvasImages {
 			set { 
-				if (canvasImages != null) {
+				if (canvasImages != null && canvasImages != value) {
 					canvasImages.Clear();
 				}
 				this.canvasImages = value;
@@ -569,7 +570,10 @@ namespace JalvoRia.ExcelCreator.Xls
 			try {
 				// Copy Excel Stream to temporary file.
 				byte[] workdata = new byte[sourceStream.Length];
-				sourceStream.Read(workdata, 0, (int)sourceStream.Length);
+				sourceStream.Position = 0;
+				for(int read = 0, count = 1; read < workdata.Length && count > 0; read += count) {
+					count = sourceStream.Read(workdata, read, workdata.Length - read);
+				}
 				FileStream fs = new FileStream(workFileName, FileMode.Create);
 				fs.Write(workdata, 0, workdata.Length);
 				fs.Close();

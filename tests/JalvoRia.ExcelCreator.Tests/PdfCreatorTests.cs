@@ -47,6 +47,12 @@ namespace JalvoRia.ExcelCreator.Tests
             using (PdfCreator creator = new PdfCreator(path))
             {
                 Assert.Equal(ErrorNo.FileCreate, creator.SaveAs(new MemoryStream()));
+
+                // a readable book set afterwards is read and saved
+                IWorkbook book = Books.Create(true);
+                Books.Set(book.CreateSheet("Good"), 0, 0, "Hello");
+                creator.ExcelFileName = Books.Save(book);
+                Assert.Equal(ErrorNo.OK, creator.SaveAs(new MemoryStream()));
             }
         }
     }
