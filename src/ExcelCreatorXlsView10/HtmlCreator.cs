@@ -445,6 +445,11 @@ namespace JalvoRia.ExcelCreator.Xls
                     header.Append("\n");
                 }
 
+                if (scriptPath.Length > 0 && scriptPath[scriptPath.Length - 1] != '/')
+                {
+                    scriptPath += "/";
+                }
+
                 //ファイル出力
                 switch (docType)
                 {
@@ -454,11 +459,6 @@ namespace JalvoRia.ExcelCreator.Xls
                     case DocType.Html5:
                         writer.Write(String.Format(docType5, title, header, scriptPath));
                         break;
-                }
-
-                if (scriptPath.Length > 1 && scriptPath[scriptPath.Length - 1] != '/')
-                {
-                    scriptPath += "/";
                 }
 
                 writer.Write(String.Format(script, scriptPath));

@@ -120,6 +120,7 @@ namespace JalvoRia.ExcelCreator.Tests
                 Assert.StartsWith("<!DOCTYPE HTML PUBLIC \"-//W3C//DTD HTML 4.01", page);
                 Assert.Contains("<title>Orders</title>\n<meta name=\"x\" content=\"y\">\n", page);
                 Assert.Contains("<script type=\"text/javascript\" src=\"js/tablecreator.js\"></script>", page);
+                Assert.Contains("<link rel=\"stylesheet\" type=\"text/css\" href=\"js/ui/css/redmond/jquery-ui-1.10.0.custom.min.css\" />", page);
                 Assert.Contains("</table>\n<img ", page);
                 Assert.EndsWith("px\">\n</div>\n</body>\n</html>\n", page);
                 Assert.Equal("<td colspan=\"2\" style=\"background-color:#FFFF00;border-bottom:1px solid #000000", Cell(page, 0, 0).Substring(0, 79));
