@@ -574,6 +574,8 @@ namespace JalvoRia.ExcelCreator.Xls
         /// </returns>
         public List<string> GetHtmlArray(string tableName, int sheetOffset, bool pageMode)
         {
+            document.ApplyFormula = reCalcValue;
+
             view = new View();
             view.SetDpi(96, 96);
             view.Document = document;

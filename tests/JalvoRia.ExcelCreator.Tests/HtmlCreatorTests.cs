@@ -164,6 +164,9 @@ namespace JalvoRia.ExcelCreator.Tests
                 // the book is read again for each call: the picture comes each time
                 Assert.Contains("<img ", sheets[1]);
                 Assert.Equal(sheets, creator.GetHtmlArray("s", 0, false));
+                // with recalculation the sum of 3, 6 and 9 is worked out
+                creator.ReCalcValue = true;
+                Assert.Contains("value=\"18\"", Cell(creator.GetHtmlArray("o", 1, false)[0], 4, 1));
             }
         }
 
