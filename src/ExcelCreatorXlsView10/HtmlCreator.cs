@@ -605,7 +605,7 @@ namespace JalvoRia.ExcelCreator.Xls
 
                         if (showHeaderFooter)
                         {
-                            List<string> headerFooterList = CreateHeaderFooter(name, document.ViewData[i], document.ViewData[i].pageRect[j], j + 1, document.ViewData[i].pageRectCount);
+                            List<string> headerFooterList = CreateHeaderFooter(name + "_P" + j.ToString(), document.ViewData[i], document.ViewData[i].pageRect[j], j + 1, document.ViewData[i].pageRectCount);
 
                             retHtmlTable = headerFooterList[0] + retHtmlTable + headerFooterList[1];
                         }
@@ -642,6 +642,7 @@ namespace JalvoRia.ExcelCreator.Xls
             {
                 for (int j = 0; j < viewData.pageRectCount; j++)
                 {
+                    name = tableName + "_P" + (pageNo + j).ToString();
                     string retHtmlTable = CreateTable(name, viewData, viewData.pageRect[j]);
 
                     if (showHeaderFooter)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using JalvoRia.ExcelCreator.Xls;
 using NPOI.HSSF.UserModel;
@@ -152,6 +153,9 @@ namespace JalvoRia.ExcelCreator.Tests
                 List<string> sheets = creator.GetHtmlArray("s", 0, false);
                 List<string> pages = creator.GetHtmlArray("p");
                 List<string> fromSecond = creator.GetHtmlArray("o", 1, false);
+                // GetHtmlPage on the view data of the sheet just read
+                ViewData main = ((Document)typeof(HtmlCreator).GetField("document", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(creator)).ViewData[0];
+                List<string> pageList = creator.GetHtmlPage(main, "g", true, 1, 2);
 
                 Assert.Equal(2, sheets.Count);
                 Assert.Contains("<table id=\"s_S1\"", sheets[1]);
@@ -159,8 +163,12 @@ namespace JalvoRia.ExcelCreator.Tests
                 Assert.Contains(">item1</td>", fromSecond[0]);
                 Assert.Equal(3, pages.Count);
                 Assert.Contains("<table id=\"p_S1_P1\"", pages[2]);
-                Assert.Contains(">Main&nbsp;2/2</td>", pages[2].Substring(0, pages[2].IndexOf("p_S1_P1")));
-                Assert.Contains("<table id=\"p_S1_footer\"", pages[2]);
+                Assert.Contains(">Main&nbsp;2/2</td>", pages[2].Substring(0, pages[2].IndexOf("<table id=\"p_S1_P1\"")));
+                Assert.Contains("<table id=\"p_S1_P1_footer\"", pages[2]);
+                Assert.Equal(2, pageList.Count);
+                Assert.Contains("<table id=\"g_P2_header\"", pageList[1]);
+                Assert.Contains("<table id=\"g_P2\"", pageList[1]);
+                Assert.Contains(">Main&nbsp;2/2</td>", pageList[1]);
                 // the book is read again for each call: the picture comes each time
                 Assert.Contains("<img ", sheets[1]);
                 Assert.Equal(sheets, creator.GetHtmlArray("s", 0, false));
