@@ -943,13 +943,13 @@ namespace JalvoRia.ExcelCreator.Xls
             //データの入力規則を出力:EDIT_MODEがEDIT_MODE_VALUE_USABLE (0)以外の場合
             if (editMode != EDIT_MODE_VALUE_USABLE)
             {
-                WriteDataValidation(tableCreator, viewData);
+                WriteDataValidation(tableCreator, viewData, pageRect);
             }
 
             //条件付き書式の出力:条件付き書式が存在する場合のみ出力
             if (viewData.conditionalFormattings != null && viewData.conditionalFormattings.Length > 0)
             {
-                WriteConditionalFormatting(tableCreator, viewData);
+                WriteConditionalFormatting(tableCreator, viewData, pageRect);
             }
 
             patterns.Clear();
@@ -1047,6 +1047,8 @@ namespace JalvoRia.ExcelCreator.Xls
             bool gbefAttrOn = false;
             int cellNumber = viewData.cellData.Count;
             patterns = new Dictionary<string, string>();
+            //セルのシート上の範囲を保存する(ページの位置に移した後も、ハイパーリンクはシートの位置で探す)
+            List<Rectangle> starts = viewData.cellData.ConvertAll(c => c.start);
             for (int i = 0; i < cellNumber; i++)
             {
                 int idAttr = 0;
@@ -1371,8 +1373,8 @@ namespace JalvoRia.ExcelCreator.Xls
                         {
                             Hyperlink hyperlink = viewData.hyperlinks[j];
                             if (hyperlink != null && hyperlink.cellPosition != null &&
-                                cellData.start.X >= hyperlink.cellPosition.sx && cellData.start.X <= hyperlink.cellPosition.ex &&
-                                cellData.start.Y >= hyperlink.cellPosition.sy && cellData.start.Y <= hyperlink.cellPosition.ey)
+                                starts[i].X >= hyperlink.cellPosition.sx && starts[i].X <= hyperlink.cellPosition.ex &&
+                                starts[i].Y >= hyperlink.cellPosition.sy && starts[i].Y <= hyperlink.cellPosition.ey)
                             {
                                 string href = GetHyperlinkHref(hyperlink.hyperlink);
                                 if (href != null)
@@ -1385,6 +1387,12 @@ namespace JalvoRia.ExcelCreator.Xls
                     }
                     tableCreator.SetCellValue(SelectMethod.StandardWrite, TableZone.Body, 0, cellData.start.X, cellData.start.Y, cellText);
                 }
+            }
+
+            //セルの範囲をシートの位置に戻す
+            for (int i = 0; i < cellNumber; i++)
+            {
+                viewData.cellData[i].start = starts[i];
             }
 
             return new Size(tableWidth, tableHeight);
@@ -1647,7 +1655,7 @@ namespace JalvoRia.ExcelCreator.Xls
             return outputValue;
         }
 
-        private void WriteDataValidation(TableCreator tableCreator, ViewData viewData)
+        private void WriteDataValidation(TableCreator tableCreator, ViewData viewData, Rectangle pageRect)
         {
             if (viewData.dataValidations == null == true)
             {
@@ -1703,13 +1711,13 @@ namespace JalvoRia.ExcelCreator.Xls
                                                     string verify = GetVerify(dataValidation._operator, dataValidation.min, dataValidation.max, dataValidation.error);
                                                     if (!string.IsNullOrEmpty(verify))
                                                     {
-                                                        tableCreator.SetVerify(SelectMethod.StandardWrite, TableZone.Body, 0, x, y, verify);
+                                                        tableCreator.SetVerify(SelectMethod.StandardWrite, TableZone.Body, 0, x - pageRect.X, y - pageRect.Y, verify);
                                                     }
                                                 }
                                                 break;
                                             case DataValidationType.List:
-                                                tableCreator.SetValueType(SelectMethod.StandardWrite, TableZone.Body, 0, x, y, ValueType.List);
-                                                tableCreator.SetFormat(SelectMethod.StandardWrite, TableZone.Body, 0, x, y, formatData.ToString());
+                                                tableCreator.SetValueType(SelectMethod.StandardWrite, TableZone.Body, 0, x - pageRect.X, y - pageRect.Y, ValueType.List);
+                                                tableCreator.SetFormat(SelectMethod.StandardWrite, TableZone.Body, 0, x - pageRect.X, y - pageRect.Y, formatData.ToString());
                                                 break;
                                             default:
                                                 break;
@@ -1723,7 +1731,7 @@ namespace JalvoRia.ExcelCreator.Xls
             }
         }
 
-        private void WriteConditionalFormatting(TableCreator tableCreator, ViewData viewData)
+        private void WriteConditionalFormatting(TableCreator tableCreator, ViewData viewData, Rectangle pageRect)
         {
             if (viewData.conditionalFormattings == null)
             {
@@ -1753,8 +1761,8 @@ namespace JalvoRia.ExcelCreator.Xls
                     {
                         int beforeX = x;
                         int beforeY = y;
-                        x = position.X;
-                        y = position.Y;
+                        x = position.X - pageRect.X;
+                        y = position.Y - pageRect.Y;
                         if (beforeY != y)
                         {
                             beforeFormatOn = false;
@@ -1782,7 +1790,7 @@ namespace JalvoRia.ExcelCreator.Xls
                         CellAttrInfo cellAttr = null;
                         int idAttr = 0;
                         int id = 0;
-                        int cellDataIndex = SearchCellData(viewData, x, y, false);
+                        int cellDataIndex = SearchCellData(viewData, position.X, position.Y, false);
                         if (cellDataIndex < 0 || cellDataIndex >= viewData.cellData.Count)
                         {
                             continue;

@@ -19,7 +19,8 @@ namespace JalvoRia.ExcelCreator.Tests
         /// <summary>
         /// Sheets "Ref" (values) and "Main" (current): a merged filled title, unlocked quantities 3, 6, 9 named "Qty"
         /// with a 1..100 validation, a sum, a formula NPOI cannot evaluate, a list validation, two conditional
-        /// formats, a hyperlink, a header, a picture in C2 and rows enough for two printed pages.
+        /// formats, a hyperlink, a header, a picture in C2 and rows enough for two printed pages, the second with an
+        /// unlocked 7 in B61 under the same 1..100 validation.
         /// </summary>
         private static string Book(bool xlsx)
         {
@@ -53,6 +54,7 @@ namespace JalvoRia.ExcelCreator.Tests
             {
                 Books.Set(sheet, r, 0, "row " + r);
             }
+            Books.Set(sheet, 60, 1, 7.0).CellStyle = open;
             sheet.Header.Center = "&A &P/&N";
             // a picture from the middle of C2 (half the column's width right, half the row's height down)
             sheet.SetColumnWidth(2, 20 * 256);
@@ -69,6 +71,7 @@ namespace JalvoRia.ExcelCreator.Tests
             IDataValidation number = helper.CreateValidation(helper.CreateNumericConstraint(ValidationType.INTEGER, OperatorType.BETWEEN, "1", "100"), new CellRangeAddressList(1, 3, 1, 1));
             number.CreateErrorBox("Qty", "1 to 100");
             sheet.AddValidationData(number);
+            sheet.AddValidationData(helper.CreateValidation(helper.CreateNumericConstraint(ValidationType.INTEGER, OperatorType.BETWEEN, "1", "100"), new CellRangeAddressList(60, 60, 1, 1)));
 
             ISheetConditionalFormatting formatting = sheet.SheetConditionalFormatting;
             IConditionalFormattingRule large = formatting.CreateConditionalFormattingRule(ComparisonOperator.GreaterThan, "5");
@@ -150,6 +153,7 @@ namespace JalvoRia.ExcelCreator.Tests
         {
             using (HtmlCreator creator = new HtmlCreator(Book(false)))
             {
+                creator.EditMode = 1;
                 List<string> sheets = creator.GetHtmlArray("s", 0, false);
                 List<string> pages = creator.GetHtmlArray("p");
                 List<string> fromSecond = creator.GetHtmlArray("o", 1, false);
@@ -165,6 +169,13 @@ namespace JalvoRia.ExcelCreator.Tests
                 Assert.Contains("<table id=\"p_S1_P1\"", pages[2]);
                 Assert.Contains(">Main&nbsp;2/2</td>", pages[2].Substring(0, pages[2].IndexOf("<table id=\"p_S1_P1\"")));
                 Assert.Contains("<table id=\"p_S1_P1_footer\"", pages[2]);
+                // validations and conditional formats go on the page that has their cells
+                Assert.Equal(3, Regex.Matches(pages[1], "data-verify").Count);
+                Assert.Contains("FF99CC", pages[1]);
+                Assert.Single(Regex.Matches(pages[2], "data-verify"));
+                Assert.Matches(">row&nbsp;60</td><td[^>]*data-verify", pages[2]);
+                Assert.DoesNotContain("FF99CC", pages[2]);
+                Assert.DoesNotContain("https://example.com/", pages[2]);
                 Assert.Equal(2, pageList.Count);
                 Assert.Contains("<table id=\"g_P2_header\"", pageList[1]);
                 Assert.Contains("<table id=\"g_P2\"", pageList[1]);
