@@ -1155,7 +1155,7 @@ namespace JalvoRia.ExcelCreator.Xls
                         if(cellData.start.Y == gbefCellData.start.Y &&
                             cellData.start.Height == gbefCellData.start.Height &&
                             cellData.start.X - 1 == gbefCellData.start.Width &&
-                            viewData.cellWidth[gbefCellData.start.X] != 0)
+                            viewData.cellWidth[gbefCellData.start.X + pageRect.X] != 0)
                         {
                             if (gbefAttr.dgRight == attr.dgLeft)
                             {
@@ -1448,19 +1448,15 @@ namespace JalvoRia.ExcelCreator.Xls
                     continue;
                 }
 
-                rect.X -= pageRect.X;
-                rect.Y -= pageRect.Y;
-                rect.Width -= pageRect.X;
-                rect.Height -= pageRect.Y;
-                //負数になった場合は、結合セルの途中に結合元セルが存在する可能性があるので加工する
-                if (rect.X < 0)
-                    rect.X = 0;
-                if (rect.Y < 0)
-                    rect.Y = 0;
-                if (rect.Width < 0)
-                    rect.Width = 0;
-                if (rect.Height < 0)
-                    rect.Height = 0;
+                //ページの範囲より前になった場合は、結合セルの途中に結合元セルが存在する可能性があるので加工する
+                if (rect.X < pageRect.X)
+                    rect.X = pageRect.X;
+                if (rect.Y < pageRect.Y)
+                    rect.Y = pageRect.Y;
+                if (rect.Width < pageRect.X)
+                    rect.Width = pageRect.X;
+                if (rect.Height < pageRect.Y)
+                    rect.Height = pageRect.Y;
                 int count;
                 Rectangle rectOffset = new Rectangle();
 
@@ -1569,6 +1565,12 @@ namespace JalvoRia.ExcelCreator.Xls
                     rectOffset.Y += offr.Y * viewData.scale / 100;
                     rectOffset.Height += offr.Height * viewData.scale / 100;
                 }
+
+                //シートの列と行の位置をページ内の位置にする
+                rect.X -= pageRect.X;
+                rect.Y -= pageRect.Y;
+                rect.Width -= pageRect.X;
+                rect.Height -= pageRect.Y;
 
                 rectOffset = new Rectangle((rectOffset.X * tableScale / 100), (rectOffset.Y * tableScale / 100), (rectOffset.Width * tableScale / 100), (rectOffset.Height * tableScale / 100));
 

@@ -20,7 +20,7 @@ namespace JalvoRia.ExcelCreator.Tests
         /// Sheets "Ref" (values) and "Main" (current): a merged filled title, unlocked quantities 3, 6, 9 named "Qty"
         /// with a 1..100 validation, a sum, a formula NPOI cannot evaluate, a list validation, two conditional
         /// formats, a hyperlink, a header, a picture in C2 and rows enough for two printed pages, the second with an
-        /// unlocked 7 in B61 under the same 1..100 validation.
+        /// unlocked 7 in B61 under the same 1..100 validation and a picture over B61:B62, row 61 being 40pt high.
         /// </summary>
         private static string Book(bool xlsx)
         {
@@ -59,7 +59,10 @@ namespace JalvoRia.ExcelCreator.Tests
             // a picture from the middle of C2 (half the column's width right, half the row's height down)
             sheet.SetColumnWidth(2, 20 * 256);
             int picture = book.AddPicture(Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR4nGP4z8DwHwAFAAH/iZk9HQAAAABJRU5ErkJggg=="), PictureType.PNG);
-            sheet.CreateDrawingPatriarch().CreatePicture(xlsx ? (IClientAnchor)new XSSFClientAnchor(70 * 9525, 10 * 9525, 0, 0, 2, 1, 4, 3) : new HSSFClientAnchor(512, 128, 0, 0, 2, 1, 4, 3), picture);
+            IDrawing drawing = sheet.CreateDrawingPatriarch();
+            drawing.CreatePicture(xlsx ? (IClientAnchor)new XSSFClientAnchor(70 * 9525, 10 * 9525, 0, 0, 2, 1, 4, 3) : new HSSFClientAnchor(512, 128, 0, 0, 2, 1, 4, 3), picture);
+            sheet.GetRow(60).HeightInPoints = 40;
+            drawing.CreatePicture(xlsx ? (IClientAnchor)new XSSFClientAnchor(0, 0, 0, 0, 1, 60, 2, 62) : new HSSFClientAnchor(0, 0, 0, 0, 1, 60, 2, 62), picture);
 
             IName name = book.CreateName();
             name.NameName = "Qty";
@@ -176,6 +179,9 @@ namespace JalvoRia.ExcelCreator.Tests
                 Assert.Matches(">row&nbsp;60</td><td[^>]*data-verify", pages[2]);
                 Assert.DoesNotContain("FF99CC", pages[2]);
                 Assert.DoesNotContain("https://example.com/", pages[2]);
+                // the second page's picture is as high as its two rows there
+                int[] rows = new[] { 60, 61 }.Select(r => int.Parse(Regex.Match(pages[2], "<tr style=\"height:(\\d+)px\"><td[^>]*>row&nbsp;" + r + "</td>").Groups[1].Value)).ToArray();
+                Assert.Equal(rows[0] + rows[1], int.Parse(Regex.Match(pages[2], "<img [^>]*height:(\\d+)px").Groups[1].Value));
                 Assert.Equal(2, pageList.Count);
                 Assert.Contains("<table id=\"g_P2_header\"", pageList[1]);
                 Assert.Contains("<table id=\"g_P2\"", pageList[1]);
