@@ -1719,7 +1719,7 @@ namespace JalvoRia.ExcelCreator.Xls
                                                 break;
                                             case DataValidationType.List:
                                                 tableCreator.SetValueType(SelectMethod.StandardWrite, TableZone.Body, 0, x - pageRect.X, y - pageRect.Y, ValueType.List);
-                                                tableCreator.SetFormat(SelectMethod.StandardWrite, TableZone.Body, 0, x - pageRect.X, y - pageRect.Y, formatData.ToString());
+                                                tableCreator.SetFormat(SelectMethod.StandardWrite, TableZone.Body, 0, x - pageRect.X, y - pageRect.Y, formatData != null ? formatData.ToString() : "");
                                                 break;
                                             default:
                                                 break;
