@@ -1910,9 +1910,12 @@ namespace JalvoRia.ExcelCreator.Xls
                         //表示形式が指定されている場合は値を書式化する
                         if (format.formatCode != null)
                         {
-                            document.Seek(cellData.pos, SeekOrigin.Begin);
-                            document.Read(ref idAttr);
-                            document.Read(ref id);
+                            if (cellData.pos >= 0)
+                            {
+                                document.Seek(cellData.pos, SeekOrigin.Begin);
+                                document.Read(ref idAttr);
+                                document.Read(ref id);
+                            }
 
                             short fWrap = cellAttr != null ? cellAttr.fWrap : (short)0;
                             ValueType type = getValueType(cellData.type, fWrap);

@@ -252,6 +252,23 @@ namespace JalvoRia.ExcelCreator.Tests
         }
 
         [Fact]
+        public void AConditionalNumberFormatOverEmptyCellsFormatsTheOthers()
+        {
+            XSSFWorkbook book = new XSSFWorkbook();
+            ISheet sheet = book.CreateSheet("S");
+            Books.Set(sheet, 0, 0, 1.5);
+            Books.Set(sheet, 1, 1, "end");
+            ISheetConditionalFormatting formatting = sheet.SheetConditionalFormatting;
+            IConditionalFormattingRule rule = formatting.CreateConditionalFormattingRule("TRUE");
+            rule.CreateFontFormatting().SetFontStyle(true, false);
+            formatting.AddConditionalFormatting(new[] { new CellRangeAddress(0, 1, 0, 1) }, rule);
+            // the rule's number format, as Excel writes it (NPOI has no call for it)
+            book.GetStylesSource().GetDxfAt(0).numFmt = new NPOI.OpenXmlFormats.Spreadsheet.CT_NumFmt { numFmtId = 164, formatCode = "0.00" };
+
+            Assert.EndsWith(">1.50", Cell(GetHtml(Books.Save(book), 0), 0, 0));
+        }
+
+        [Fact]
         public void AMissingBookABadFileNameAndANullStreamAreReported()
         {
             Assert.Throws<FileNotFoundException>(() => new HtmlCreator(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx")));
