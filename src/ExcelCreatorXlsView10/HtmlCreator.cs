@@ -445,6 +445,11 @@ namespace JalvoRia.ExcelCreator.Xls
                     header.Append("\n");
                 }
 
+                if (scriptPath.Length > 0 && scriptPath[scriptPath.Length - 1] != '/')
+                {
+                    scriptPath += "/";
+                }
+
                 //ファイル出力
                 switch (docType)
                 {
@@ -454,11 +459,6 @@ namespace JalvoRia.ExcelCreator.Xls
                     case DocType.Html5:
                         writer.Write(String.Format(docType5, title, header, scriptPath));
                         break;
-                }
-
-                if (scriptPath.Length > 1 && scriptPath[scriptPath.Length - 1] != '/')
-                {
-                    scriptPath += "/";
                 }
 
                 writer.Write(String.Format(script, scriptPath));
@@ -574,6 +574,8 @@ namespace JalvoRia.ExcelCreator.Xls
         /// </returns>
         public List<string> GetHtmlArray(string tableName, int sheetOffset, bool pageMode)
         {
+            document.ApplyFormula = reCalcValue;
+
             view = new View();
             view.SetDpi(96, 96);
             view.Document = document;
@@ -603,7 +605,7 @@ namespace JalvoRia.ExcelCreator.Xls
 
                         if (showHeaderFooter)
                         {
-                            List<string> headerFooterList = CreateHeaderFooter(name, document.ViewData[i], document.ViewData[i].pageRect[j], j + 1, document.ViewData[i].pageRectCount);
+                            List<string> headerFooterList = CreateHeaderFooter(name + "_P" + j.ToString(), document.ViewData[i], document.ViewData[i].pageRect[j], j + 1, document.ViewData[i].pageRectCount);
 
                             retHtmlTable = headerFooterList[0] + retHtmlTable + headerFooterList[1];
                         }
@@ -640,6 +642,7 @@ namespace JalvoRia.ExcelCreator.Xls
             {
                 for (int j = 0; j < viewData.pageRectCount; j++)
                 {
+                    name = tableName + "_P" + (pageNo + j).ToString();
                     string retHtmlTable = CreateTable(name, viewData, viewData.pageRect[j]);
 
                     if (showHeaderFooter)
@@ -940,13 +943,13 @@ namespace JalvoRia.ExcelCreator.Xls
             //データの入力規則を出力:EDIT_MODEがEDIT_MODE_VALUE_USABLE (0)以外の場合
             if (editMode != EDIT_MODE_VALUE_USABLE)
             {
-                WriteDataValidation(tableCreator, viewData);
+                WriteDataValidation(tableCreator, viewData, pageRect);
             }
 
             //条件付き書式の出力:条件付き書式が存在する場合のみ出力
             if (viewData.conditionalFormattings != null && viewData.conditionalFormattings.Length > 0)
             {
-                WriteConditionalFormatting(tableCreator, viewData);
+                WriteConditionalFormatting(tableCreator, viewData, pageRect);
             }
 
             patterns.Clear();
@@ -1044,6 +1047,8 @@ namespace JalvoRia.ExcelCreator.Xls
             bool gbefAttrOn = false;
             int cellNumber = viewData.cellData.Count;
             patterns = new Dictionary<string, string>();
+            //セルのシート上の範囲を保存する(ページの位置に移した後も、ハイパーリンクはシートの位置で探す)
+            List<Rectangle> starts = viewData.cellData.ConvertAll(c => c.start);
             for (int i = 0; i < cellNumber; i++)
             {
                 int idAttr = 0;
@@ -1150,7 +1155,7 @@ namespace JalvoRia.ExcelCreator.Xls
                         if(cellData.start.Y == gbefCellData.start.Y &&
                             cellData.start.Height == gbefCellData.start.Height &&
                             cellData.start.X - 1 == gbefCellData.start.Width &&
-                            viewData.cellWidth[gbefCellData.start.X] != 0)
+                            viewData.cellWidth[gbefCellData.start.X + pageRect.X] != 0)
                         {
                             if (gbefAttr.dgRight == attr.dgLeft)
                             {
@@ -1368,8 +1373,8 @@ namespace JalvoRia.ExcelCreator.Xls
                         {
                             Hyperlink hyperlink = viewData.hyperlinks[j];
                             if (hyperlink != null && hyperlink.cellPosition != null &&
-                                cellData.start.X >= hyperlink.cellPosition.sx && cellData.start.X <= hyperlink.cellPosition.ex &&
-                                cellData.start.Y >= hyperlink.cellPosition.sy && cellData.start.Y <= hyperlink.cellPosition.ey)
+                                starts[i].X >= hyperlink.cellPosition.sx && starts[i].X <= hyperlink.cellPosition.ex &&
+                                starts[i].Y >= hyperlink.cellPosition.sy && starts[i].Y <= hyperlink.cellPosition.ey)
                             {
                                 string href = GetHyperlinkHref(hyperlink.hyperlink);
                                 if (href != null)
@@ -1382,6 +1387,12 @@ namespace JalvoRia.ExcelCreator.Xls
                     }
                     tableCreator.SetCellValue(SelectMethod.StandardWrite, TableZone.Body, 0, cellData.start.X, cellData.start.Y, cellText);
                 }
+            }
+
+            //セルの範囲をシートの位置に戻す
+            for (int i = 0; i < cellNumber; i++)
+            {
+                viewData.cellData[i].start = starts[i];
             }
 
             return new Size(tableWidth, tableHeight);
@@ -1437,19 +1448,15 @@ namespace JalvoRia.ExcelCreator.Xls
                     continue;
                 }
 
-                rect.X -= pageRect.X;
-                rect.Y -= pageRect.Y;
-                rect.Width -= pageRect.X;
-                rect.Height -= pageRect.Y;
-                //負数になった場合は、結合セルの途中に結合元セルが存在する可能性があるので加工する
-                if (rect.X < 0)
-                    rect.X = 0;
-                if (rect.Y < 0)
-                    rect.Y = 0;
-                if (rect.Width < 0)
-                    rect.Width = 0;
-                if (rect.Height < 0)
-                    rect.Height = 0;
+                //ページの範囲より前になった場合は、結合セルの途中に結合元セルが存在する可能性があるので加工する
+                if (rect.X < pageRect.X)
+                    rect.X = pageRect.X;
+                if (rect.Y < pageRect.Y)
+                    rect.Y = pageRect.Y;
+                if (rect.Width < pageRect.X)
+                    rect.Width = pageRect.X;
+                if (rect.Height < pageRect.Y)
+                    rect.Height = pageRect.Y;
                 int count;
                 Rectangle rectOffset = new Rectangle();
 
@@ -1559,6 +1566,12 @@ namespace JalvoRia.ExcelCreator.Xls
                     rectOffset.Height += offr.Height * viewData.scale / 100;
                 }
 
+                //シートの列と行の位置をページ内の位置にする
+                rect.X -= pageRect.X;
+                rect.Y -= pageRect.Y;
+                rect.Width -= pageRect.X;
+                rect.Height -= pageRect.Y;
+
                 rectOffset = new Rectangle((rectOffset.X * tableScale / 100), (rectOffset.Y * tableScale / 100), (rectOffset.Width * tableScale / 100), (rectOffset.Height * tableScale / 100));
 
                 ShapeInfo shapeInfo = viewData.shapeInfo[i];
@@ -1644,7 +1657,7 @@ namespace JalvoRia.ExcelCreator.Xls
             return outputValue;
         }
 
-        private void WriteDataValidation(TableCreator tableCreator, ViewData viewData)
+        private void WriteDataValidation(TableCreator tableCreator, ViewData viewData, Rectangle pageRect)
         {
             if (viewData.dataValidations == null == true)
             {
@@ -1700,13 +1713,13 @@ namespace JalvoRia.ExcelCreator.Xls
                                                     string verify = GetVerify(dataValidation._operator, dataValidation.min, dataValidation.max, dataValidation.error);
                                                     if (!string.IsNullOrEmpty(verify))
                                                     {
-                                                        tableCreator.SetVerify(SelectMethod.StandardWrite, TableZone.Body, 0, x, y, verify);
+                                                        tableCreator.SetVerify(SelectMethod.StandardWrite, TableZone.Body, 0, x - pageRect.X, y - pageRect.Y, verify);
                                                     }
                                                 }
                                                 break;
                                             case DataValidationType.List:
-                                                tableCreator.SetValueType(SelectMethod.StandardWrite, TableZone.Body, 0, x, y, ValueType.List);
-                                                tableCreator.SetFormat(SelectMethod.StandardWrite, TableZone.Body, 0, x, y, formatData.ToString());
+                                                tableCreator.SetValueType(SelectMethod.StandardWrite, TableZone.Body, 0, x - pageRect.X, y - pageRect.Y, ValueType.List);
+                                                tableCreator.SetFormat(SelectMethod.StandardWrite, TableZone.Body, 0, x - pageRect.X, y - pageRect.Y, formatData != null ? formatData.ToString() : "");
                                                 break;
                                             default:
                                                 break;
@@ -1720,7 +1733,7 @@ namespace JalvoRia.ExcelCreator.Xls
             }
         }
 
-        private void WriteConditionalFormatting(TableCreator tableCreator, ViewData viewData)
+        private void WriteConditionalFormatting(TableCreator tableCreator, ViewData viewData, Rectangle pageRect)
         {
             if (viewData.conditionalFormattings == null)
             {
@@ -1750,8 +1763,8 @@ namespace JalvoRia.ExcelCreator.Xls
                     {
                         int beforeX = x;
                         int beforeY = y;
-                        x = position.X;
-                        y = position.Y;
+                        x = position.X - pageRect.X;
+                        y = position.Y - pageRect.Y;
                         if (beforeY != y)
                         {
                             beforeFormatOn = false;
@@ -1779,7 +1792,7 @@ namespace JalvoRia.ExcelCreator.Xls
                         CellAttrInfo cellAttr = null;
                         int idAttr = 0;
                         int id = 0;
-                        int cellDataIndex = SearchCellData(viewData, x, y, false);
+                        int cellDataIndex = SearchCellData(viewData, position.X, position.Y, false);
                         if (cellDataIndex < 0 || cellDataIndex >= viewData.cellData.Count)
                         {
                             continue;
@@ -1897,9 +1910,12 @@ namespace JalvoRia.ExcelCreator.Xls
                         //表示形式が指定されている場合は値を書式化する
                         if (format.formatCode != null)
                         {
-                            document.Seek(cellData.pos, SeekOrigin.Begin);
-                            document.Read(ref idAttr);
-                            document.Read(ref id);
+                            if (cellData.pos >= 0)
+                            {
+                                document.Seek(cellData.pos, SeekOrigin.Begin);
+                                document.Read(ref idAttr);
+                                document.Read(ref id);
+                            }
 
                             short fWrap = cellAttr != null ? cellAttr.fWrap : (short)0;
                             ValueType type = getValueType(cellData.type, fWrap);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using JalvoRia.ExcelCreator.Xls;
 using NPOI.HSSF.UserModel;
@@ -18,7 +19,8 @@ namespace JalvoRia.ExcelCreator.Tests
         /// <summary>
         /// Sheets "Ref" (values) and "Main" (current): a merged filled title, unlocked quantities 3, 6, 9 named "Qty"
         /// with a 1..100 validation, a sum, a formula NPOI cannot evaluate, a list validation, two conditional
-        /// formats, a hyperlink, a header, a picture in C2 and rows enough for two printed pages.
+        /// formats, a hyperlink, a header, a picture in C2 and rows enough for two printed pages, the second with an
+        /// unlocked 7 in B61 under the same 1..100 validation and a picture over B61:B62, row 61 being 40pt high.
         /// </summary>
         private static string Book(bool xlsx)
         {
@@ -52,11 +54,15 @@ namespace JalvoRia.ExcelCreator.Tests
             {
                 Books.Set(sheet, r, 0, "row " + r);
             }
+            Books.Set(sheet, 60, 1, 7.0).CellStyle = open;
             sheet.Header.Center = "&A &P/&N";
             // a picture from the middle of C2 (half the column's width right, half the row's height down)
             sheet.SetColumnWidth(2, 20 * 256);
             int picture = book.AddPicture(Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR4nGP4z8DwHwAFAAH/iZk9HQAAAABJRU5ErkJggg=="), PictureType.PNG);
-            sheet.CreateDrawingPatriarch().CreatePicture(xlsx ? (IClientAnchor)new XSSFClientAnchor(70 * 9525, 10 * 9525, 0, 0, 2, 1, 4, 3) : new HSSFClientAnchor(512, 128, 0, 0, 2, 1, 4, 3), picture);
+            IDrawing drawing = sheet.CreateDrawingPatriarch();
+            drawing.CreatePicture(xlsx ? (IClientAnchor)new XSSFClientAnchor(70 * 9525, 10 * 9525, 0, 0, 2, 1, 4, 3) : new HSSFClientAnchor(512, 128, 0, 0, 2, 1, 4, 3), picture);
+            sheet.GetRow(60).HeightInPoints = 40;
+            drawing.CreatePicture(xlsx ? (IClientAnchor)new XSSFClientAnchor(0, 0, 0, 0, 1, 60, 2, 62) : new HSSFClientAnchor(0, 0, 0, 0, 1, 60, 2, 62), picture);
 
             IName name = book.CreateName();
             name.NameName = "Qty";
@@ -68,6 +74,7 @@ namespace JalvoRia.ExcelCreator.Tests
             IDataValidation number = helper.CreateValidation(helper.CreateNumericConstraint(ValidationType.INTEGER, OperatorType.BETWEEN, "1", "100"), new CellRangeAddressList(1, 3, 1, 1));
             number.CreateErrorBox("Qty", "1 to 100");
             sheet.AddValidationData(number);
+            sheet.AddValidationData(helper.CreateValidation(helper.CreateNumericConstraint(ValidationType.INTEGER, OperatorType.BETWEEN, "1", "100"), new CellRangeAddressList(60, 60, 1, 1)));
 
             ISheetConditionalFormatting formatting = sheet.SheetConditionalFormatting;
             IConditionalFormattingRule large = formatting.CreateConditionalFormattingRule(ComparisonOperator.GreaterThan, "5");
@@ -120,6 +127,7 @@ namespace JalvoRia.ExcelCreator.Tests
                 Assert.StartsWith("<!DOCTYPE HTML PUBLIC \"-//W3C//DTD HTML 4.01", page);
                 Assert.Contains("<title>Orders</title>\n<meta name=\"x\" content=\"y\">\n", page);
                 Assert.Contains("<script type=\"text/javascript\" src=\"js/tablecreator.js\"></script>", page);
+                Assert.Contains("<link rel=\"stylesheet\" type=\"text/css\" href=\"js/ui/css/redmond/jquery-ui-1.10.0.custom.min.css\" />", page);
                 Assert.Contains("</table>\n<img ", page);
                 Assert.EndsWith("px\">\n</div>\n</body>\n</html>\n", page);
                 Assert.Equal("<td colspan=\"2\" style=\"background-color:#FFFF00;border-bottom:1px solid #000000", Cell(page, 0, 0).Substring(0, 79));
@@ -148,9 +156,16 @@ namespace JalvoRia.ExcelCreator.Tests
         {
             using (HtmlCreator creator = new HtmlCreator(Book(false)))
             {
+                creator.EditMode = 1;
                 List<string> sheets = creator.GetHtmlArray("s", 0, false);
                 List<string> pages = creator.GetHtmlArray("p");
                 List<string> fromSecond = creator.GetHtmlArray("o", 1, false);
+                // GetHtmlPage on the view data of the sheet just read
+                ViewData main = ((Document)typeof(HtmlCreator).GetField("document", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(creator)).ViewData[0];
+                Array.Find(main.dataValidations, v => v.type == DataValidationType.List).data = null; // a list without values
+                creator.EditMode = 99;
+                List<string> pageList = creator.GetHtmlPage(main, "g", true, 1, 2);
+                creator.EditMode = 1;
 
                 Assert.Equal(2, sheets.Count);
                 Assert.Contains("<table id=\"s_S1\"", sheets[1]);
@@ -158,11 +173,29 @@ namespace JalvoRia.ExcelCreator.Tests
                 Assert.Contains(">item1</td>", fromSecond[0]);
                 Assert.Equal(3, pages.Count);
                 Assert.Contains("<table id=\"p_S1_P1\"", pages[2]);
-                Assert.Contains(">Main&nbsp;2/2</td>", pages[2].Substring(0, pages[2].IndexOf("p_S1_P1")));
-                Assert.Contains("<table id=\"p_S1_footer\"", pages[2]);
+                Assert.Contains(">Main&nbsp;2/2</td>", pages[2].Substring(0, pages[2].IndexOf("<table id=\"p_S1_P1\"")));
+                Assert.Contains("<table id=\"p_S1_P1_footer\"", pages[2]);
+                // validations and conditional formats go on the page that has their cells
+                Assert.Equal(3, Regex.Matches(pages[1], "data-verify").Count);
+                Assert.Contains("FF99CC", pages[1]);
+                Assert.Single(Regex.Matches(pages[2], "data-verify"));
+                Assert.Matches(">row&nbsp;60</td><td[^>]*data-verify", pages[2]);
+                Assert.DoesNotContain("FF99CC", pages[2]);
+                Assert.DoesNotContain("https://example.com/", pages[2]);
+                // the second page's picture is as high as its two rows there
+                int[] rows = new[] { 60, 61 }.Select(r => int.Parse(Regex.Match(pages[2], "<tr style=\"height:(\\d+)px\"><td[^>]*>row&nbsp;" + r + "</td>").Groups[1].Value)).ToArray();
+                Assert.Equal(rows[0] + rows[1], int.Parse(Regex.Match(pages[2], "<img [^>]*height:(\\d+)px").Groups[1].Value));
+                Assert.Equal(2, pageList.Count);
+                Assert.Contains("<table id=\"g_P2_header\"", pageList[1]);
+                Assert.Contains("<table id=\"g_P2\"", pageList[1]);
+                Assert.Contains(">Main&nbsp;2/2</td>", pageList[1]);
+                Assert.Contains("<select name=\"g_P1_r5c0\"><option selected>Red</option></select>", pageList[0]);
                 // the book is read again for each call: the picture comes each time
                 Assert.Contains("<img ", sheets[1]);
                 Assert.Equal(sheets, creator.GetHtmlArray("s", 0, false));
+                // with recalculation the sum of 3, 6 and 9 is worked out
+                creator.ReCalcValue = true;
+                Assert.Contains("value=\"18\"", Cell(creator.GetHtmlArray("o", 1, false)[0], 4, 1));
             }
         }
 
@@ -216,6 +249,23 @@ namespace JalvoRia.ExcelCreator.Tests
 
             Assert.Equal(new[] { false, true, true }, new[] { 1, 2, 3 }.Select(r => Cell(html, r, 1).Contains("background-color:#FF99CC")));
             Assert.Equal(new[] { false, false, true }, new[] { 1, 2, 3 }.Select(r => Cell(html, r, 0).Contains("border-bottom:3px solid")));
+        }
+
+        [Fact]
+        public void AConditionalNumberFormatOverEmptyCellsFormatsTheOthers()
+        {
+            XSSFWorkbook book = new XSSFWorkbook();
+            ISheet sheet = book.CreateSheet("S");
+            Books.Set(sheet, 0, 0, 1.5);
+            Books.Set(sheet, 1, 1, "end");
+            ISheetConditionalFormatting formatting = sheet.SheetConditionalFormatting;
+            IConditionalFormattingRule rule = formatting.CreateConditionalFormattingRule("TRUE");
+            rule.CreateFontFormatting().SetFontStyle(true, false);
+            formatting.AddConditionalFormatting(new[] { new CellRangeAddress(0, 1, 0, 1) }, rule);
+            // the rule's number format, as Excel writes it (NPOI has no call for it)
+            book.GetStylesSource().GetDxfAt(0).numFmt = new NPOI.OpenXmlFormats.Spreadsheet.CT_NumFmt { numFmtId = 164, formatCode = "0.00" };
+
+            Assert.EndsWith(">1.50", Cell(GetHtml(Books.Save(book), 0), 0, 0));
         }
 
         [Fact]
