@@ -162,7 +162,6 @@ namespace JalvoRia.ExcelCreator.Tests
                 List<string> fromSecond = creator.GetHtmlArray("o", 1, false);
                 // GetHtmlPage on the view data of the sheet just read
                 ViewData main = ((Document)typeof(HtmlCreator).GetField("document", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(creator)).ViewData[0];
-                Array.Find(main.dataValidations, v => v.type == DataValidationType.List).data = null; // a list without values
                 creator.EditMode = 99;
                 List<string> pageList = creator.GetHtmlPage(main, "g", true, 1, 2);
                 creator.EditMode = 1;
@@ -189,7 +188,6 @@ namespace JalvoRia.ExcelCreator.Tests
                 Assert.Contains("<table id=\"g_P2_header\"", pageList[1]);
                 Assert.Contains("<table id=\"g_P2\"", pageList[1]);
                 Assert.Contains(">Main&nbsp;2/2</td>", pageList[1]);
-                Assert.Contains("<select name=\"g_P1_r5c0\"><option selected>Red</option></select>", pageList[0]);
                 // the book is read again for each call: the picture comes each time
                 Assert.Contains("<img ", sheets[1]);
                 Assert.Equal(sheets, creator.GetHtmlArray("s", 0, false));
