@@ -182,7 +182,10 @@ namespace JalvoRia.ExcelCreator.Tests
             {
                 for (int x = 0; x < screen.Width; x++)
                 {
-                    right = screen.GetPixel(x, y).ToArgb() != Color.White.ToArgb() ? Math.Max(right, x) : right;
+                    if (screen.GetPixel(x, y).ToArgb() != Color.White.ToArgb())
+                    {
+                        right = Math.Max(right, x);
+                    }
                 }
             }
             Assert.InRange(right, 1, vd.paperWidth / 2);

@@ -1329,10 +1329,9 @@ namespace JalvoRia.ExcelCreator.Xls
 		private PointF[] ConvertPagePoints(PointF[] worldPoints, float[] affine)
 		{
             PointF[] pagePoints = new PointF[worldPoints.Length];
-            float[] matrix = affine;
             for (int index = 0; index < pagePoints.Length; index++)
                 pagePoints[index] = ConvertPagePoint(worldPoints[index].X,
-                    worldPoints[index].Y, matrix);
+                    worldPoints[index].Y, affine);
             return pagePoints;
 		}
 		/// <summary>
