@@ -1,5 +1,5 @@
 // Replacement of the JalvoRia.Html library, written for this project: the enums that
-// src/ExcelCreatorXlsView10/HtmlCreator.cs uses, with only the values it uses.
+// src/Xls/HtmlCreator.cs uses, with only the values it uses.
 
 namespace JalvoRia.Html
 {

@@ -1,5 +1,5 @@
 // Replacement of the JalvoRia.Html library, written for this project: TableCreator with only the
-// members that src/ExcelCreatorXlsView10/HtmlCreator.cs calls, worked out from those calls.
+// members that src/Xls/HtmlCreator.cs calls, worked out from those calls.
 
 using System;
 using System.Collections.Generic;
