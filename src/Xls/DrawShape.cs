@@ -35,44 +35,44 @@ namespace JalvoRia.ExcelCreator.Xls
 
         private void ArrowHead(ShapeInfo shapeInfo, Point[] pt, int pos1, int pos2, double angle, bool flg)
         {
-            double num = (180.0 * this.dblPai) / 360.0;
+            double rightAngle = (180.0 * this.dblPai) / 360.0;
             if (!flg)
             {
-                angle += num * 2.0;
+                angle += rightAngle * 2.0;
             }
             Point[] pointArray = new Point[5];
             switch ((0xf & (flg ? shapeInfo.shapeLine.arrowStyleE : shapeInfo.shapeLine.arrowStyleS)))
             {
                 case 1:
-                    pointArray[0] = new Point(((int) (Math.Cos(angle - num) * (((double) pos2) / 2.0))) + pt[0].X, ((int) (Math.Sin(angle - num) * (((double) pos2) / 2.0))) + pt[0].Y);
-                    pointArray[2] = new Point(((int) (Math.Cos(angle + num) * (((double) pos2) / 2.0))) + pt[0].X, ((int) (Math.Sin(angle + num) * (((double) pos2) / 2.0))) + pt[0].Y);
+                    pointArray[0] = new Point(((int) (Math.Cos(angle - rightAngle) * (pos2 / 2.0))) + pt[0].X, ((int) (Math.Sin(angle - rightAngle) * (pos2 / 2.0))) + pt[0].Y);
+                    pointArray[2] = new Point(((int) (Math.Cos(angle + rightAngle) * (pos2 / 2.0))) + pt[0].X, ((int) (Math.Sin(angle + rightAngle) * (pos2 / 2.0))) + pt[0].Y);
                     pointArray[1] = pt[1];
                     pointArray[3] = pt[0];
                     this.draw.PolygonEx(pointArray, 4, shapeInfo.shapeLine.style & 0x7ff00, shapeInfo.shapeLine.foreColor, shapeInfo.shapeLine.backColor);
                     break;
 
                 case 5:
-                    pointArray[0] = new Point(((int) (Math.Cos(angle - num) * (((double) pos2) / 2.0))) + pt[0].X, ((int) (Math.Sin(angle - num) * (((double) pos2) / 2.0))) + pt[0].Y);
-                    pointArray[2] = new Point(((int) (Math.Cos(angle + num) * (((double) pos2) / 2.0))) + pt[0].X, ((int) (Math.Sin(angle + num) * (((double) pos2) / 2.0))) + pt[0].Y);
+                    pointArray[0] = new Point(((int) (Math.Cos(angle - rightAngle) * (pos2 / 2.0))) + pt[0].X, ((int) (Math.Sin(angle - rightAngle) * (pos2 / 2.0))) + pt[0].Y);
+                    pointArray[2] = new Point(((int) (Math.Cos(angle + rightAngle) * (pos2 / 2.0))) + pt[0].X, ((int) (Math.Sin(angle + rightAngle) * (pos2 / 2.0))) + pt[0].Y);
                     pointArray[1] = pt[1];
                     pointArray[3] = pt[0];
                     this.draw.PolylineEx(pointArray, 3, shapeInfo.shapeLine.width, (shapeInfo.shapeLine.style & 0x3f00) | 9, shapeInfo.shapeLine.foreColor, shapeInfo.shapeLine.backColor, null);
                     break;
 
                 case 2:
-                    pointArray[0] = new Point(((int) (Math.Cos(angle - num) * (((double) pos2) / 2.0))) + pt[0].X, ((int) (Math.Sin(angle - num) * (((double) pos2) / 2.0))) + pt[0].Y);
-                    pointArray[2] = new Point(((int) (Math.Cos(angle + num) * (((double) pos2) / 2.0))) + pt[0].X, ((int) (Math.Sin(angle + num) * (((double) pos2) / 2.0))) + pt[0].Y);
-                    pointArray[3] = new Point(((int) (Math.Cos(angle) * (((double) pos1) / 3.0))) + pt[0].X, ((int) (Math.Sin(angle) * (((double) pos1) / 3.0))) + pt[0].Y);
+                    pointArray[0] = new Point(((int) (Math.Cos(angle - rightAngle) * (pos2 / 2.0))) + pt[0].X, ((int) (Math.Sin(angle - rightAngle) * (pos2 / 2.0))) + pt[0].Y);
+                    pointArray[2] = new Point(((int) (Math.Cos(angle + rightAngle) * (pos2 / 2.0))) + pt[0].X, ((int) (Math.Sin(angle + rightAngle) * (pos2 / 2.0))) + pt[0].Y);
+                    pointArray[3] = new Point(((int) (Math.Cos(angle) * (pos1 / 3.0))) + pt[0].X, ((int) (Math.Sin(angle) * (pos1 / 3.0))) + pt[0].Y);
                     pointArray[1] = pt[1];
                     pointArray[4] = pointArray[0];
                     this.draw.PolygonEx(pointArray, 5, shapeInfo.shapeLine.style & 0x7ff00, shapeInfo.shapeLine.foreColor, shapeInfo.shapeLine.backColor);
                     break;
 
                 case 3:
-                    pointArray[0] = new Point(((int) (Math.Cos(angle - num) * (((double) pos2) / 2.0))) + pt[1].X, ((int) (Math.Sin(angle - num) * (((double) pos2) / 2.0))) + pt[1].Y);
-                    pointArray[1] = new Point(((int) (Math.Cos(angle) * (((double) pos1) / 2.0))) + pt[1].X, ((int) (Math.Sin(angle) * (((double) pos1) / 2.0))) + pt[1].Y);
-                    pointArray[2] = new Point(((int) (Math.Cos(angle + num) * (((double) pos2) / 2.0))) + pt[1].X, ((int) (Math.Sin(angle + num) * (((double) pos2) / 2.0))) + pt[1].Y);
-                    pointArray[3] = new Point(pt[1].X - ((int) (Math.Cos(angle) * (((double) pos1) / 2.0))), pt[1].Y - ((int) (Math.Sin(angle) * (((double) pos1) / 2.0))));
+                    pointArray[0] = new Point(((int) (Math.Cos(angle - rightAngle) * (pos2 / 2.0))) + pt[1].X, ((int) (Math.Sin(angle - rightAngle) * (pos2 / 2.0))) + pt[1].Y);
+                    pointArray[1] = new Point(((int) (Math.Cos(angle) * (pos1 / 2.0))) + pt[1].X, ((int) (Math.Sin(angle) * (pos1 / 2.0))) + pt[1].Y);
+                    pointArray[2] = new Point(((int) (Math.Cos(angle + rightAngle) * (pos2 / 2.0))) + pt[1].X, ((int) (Math.Sin(angle + rightAngle) * (pos2 / 2.0))) + pt[1].Y);
+                    pointArray[3] = new Point(pt[1].X - ((int) (Math.Cos(angle) * (pos1 / 2.0))), pt[1].Y - ((int) (Math.Sin(angle) * (pos1 / 2.0))));
                     pointArray[4] = pointArray[0];
                     this.draw.PolygonEx(pointArray, 5, shapeInfo.shapeLine.style & 0x7ff00, shapeInfo.shapeLine.foreColor, shapeInfo.shapeLine.backColor);
                     break;
@@ -371,10 +371,10 @@ namespace JalvoRia.ExcelCreator.Xls
                 currentPoint[0].Y = siz.Height / 2;
                 currentPoint[1].X = 0;
                 currentPoint[1].Y = 0;
-                double num = this.draw.GetRadian(currentPoint, 0) + (((shapeInfo.angle * 2) * this.dblPai) / 360.0);
-                int num2 = (int) (Math.Sqrt((double) (Math.Abs((int) (currentPoint[0].X * currentPoint[0].X)) + Math.Abs((int) (currentPoint[0].Y * currentPoint[0].Y)))) + 0.5);
-                pointAngle.X = (((int) (Math.Cos(num) * num2)) + currentPoint[0].X) + pos.X;
-                pointAngle.Y = (((int) (Math.Sin(num) * num2)) + currentPoint[0].Y) + pos.Y;
+                double radian = this.draw.GetRadian(currentPoint, 0) + (((shapeInfo.angle * 2) * this.dblPai) / 360.0);
+                int radius = (int) (Math.Sqrt(Math.Abs(currentPoint[0].X * currentPoint[0].X) + Math.Abs(currentPoint[0].Y * currentPoint[0].Y)) + 0.5);
+                pointAngle.X = (((int) (Math.Cos(radian) * radius)) + currentPoint[0].X) + pos.X;
+                pointAngle.Y = (((int) (Math.Sin(radian) * radius)) + currentPoint[0].Y) + pos.Y;
             }
             return pointAngle;
         }
@@ -385,7 +385,7 @@ namespace JalvoRia.ExcelCreator.Xls
             {
                 case 0x10:
                 case 0x40:
-                    pos = 23.88 + ((10.41 * ((double) nWidth)) / 12700.0);
+                    pos = 23.88 + ((10.41 * nWidth) / 12700.0);
                     if (pos < 31.0)
                     {
                         pos = 31.0;
@@ -394,7 +394,7 @@ namespace JalvoRia.ExcelCreator.Xls
 
                 case 0x20:
                 case 0x80:
-                    pos = 32.55 + ((18.74 * ((double) nWidth)) / 12700.0);
+                    pos = 32.55 + ((18.74 * nWidth) / 12700.0);
                     if (pos < 46.0)
                     {
                         pos = 46.0;
@@ -402,7 +402,7 @@ namespace JalvoRia.ExcelCreator.Xls
                     break;
 
                 default:
-                    pos = 15.6 + ((6.24 * ((double) nWidth)) / 12700.0);
+                    pos = 15.6 + ((6.24 * nWidth) / 12700.0);
                     if (pos < 19.0)
                     {
                         pos = 19.0;
