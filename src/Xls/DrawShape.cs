@@ -95,9 +95,9 @@ namespace JalvoRia.ExcelCreator.Xls
             int nFill = 0;
             int nLeft = 0;
             int nRight = 0;
-            int num = ((siz.Width < siz.Height) ? siz.Width : siz.Height) * shapeInfo.yellowPoint1;
-            num /= 0x5460;
-            Rectangle rcPie = new Rectangle(0, 0, num * 2, num * 2);
+            int radius = ((siz.Width < siz.Height) ? siz.Width : siz.Height) * shapeInfo.yellowPoint1;
+            radius /= 0x5460;
+            Rectangle rcPie = new Rectangle(0, 0, radius * 2, radius * 2);
             Point[] fillPoint = new Point[80];
             Point[] leftPoint = new Point[80];
             Point[] rightPoint = new Point[80];
@@ -106,7 +106,7 @@ namespace JalvoRia.ExcelCreator.Xls
             for (int i = 0; i < count; i++)
             {
                 fillPoint[nFill].X = leftPoint[nLeft].X = arcPoint[i].X;
-                fillPoint[nFill].Y = leftPoint[nLeft].Y = arcPoint[i].Y + (siz.Height - (num * 2));
+                fillPoint[nFill].Y = leftPoint[nLeft].Y = arcPoint[i].Y + (siz.Height - (radius * 2));
                 nFill++;
                 nLeft++;
             }
@@ -121,7 +121,7 @@ namespace JalvoRia.ExcelCreator.Xls
             this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 270, 360);
             for (int i = 0; i < count; i++)
             {
-                fillPoint[nFill].X = rightPoint[nRight].X = arcPoint[i].X + (siz.Width - (num * 2));
+                fillPoint[nFill].X = rightPoint[nRight].X = arcPoint[i].X + (siz.Width - (radius * 2));
                 fillPoint[nFill].Y = rightPoint[nRight].Y = arcPoint[i].Y;
                 nFill++;
                 nRight++;
@@ -129,8 +129,8 @@ namespace JalvoRia.ExcelCreator.Xls
             this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 0, 90);
             for (int i = 0; i < count; i++)
             {
-                fillPoint[nFill].X = rightPoint[nRight].X = arcPoint[i].X + (siz.Width - (num * 2));
-                fillPoint[nFill].Y = rightPoint[nRight].Y = arcPoint[i].Y + (siz.Height - (num * 2));
+                fillPoint[nFill].X = rightPoint[nRight].X = arcPoint[i].X + (siz.Width - (radius * 2));
+                fillPoint[nFill].Y = rightPoint[nRight].Y = arcPoint[i].Y + (siz.Height - (radius * 2));
                 nFill++;
                 nRight++;
             }
@@ -144,50 +144,50 @@ namespace JalvoRia.ExcelCreator.Xls
 
         private void Broach(Point pos, Size siz, ShapeInfo shapeInfo)
         {
-            int num2 = 0;
+            int nCount = 0;
             int count = 0;
-            int num = ((siz.Width < siz.Height) ? siz.Width : siz.Height) * shapeInfo.yellowPoint1;
-            num /= 0x5460;
-            Rectangle rcPie = new Rectangle(0, 0, num * 2, num * 2);
+            int radius = ((siz.Width < siz.Height) ? siz.Width : siz.Height) * shapeInfo.yellowPoint1;
+            radius /= 0x5460;
+            Rectangle rcPie = new Rectangle(0, 0, radius * 2, radius * 2);
             Point[] currentPoint = new Point[80];
-            Point[] pointArray2 = new Point[80];
-            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 0, 90);
+            Point[] arcPoint = new Point[80];
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 0, 90);
             for (int i = 0; i < count; i++)
             {
-                currentPoint[num2].X = pointArray2[i].X - num;
-                currentPoint[num2].Y = pointArray2[i].Y - num;
-                num2++;
+                currentPoint[nCount].X = arcPoint[i].X - radius;
+                currentPoint[nCount].Y = arcPoint[i].Y - radius;
+                nCount++;
             }
-            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 270, 360);
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 270, 360);
             for (int i = 0; i < count; i++)
             {
-                currentPoint[num2].X = pointArray2[i].X - num;
-                currentPoint[num2].Y = (pointArray2[i].Y + siz.Height) - num;
-                num2++;
+                currentPoint[nCount].X = arcPoint[i].X - radius;
+                currentPoint[nCount].Y = (arcPoint[i].Y + siz.Height) - radius;
+                nCount++;
             }
-            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 180, 270);
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 180, 270);
             for (int i = 0; i < count; i++)
             {
-                currentPoint[num2].X = (pointArray2[i].X + siz.Width) - num;
-                currentPoint[num2].Y = (pointArray2[i].Y + siz.Height) - num;
-                num2++;
+                currentPoint[nCount].X = (arcPoint[i].X + siz.Width) - radius;
+                currentPoint[nCount].Y = (arcPoint[i].Y + siz.Height) - radius;
+                nCount++;
             }
-            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 90, 180);
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 90, 180);
             for (int i = 0; i < count; i++)
             {
-                currentPoint[num2].X = (pointArray2[i].X + siz.Width) - num;
-                currentPoint[num2].Y = pointArray2[i].Y - num;
-                num2++;
+                currentPoint[nCount].X = (arcPoint[i].X + siz.Width) - radius;
+                currentPoint[nCount].Y = arcPoint[i].Y - radius;
+                nCount++;
             }
-            currentPoint[num2] = currentPoint[0];
-            num2++;
-            this.PointCheck(currentPoint, ref num2);
+            currentPoint[nCount] = currentPoint[0];
+            nCount++;
+            this.PointCheck(currentPoint, ref nCount);
             Point[] reversePoint = new Point[80];
-            for (int i = 0; i < num2; i++)
+            for (int i = 0; i < nCount; i++)
             {
-                reversePoint[i] = currentPoint[(num2 - i) - 1];
+                reversePoint[i] = currentPoint[(nCount - i) - 1];
             }
-            this.SegmentDraw(pos, siz, reversePoint, num2, shapeInfo, 0xff, 100);
+            this.SegmentDraw(pos, siz, reversePoint, nCount, shapeInfo, 0xff, 100);
         }
 
         private void CornerQuadrangle(Point pos, Size siz, ShapeInfo shapeInfo)
@@ -242,9 +242,9 @@ namespace JalvoRia.ExcelCreator.Xls
             int nFill = 0;
             int nLeft = 0;
             int nRight = 0;
-            int num = ((siz.Width < siz.Height) ? siz.Width : siz.Height) * shapeInfo.yellowPoint1;
-            num /= 0x5460;
-            Rectangle rcPie = new Rectangle(0, 0, num * 2, num * 2);
+            int radius = ((siz.Width < siz.Height) ? siz.Width : siz.Height) * shapeInfo.yellowPoint1;
+            radius /= 0x5460;
+            Rectangle rcPie = new Rectangle(0, 0, radius * 2, radius * 2);
             Point[] fillPoint = new Point[400];
             Point[] leftPoint = new Point[200];
             Point[] rightPoint = new Point[200];
@@ -252,8 +252,8 @@ namespace JalvoRia.ExcelCreator.Xls
             this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 90, 180);
             for (int i = 0; i < count; i++)
             {
-                fillPoint[nFill].X = leftPoint[nLeft].X = arcPoint[i].X + (num * 2);
-                fillPoint[nFill].Y = leftPoint[nLeft].Y = (arcPoint[i].Y + siz.Height) - (num * 2);
+                fillPoint[nFill].X = leftPoint[nLeft].X = arcPoint[i].X + (radius * 2);
+                fillPoint[nFill].Y = leftPoint[nLeft].Y = (arcPoint[i].Y + siz.Height) - (radius * 2);
                 nFill++;
                 nLeft++;
             }
@@ -269,14 +269,14 @@ namespace JalvoRia.ExcelCreator.Xls
             for (int i = count - 1; i >= 0; i--)
             {
                 fillPoint[nFill].X = leftPoint[nLeft].X = arcPoint[i].X;
-                fillPoint[nFill].Y = leftPoint[nLeft].Y = (arcPoint[i].Y + (siz.Height / 2)) - (num * 2);
+                fillPoint[nFill].Y = leftPoint[nLeft].Y = (arcPoint[i].Y + (siz.Height / 2)) - (radius * 2);
                 nFill++;
                 nLeft++;
             }
             this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 180, 270);
             for (int i = 0; i < count; i++)
             {
-                fillPoint[nFill].X = leftPoint[nLeft].X = arcPoint[i].X + (num * 2);
+                fillPoint[nFill].X = leftPoint[nLeft].X = arcPoint[i].X + (radius * 2);
                 fillPoint[nFill].Y = leftPoint[nLeft].Y = arcPoint[i].Y;
                 nFill++;
                 nLeft++;
@@ -284,7 +284,7 @@ namespace JalvoRia.ExcelCreator.Xls
             this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 270, 360);
             for (int i = 0; i < count; i++)
             {
-                fillPoint[nFill].X = rightPoint[nRight].X = (arcPoint[i].X + siz.Width) - (num * 2);
+                fillPoint[nFill].X = rightPoint[nRight].X = (arcPoint[i].X + siz.Width) - (radius * 2);
                 fillPoint[nFill].Y = rightPoint[nRight].Y = arcPoint[i].Y;
                 nFill++;
                 nRight++;
@@ -293,7 +293,7 @@ namespace JalvoRia.ExcelCreator.Xls
             for (int i = count - 1; i >= 0; i--)
             {
                 fillPoint[nFill].X = rightPoint[nRight].X = arcPoint[i].X + siz.Width;
-                fillPoint[nFill].Y = rightPoint[nRight].Y = (arcPoint[i].Y + (siz.Height / 2)) - (num * 2);
+                fillPoint[nFill].Y = rightPoint[nRight].Y = (arcPoint[i].Y + (siz.Height / 2)) - (radius * 2);
                 nFill++;
                 nRight++;
             }
@@ -308,8 +308,8 @@ namespace JalvoRia.ExcelCreator.Xls
             this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 0, 90);
             for (int i = 0; i < count; i++)
             {
-                fillPoint[nFill].X = rightPoint[nRight].X = (arcPoint[i].X + siz.Width) - (num * 2);
-                fillPoint[nFill].Y = rightPoint[nRight].Y = (arcPoint[i].Y + siz.Height) - (num * 2);
+                fillPoint[nFill].X = rightPoint[nRight].X = (arcPoint[i].X + siz.Width) - (radius * 2);
+                fillPoint[nFill].Y = rightPoint[nRight].Y = (arcPoint[i].Y + siz.Height) - (radius * 2);
                 nFill++;
                 nRight++;
             }
@@ -327,29 +327,29 @@ namespace JalvoRia.ExcelCreator.Xls
         {
             int count = 0;
             Rectangle rcPie = new Rectangle(0, 0, siz.Width, (siz.Height * shapeInfo.yellowPoint1) / 0x5460);
-            int num2 = 0;
+            int nCount = 0;
             Point[] currentPoint = new Point[80];
-            currentPoint[num2].X = siz.Width;
-            currentPoint[num2].Y = rcPie.Height / 2;
-            num2++;
-            Point[] pointArray2 = new Point[80];
-            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 0, 180);
+            currentPoint[nCount].X = siz.Width;
+            currentPoint[nCount].Y = rcPie.Height / 2;
+            nCount++;
+            Point[] arcPoint = new Point[80];
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 0, 180);
             for (int i = 0; i < count; i++)
             {
-                currentPoint[num2].X = pointArray2[i].X;
-                currentPoint[num2].Y = pointArray2[i].Y + (siz.Height - rcPie.Height);
-                num2++;
+                currentPoint[nCount].X = arcPoint[i].X;
+                currentPoint[nCount].Y = arcPoint[i].Y + (siz.Height - rcPie.Height);
+                nCount++;
             }
-            currentPoint[num2].X = 0;
-            currentPoint[num2].Y = rcPie.Height / 2;
-            num2++;
-            this.PointCheck(currentPoint, ref num2);
-            this.SegmentDraw(pos, siz, currentPoint, num2, shapeInfo, 1, 100);
-            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 0, 360);
-            this.PointCheck(pointArray2, ref count);
-            this.SegmentDraw(pos, siz, pointArray2, count, shapeInfo, 1, 120);
-            this.SegmentDraw(pos, siz, currentPoint, num2, shapeInfo, 2, 100);
-            this.SegmentDraw(pos, siz, pointArray2, count, shapeInfo, 2, 100);
+            currentPoint[nCount].X = 0;
+            currentPoint[nCount].Y = rcPie.Height / 2;
+            nCount++;
+            this.PointCheck(currentPoint, ref nCount);
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 1, 100);
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 0, 360);
+            this.PointCheck(arcPoint, ref count);
+            this.SegmentDraw(pos, siz, arcPoint, count, shapeInfo, 1, 120);
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 2, 100);
+            this.SegmentDraw(pos, siz, arcPoint, count, shapeInfo, 2, 100);
         }
 
         private void Ellipse(Point pos, Size siz, ShapeInfo shapeInfo)
@@ -452,69 +452,69 @@ namespace JalvoRia.ExcelCreator.Xls
         private void LeftBrackets(Point pos, Size siz, ShapeInfo shapeInfo)
         {
             int count = 0;
-            int num2 = 0;
-            int num3 = siz.Height * shapeInfo.yellowPoint1;
-            num3 /= 0x5460;
-            Rectangle rcPie = new Rectangle(0, 0, siz.Width * 2, num3 * 2);
+            int nCount = 0;
+            int radiusY = siz.Height * shapeInfo.yellowPoint1;
+            radiusY /= 0x5460;
+            Rectangle rcPie = new Rectangle(0, 0, siz.Width * 2, radiusY * 2);
             Point[] currentPoint = new Point[80];
-            Point[] pointArray2 = new Point[80];
-            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 90, 180);
+            Point[] arcPoint = new Point[80];
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 90, 180);
             for (int i = 0; i < count; i++)
             {
-                currentPoint[num2].X = pointArray2[i].X;
-                currentPoint[num2].Y = pointArray2[i].Y + (siz.Height - (num3 * 2));
-                num2++;
+                currentPoint[nCount].X = arcPoint[i].X;
+                currentPoint[nCount].Y = arcPoint[i].Y + (siz.Height - (radiusY * 2));
+                nCount++;
             }
-            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 180, 270);
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 180, 270);
             for (int i = 0; i < count; i++)
             {
-                currentPoint[num2].X = pointArray2[i].X;
-                currentPoint[num2].Y = pointArray2[i].Y;
-                num2++;
+                currentPoint[nCount].X = arcPoint[i].X;
+                currentPoint[nCount].Y = arcPoint[i].Y;
+                nCount++;
             }
-            this.PointCheck(currentPoint, ref num2);
-            this.SegmentDraw(pos, siz, currentPoint, num2, shapeInfo, 0xff, 100);
+            this.PointCheck(currentPoint, ref nCount);
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 0xff, 100);
         }
 
         private void LeftCurlyBrace(Point pos, Size siz, ShapeInfo shapeInfo)
         {
-            int num2 = 0;
+            int nCount = 0;
             int count = 0;
-            int num3 = (siz.Height * shapeInfo.yellowPoint1) / 0x5460;
-            Rectangle rcPie = new Rectangle(0, 0, siz.Width, num3 * 2);
+            int radiusY = (siz.Height * shapeInfo.yellowPoint1) / 0x5460;
+            Rectangle rcPie = new Rectangle(0, 0, siz.Width, radiusY * 2);
             Point[] currentPoint = new Point[80];
-            Point[] pointArray2 = new Point[80];
-            int num4 = (siz.Height * shapeInfo.yellowPoint2) / 0x5460;
-            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 90, 180);
+            Point[] arcPoint = new Point[80];
+            int tipY = (siz.Height * shapeInfo.yellowPoint2) / 0x5460;
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 90, 180);
             for (int i = 0; i < count; i++)
             {
-                currentPoint[num2].X = pointArray2[i].X + (siz.Width / 2);
-                currentPoint[num2].Y = (pointArray2[i].Y + siz.Height) - (num3 * 2);
-                num2++;
+                currentPoint[nCount].X = arcPoint[i].X + (siz.Width / 2);
+                currentPoint[nCount].Y = (arcPoint[i].Y + siz.Height) - (radiusY * 2);
+                nCount++;
             }
-            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 270, 360);
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 270, 360);
             for (int i = count - 1; i >= 0; i--)
             {
-                currentPoint[num2].X = pointArray2[i].X - (siz.Width / 2);
-                currentPoint[num2].Y = pointArray2[i].Y + num4;
-                num2++;
+                currentPoint[nCount].X = arcPoint[i].X - (siz.Width / 2);
+                currentPoint[nCount].Y = arcPoint[i].Y + tipY;
+                nCount++;
             }
-            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 0, 90);
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 0, 90);
             for (int i = count - 1; i >= 0; i--)
             {
-                currentPoint[num2].X = pointArray2[i].X - (siz.Width / 2);
-                currentPoint[num2].Y = (pointArray2[i].Y + num4) - (num3 * 2);
-                num2++;
+                currentPoint[nCount].X = arcPoint[i].X - (siz.Width / 2);
+                currentPoint[nCount].Y = (arcPoint[i].Y + tipY) - (radiusY * 2);
+                nCount++;
             }
-            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 180, 270);
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 180, 270);
             for (int i = 0; i < count; i++)
             {
-                currentPoint[num2].X = pointArray2[i].X + (siz.Width / 2);
-                currentPoint[num2].Y = pointArray2[i].Y;
-                num2++;
+                currentPoint[nCount].X = arcPoint[i].X + (siz.Width / 2);
+                currentPoint[nCount].Y = arcPoint[i].Y;
+                nCount++;
             }
-            this.PointCheck(currentPoint, ref num2);
-            this.SegmentDraw(pos, siz, currentPoint, num2, shapeInfo, 0xff, 100);
+            this.PointCheck(currentPoint, ref nCount);
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 0xff, 100);
         }
 
         private void Memo(Point pos, Size siz, ShapeInfo shapeInfo)
@@ -825,70 +825,70 @@ namespace JalvoRia.ExcelCreator.Xls
         private void RightBrackets(Point pos, Size siz, ShapeInfo shapeInfo)
         {
             int count = 0;
-            int num2 = 0;
+            int nCount = 0;
             int height = siz.Height;
             height *= shapeInfo.yellowPoint1;
             height /= 0x5460;
             Rectangle rcPie = new Rectangle(0, 0, siz.Width * 2, height * 2);
             Point[] currentPoint = new Point[80];
-            Point[] pointArray2 = new Point[80];
-            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 270, 360);
+            Point[] arcPoint = new Point[80];
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 270, 360);
             for (int i = 0; i < count; i++)
             {
-                currentPoint[num2].X = pointArray2[i].X - siz.Width;
-                currentPoint[num2].Y = pointArray2[i].Y;
-                num2++;
+                currentPoint[nCount].X = arcPoint[i].X - siz.Width;
+                currentPoint[nCount].Y = arcPoint[i].Y;
+                nCount++;
             }
-            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 0, 90);
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 0, 90);
             for (int i = 0; i < count; i++)
             {
-                currentPoint[num2].X = pointArray2[i].X - siz.Width;
-                currentPoint[num2].Y = (pointArray2[i].Y + siz.Height) - (height * 2);
-                num2++;
+                currentPoint[nCount].X = arcPoint[i].X - siz.Width;
+                currentPoint[nCount].Y = (arcPoint[i].Y + siz.Height) - (height * 2);
+                nCount++;
             }
-            this.PointCheck(currentPoint, ref num2);
-            this.SegmentDraw(pos, siz, currentPoint, num2, shapeInfo, 0xff, 100);
+            this.PointCheck(currentPoint, ref nCount);
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 0xff, 100);
         }
 
         private void RightCurlyBrace(Point pos, Size siz, ShapeInfo shapeInfo)
         {
-            int num2 = 0;
+            int nCount = 0;
             int count = 0;
-            int num3 = (siz.Height * shapeInfo.yellowPoint1) / 0x5460;
-            Rectangle rcPie = new Rectangle(0, 0, siz.Width, num3 * 2);
+            int radiusY = (siz.Height * shapeInfo.yellowPoint1) / 0x5460;
+            Rectangle rcPie = new Rectangle(0, 0, siz.Width, radiusY * 2);
             Point[] currentPoint = new Point[80];
-            Point[] pointArray2 = new Point[80];
-            int num4 = (siz.Height * shapeInfo.yellowPoint2) / 0x5460;
-            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 270, 360);
+            Point[] arcPoint = new Point[80];
+            int tipY = (siz.Height * shapeInfo.yellowPoint2) / 0x5460;
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 270, 360);
             for (int i = 0; i < count; i++)
             {
-                currentPoint[num2].X = pointArray2[i].X - (siz.Width / 2);
-                currentPoint[num2].Y = pointArray2[i].Y;
-                num2++;
+                currentPoint[nCount].X = arcPoint[i].X - (siz.Width / 2);
+                currentPoint[nCount].Y = arcPoint[i].Y;
+                nCount++;
             }
-            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 90, 180);
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 90, 180);
             for (int i = count - 1; i >= 0; i--)
             {
-                currentPoint[num2].X = pointArray2[i].X + (siz.Width / 2);
-                currentPoint[num2].Y = (pointArray2[i].Y + num4) - (num3 * 2);
-                num2++;
+                currentPoint[nCount].X = arcPoint[i].X + (siz.Width / 2);
+                currentPoint[nCount].Y = (arcPoint[i].Y + tipY) - (radiusY * 2);
+                nCount++;
             }
-            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 180, 270);
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 180, 270);
             for (int i = count - 1; i >= 0; i--)
             {
-                currentPoint[num2].X = pointArray2[i].X + (siz.Width / 2);
-                currentPoint[num2].Y = pointArray2[i].Y + num4;
-                num2++;
+                currentPoint[nCount].X = arcPoint[i].X + (siz.Width / 2);
+                currentPoint[nCount].Y = arcPoint[i].Y + tipY;
+                nCount++;
             }
-            this.draw.MakeCircleArc(pointArray2, rcPie, ref count, 0, 90);
+            this.draw.MakeCircleArc(arcPoint, rcPie, ref count, 0, 90);
             for (int i = 0; i < count; i++)
             {
-                currentPoint[num2].X = pointArray2[i].X - (siz.Width / 2);
-                currentPoint[num2].Y = (pointArray2[i].Y + siz.Height) - (num3 * 2);
-                num2++;
+                currentPoint[nCount].X = arcPoint[i].X - (siz.Width / 2);
+                currentPoint[nCount].Y = (arcPoint[i].Y + siz.Height) - (radiusY * 2);
+                nCount++;
             }
-            this.PointCheck(currentPoint, ref num2);
-            this.SegmentDraw(pos, siz, currentPoint, num2, shapeInfo, 0xff, 100);
+            this.PointCheck(currentPoint, ref nCount);
+            this.SegmentDraw(pos, siz, currentPoint, nCount, shapeInfo, 0xff, 100);
         }
 
         private void RightTriangle(Point pos, Size siz, ShapeInfo shapeInfo)
