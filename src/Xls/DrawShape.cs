@@ -989,15 +989,15 @@ namespace JalvoRia.ExcelCreator.Xls
         {
             Point[] currentPoint = new Point[2];
             Point[] point = new Point[2];
-            Point[] pointArray5 = new Point[2];
+            Point[] linePoint = new Point[2];
             currentPoint[0].X = pos.X;
             currentPoint[0].Y = pos.Y;
             currentPoint[1].X = pos.X + siz.Width;
             currentPoint[1].Y = pos.Y + siz.Height;
-            double num2 = this.draw.GetRadian(currentPoint, 0);
-            int num3 = Math.Abs((int) (currentPoint[0].X - currentPoint[1].X));
-            int num4 = Math.Abs((int) (currentPoint[0].Y - currentPoint[1].Y));
-            int num5 = (int) Math.Sqrt((double) ((num3 * num3) + (num4 * num4)));
+            double radian = this.draw.GetRadian(currentPoint, 0);
+            int dx = Math.Abs(currentPoint[0].X - currentPoint[1].X);
+            int dy = Math.Abs(currentPoint[0].Y - currentPoint[1].Y);
+            int length = (int) Math.Sqrt((dx * dx) + (dy * dy));
             int angle = shapeInfo.angle;
             if ((angle < 0) && (angle > -360))
             {
@@ -1005,121 +1005,121 @@ namespace JalvoRia.ExcelCreator.Xls
             }
             if (angle > 0)
             {
-                System.Drawing.Point point2 = new System.Drawing.Point((currentPoint[0].X + currentPoint[1].X) / 2, (currentPoint[0].Y + currentPoint[1].Y) / 2);
-                currentPoint[0].X = (int) ((Math.Cos(num2 + (((angle * 2) + 360) * (this.dblPai / 360.0))) * (num5 / 2)) + point2.X);
-                currentPoint[0].Y = (int) ((Math.Sin(num2 + (((angle * 2) + 360) * (this.dblPai / 360.0))) * (num5 / 2)) + point2.Y);
-                currentPoint[1].X = (int) ((Math.Cos(num2 + ((angle * 2) * (this.dblPai / 360.0))) * (num5 / 2)) + point2.X);
-                currentPoint[1].Y = (int) ((Math.Sin(num2 + ((angle * 2) * (this.dblPai / 360.0))) * (num5 / 2)) + point2.Y);
+                System.Drawing.Point center = new System.Drawing.Point((currentPoint[0].X + currentPoint[1].X) / 2, (currentPoint[0].Y + currentPoint[1].Y) / 2);
+                currentPoint[0].X = (int) ((Math.Cos(radian + (((angle * 2) + 360) * (this.dblPai / 360.0))) * (length / 2)) + center.X);
+                currentPoint[0].Y = (int) ((Math.Sin(radian + (((angle * 2) + 360) * (this.dblPai / 360.0))) * (length / 2)) + center.Y);
+                currentPoint[1].X = (int) ((Math.Cos(radian + ((angle * 2) * (this.dblPai / 360.0))) * (length / 2)) + center.X);
+                currentPoint[1].Y = (int) ((Math.Sin(radian + ((angle * 2) * (this.dblPai / 360.0))) * (length / 2)) + center.Y);
             }
             if (shapeInfo.shapeLine.arrowStyleS != 0)
             {
-                double num6 = 0.0;
-                double num7 = 0.0;
-                this.GetArrowPos((byte) (shapeInfo.shapeLine.arrowSizeS & 0xc0), shapeInfo.shapeLine.width, ref num6);
-                this.GetArrowPos((byte) (shapeInfo.shapeLine.arrowSizeS & 0x30), shapeInfo.shapeLine.width, ref num7);
-                num6 = this.draw.ConvertValue((uint) (((num6 * 12700.0) / 300.0) * 72.0));
-                num7 = this.draw.ConvertValue((uint) (((num7 * 12700.0) / 300.0) * 72.0));
+                double arrowLengthS = 0.0;
+                double arrowWidthS = 0.0;
+                this.GetArrowPos((byte) (shapeInfo.shapeLine.arrowSizeS & 0xc0), shapeInfo.shapeLine.width, ref arrowLengthS);
+                this.GetArrowPos((byte) (shapeInfo.shapeLine.arrowSizeS & 0x30), shapeInfo.shapeLine.width, ref arrowWidthS);
+                arrowLengthS = this.draw.ConvertValue((uint) (((arrowLengthS * 12700.0) / 300.0) * 72.0));
+                arrowWidthS = this.draw.ConvertValue((uint) (((arrowWidthS * 12700.0) / 300.0) * 72.0));
                 if (angle > 0)
                 {
-                    point[0] = new Point(((int) (Math.Cos(num2 + ((angle * 2) * (this.dblPai / 360.0))) * num6)) + currentPoint[0].X, ((int) (Math.Sin(num2 + ((angle * 2) * (this.dblPai / 360.0))) * num6)) + currentPoint[0].Y);
+                    point[0] = new Point(((int) (Math.Cos(radian + ((angle * 2) * (this.dblPai / 360.0))) * arrowLengthS)) + currentPoint[0].X, ((int) (Math.Sin(radian + ((angle * 2) * (this.dblPai / 360.0))) * arrowLengthS)) + currentPoint[0].Y);
                     point[1] = currentPoint[0];
-                    this.ArrowHead(shapeInfo, point, (int) num6, (int) num7, num2 + ((angle * 2) * (this.dblPai / 360.0)), false);
+                    this.ArrowHead(shapeInfo, point, (int) arrowLengthS, (int) arrowWidthS, radian + ((angle * 2) * (this.dblPai / 360.0)), false);
                 }
                 else
                 {
-                    point[0] = new Point(((int) (Math.Cos(num2) * num6)) + pos.X, ((int) (Math.Sin(num2) * num6)) + pos.Y);
+                    point[0] = new Point(((int) (Math.Cos(radian) * arrowLengthS)) + pos.X, ((int) (Math.Sin(radian) * arrowLengthS)) + pos.Y);
                     point[1] = currentPoint[0];
-                    this.ArrowHead(shapeInfo, point, (int) num6, (int) num7, num2, false);
+                    this.ArrowHead(shapeInfo, point, (int) arrowLengthS, (int) arrowWidthS, radian, false);
                 }
                 switch ((shapeInfo.shapeLine.arrowStyleS & 0xf))
                 {
                     case 1:
                         if (angle <= 0)
                         {
-                            pointArray5[0] = new Point((int) (Math.Cos(num2) * (num6 - 3.0)) + pos.X, (int) (Math.Sin(num2) * (num6 - 3.0)) + pos.Y);
+                            linePoint[0] = new Point((int) (Math.Cos(radian) * (arrowLengthS - 3.0)) + pos.X, (int) (Math.Sin(radian) * (arrowLengthS - 3.0)) + pos.Y);
                         }
                         else
                         {
-                            pointArray5[0] = new Point(((int) (Math.Cos(num2 + ((angle * 2) * (this.dblPai / 360.0))) * (num6 - 3.0))) + currentPoint[0].X, ((int) (Math.Sin(num2 + ((angle * 2) * (this.dblPai / 360.0))) * (num6 - 3.0))) + currentPoint[0].Y);
+                            linePoint[0] = new Point(((int) (Math.Cos(radian + ((angle * 2) * (this.dblPai / 360.0))) * (arrowLengthS - 3.0))) + currentPoint[0].X, ((int) (Math.Sin(radian + ((angle * 2) * (this.dblPai / 360.0))) * (arrowLengthS - 3.0))) + currentPoint[0].Y);
                         }
                         break;
 
                     case 5:
                         if (angle <= 0)
                         {
-                            pointArray5[0] = new Point((int) (Math.Cos(num2) * ((num6 * 2.0) / 3.0)) + pos.X, (int) (Math.Sin(num2) * ((num6 * 2.0) / 3.0)) + pos.Y);
+                            linePoint[0] = new Point((int) (Math.Cos(radian) * ((arrowLengthS * 2.0) / 3.0)) + pos.X, (int) (Math.Sin(radian) * ((arrowLengthS * 2.0) / 3.0)) + pos.Y);
                         }
                         else
                         {
-                            pointArray5[0] = new Point(((int) (Math.Cos(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((num6 * 2.0) / 3.0))) + currentPoint[0].X, ((int) (Math.Sin(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((num6 * 2.0) / 3.0))) + currentPoint[0].Y);
+                            linePoint[0] = new Point(((int) (Math.Cos(radian + ((angle * 2) * (this.dblPai / 360.0))) * ((arrowLengthS * 2.0) / 3.0))) + currentPoint[0].X, ((int) (Math.Sin(radian + ((angle * 2) * (this.dblPai / 360.0))) * ((arrowLengthS * 2.0) / 3.0))) + currentPoint[0].Y);
                         }
                         break;
 
                     default:
-                        pointArray5[0] = currentPoint[0];
+                        linePoint[0] = currentPoint[0];
                         break;
                 }
             }
             else
             {
-                pointArray5[0] = currentPoint[0];
+                linePoint[0] = currentPoint[0];
             }
             if (shapeInfo.shapeLine.arrowStyleE != 0)
             {
-                double num8 = 0.0;
-                double num9 = 0.0;
-                this.GetArrowPos((byte) (shapeInfo.shapeLine.arrowSizeE & 0xc0), shapeInfo.shapeLine.width, ref num8);
-                this.GetArrowPos((byte) (shapeInfo.shapeLine.arrowSizeE & 0x30), shapeInfo.shapeLine.width, ref num9);
-                num8 = this.draw.ConvertValue((uint) (((num8 * 12700.0) / 300.0) * 72.0));
-                num9 = this.draw.ConvertValue((uint) (((num9 * 12700.0) / 300.0) * 72.0));
+                double arrowLengthE = 0.0;
+                double arrowWidthE = 0.0;
+                this.GetArrowPos((byte) (shapeInfo.shapeLine.arrowSizeE & 0xc0), shapeInfo.shapeLine.width, ref arrowLengthE);
+                this.GetArrowPos((byte) (shapeInfo.shapeLine.arrowSizeE & 0x30), shapeInfo.shapeLine.width, ref arrowWidthE);
+                arrowLengthE = this.draw.ConvertValue((uint) (((arrowLengthE * 12700.0) / 300.0) * 72.0));
+                arrowWidthE = this.draw.ConvertValue((uint) (((arrowWidthE * 12700.0) / 300.0) * 72.0));
                 if (angle > 0)
                 {
-                    point[0] = new Point(((int) (Math.Cos(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((double) (num5 - num8)))) + currentPoint[0].X, ((int) (Math.Sin(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((double) (num5 - num8)))) + currentPoint[0].Y);
+                    point[0] = new Point(((int) (Math.Cos(radian + ((angle * 2) * (this.dblPai / 360.0))) * (length - arrowLengthE))) + currentPoint[0].X, ((int) (Math.Sin(radian + ((angle * 2) * (this.dblPai / 360.0))) * (length - arrowLengthE))) + currentPoint[0].Y);
                     point[1] = currentPoint[1];
-                    this.ArrowHead(shapeInfo, point, (int) num8, (int) num9, num2 + ((angle * 2) * (this.dblPai / 360.0)), true);
+                    this.ArrowHead(shapeInfo, point, (int) arrowLengthE, (int) arrowWidthE, radian + ((angle * 2) * (this.dblPai / 360.0)), true);
                 }
                 else
                 {
-                    point[0] = new Point(((int) (Math.Cos(num2) * ((double) (num5 - num8)))) + pos.X, ((int) (Math.Sin(num2) * ((double) (num5 - num8)))) + pos.Y);
+                    point[0] = new Point(((int) (Math.Cos(radian) * (length - arrowLengthE))) + pos.X, ((int) (Math.Sin(radian) * (length - arrowLengthE))) + pos.Y);
                     point[1] = currentPoint[1];
-                    this.ArrowHead(shapeInfo, point, (int) num8, (int) num9, num2, true);
+                    this.ArrowHead(shapeInfo, point, (int) arrowLengthE, (int) arrowWidthE, radian, true);
                 }
                 switch ((shapeInfo.shapeLine.arrowStyleE & 0xf))
                 {
                     case 1:
                         if (angle <= 0)
                         {
-                            pointArray5[1] = new Point((int) (Math.Cos(num2) * ((double) ((num5 - num8) + 3.0))) + pos.X, (int) (Math.Sin(num2) * ((double) ((num5 - num8) + 3.0))) + pos.Y);
+                            linePoint[1] = new Point((int) (Math.Cos(radian) * ((length - arrowLengthE) + 3.0)) + pos.X, (int) (Math.Sin(radian) * ((length - arrowLengthE) + 3.0)) + pos.Y);
                         }
                         else
                         {
-                            pointArray5[1] = new Point(((int) (Math.Cos(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((double) ((num5 - num8) + 3.0)))) + currentPoint[0].X, ((int) (Math.Sin(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((double) ((num5 - num8) + 3.0)))) + currentPoint[0].Y);
+                            linePoint[1] = new Point(((int) (Math.Cos(radian + ((angle * 2) * (this.dblPai / 360.0))) * ((length - arrowLengthE) + 3.0))) + currentPoint[0].X, ((int) (Math.Sin(radian + ((angle * 2) * (this.dblPai / 360.0))) * ((length - arrowLengthE) + 3.0))) + currentPoint[0].Y);
                         }
                         break;
 
                     case 5:
                         if (angle <= 0)
                         {
-                            pointArray5[1] = new Point((int) (Math.Cos(num2) * ((double) (num5 - ((num8 * 2.0) / 3.0)))) + pos.X, (int) (Math.Sin(num2) * ((double) (num5 - ((num8 * 2.0) / 3.0)))) + pos.Y);
+                            linePoint[1] = new Point((int) (Math.Cos(radian) * (length - ((arrowLengthE * 2.0) / 3.0))) + pos.X, (int) (Math.Sin(radian) * (length - ((arrowLengthE * 2.0) / 3.0))) + pos.Y);
                         }
                         else
                         {
-                            pointArray5[1] = new Point(((int) (Math.Cos(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((double) (num5 - ((num8 * 2.0) / 3.0))))) + currentPoint[0].X, ((int) (Math.Sin(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((double) (num5 - ((num8 * 2.0) / 3.0))))) + currentPoint[0].Y);
+                            linePoint[1] = new Point(((int) (Math.Cos(radian + ((angle * 2) * (this.dblPai / 360.0))) * (length - ((arrowLengthE * 2.0) / 3.0)))) + currentPoint[0].X, ((int) (Math.Sin(radian + ((angle * 2) * (this.dblPai / 360.0))) * (length - ((arrowLengthE * 2.0) / 3.0)))) + currentPoint[0].Y);
                         }
                         break;
 
                     default:
-                        pointArray5[1] = currentPoint[1];
+                        linePoint[1] = currentPoint[1];
                         break;
                 }
             }
             else
             {
-                pointArray5[1] = currentPoint[1];
+                linePoint[1] = currentPoint[1];
             }
             if ((shapeInfo.shapeLine.style & 15) != 0)
             {
-                this.draw.PolylineEx(pointArray5, 2, shapeInfo.shapeLine.width, shapeInfo.shapeLine.style, shapeInfo.shapeLine.foreColor, shapeInfo.shapeLine.backColor, null);
+                this.draw.PolylineEx(linePoint, 2, shapeInfo.shapeLine.width, shapeInfo.shapeLine.style, shapeInfo.shapeLine.foreColor, shapeInfo.shapeLine.backColor, null);
             }
         }
 
@@ -1260,15 +1260,15 @@ namespace JalvoRia.ExcelCreator.Xls
         {
             System.Drawing.Point[] currentPoint = new System.Drawing.Point[2];
             System.Drawing.Point[] point = new System.Drawing.Point[2];
-            System.Drawing.Point[] pointArray5 = new System.Drawing.Point[2];
+            System.Drawing.Point[] linePoint = new System.Drawing.Point[2];
             currentPoint[0].X = pos.X;
             currentPoint[0].Y = pos.Y;
             currentPoint[1].X = pos.X + siz.Width;
             currentPoint[1].Y = pos.Y + siz.Height;
-            double num2 = this.draw.GetRadian(currentPoint, 0);
-            int num3 = Math.Abs((int) (currentPoint[0].X - currentPoint[1].X));
-            int num4 = Math.Abs((int) (currentPoint[0].Y - currentPoint[1].Y));
-            int num5 = (int) Math.Sqrt((double) ((num3 * num3) + (num4 * num4)));
+            double radian = this.draw.GetRadian(currentPoint, 0);
+            int dx = Math.Abs(currentPoint[0].X - currentPoint[1].X);
+            int dy = Math.Abs(currentPoint[0].Y - currentPoint[1].Y);
+            int length = (int) Math.Sqrt((dx * dx) + (dy * dy));
             int angle = shapeInfo.angle;
             angle %= 360;
             if (angle < 0)
@@ -1285,113 +1285,113 @@ namespace JalvoRia.ExcelCreator.Xls
             }
             if (angle != 0)
             {
-                System.Drawing.Point point2 = new System.Drawing.Point((currentPoint[0].X + currentPoint[1].X) / 2, (currentPoint[0].Y + currentPoint[1].Y) / 2);
-                currentPoint[0].X = (int) ((Math.Cos(num2 + (((angle * 2) + 360) * (this.dblPai / 360.0))) * (num5 / 2)) + point2.X);
-                currentPoint[0].Y = (int) ((Math.Sin(num2 + (((angle * 2) + 360) * (this.dblPai / 360.0))) * (num5 / 2)) + point2.Y);
-                currentPoint[1].X = (int) ((Math.Cos(num2 + ((angle * 2) * (this.dblPai / 360.0))) * (num5 / 2)) + point2.X);
-                currentPoint[1].Y = (int) ((Math.Sin(num2 + ((angle * 2) * (this.dblPai / 360.0))) * (num5 / 2)) + point2.Y);
+                System.Drawing.Point center = new System.Drawing.Point((currentPoint[0].X + currentPoint[1].X) / 2, (currentPoint[0].Y + currentPoint[1].Y) / 2);
+                currentPoint[0].X = (int) ((Math.Cos(radian + (((angle * 2) + 360) * (this.dblPai / 360.0))) * (length / 2)) + center.X);
+                currentPoint[0].Y = (int) ((Math.Sin(radian + (((angle * 2) + 360) * (this.dblPai / 360.0))) * (length / 2)) + center.Y);
+                currentPoint[1].X = (int) ((Math.Cos(radian + ((angle * 2) * (this.dblPai / 360.0))) * (length / 2)) + center.X);
+                currentPoint[1].Y = (int) ((Math.Sin(radian + ((angle * 2) * (this.dblPai / 360.0))) * (length / 2)) + center.Y);
             }
             if (shapeInfo.shapeLine.arrowStyleS != 0)
             {
-                double num6 = 0.0;
-                double num7 = 0.0;
-                this.GetArrowPos((byte) (shapeInfo.shapeLine.arrowSizeS & 0xc0), shapeInfo.shapeLine.width, ref num6);
-                this.GetArrowPos((byte) (shapeInfo.shapeLine.arrowSizeS & 0x30), shapeInfo.shapeLine.width, ref num7);
-                num6 = this.draw.ConvertValue((uint) (((num6 * 12700.0) / 300.0) * 72.0));
-                num7 = this.draw.ConvertValue((uint) (((num7 * 12700.0) / 300.0) * 72.0));
+                double arrowLengthS = 0.0;
+                double arrowWidthS = 0.0;
+                this.GetArrowPos((byte) (shapeInfo.shapeLine.arrowSizeS & 0xc0), shapeInfo.shapeLine.width, ref arrowLengthS);
+                this.GetArrowPos((byte) (shapeInfo.shapeLine.arrowSizeS & 0x30), shapeInfo.shapeLine.width, ref arrowWidthS);
+                arrowLengthS = this.draw.ConvertValue((uint) (((arrowLengthS * 12700.0) / 300.0) * 72.0));
+                arrowWidthS = this.draw.ConvertValue((uint) (((arrowWidthS * 12700.0) / 300.0) * 72.0));
                 if (angle != 0)
                 {
-                    point[0] = new System.Drawing.Point(((int) (Math.Cos(num2 + ((angle * 2) * (this.dblPai / 360.0))) * num6)) + currentPoint[0].X, ((int) (Math.Sin(num2 + ((angle * 2) * (this.dblPai / 360.0))) * num6)) + currentPoint[0].Y);
+                    point[0] = new System.Drawing.Point(((int) (Math.Cos(radian + ((angle * 2) * (this.dblPai / 360.0))) * arrowLengthS)) + currentPoint[0].X, ((int) (Math.Sin(radian + ((angle * 2) * (this.dblPai / 360.0))) * arrowLengthS)) + currentPoint[0].Y);
                     point[1] = currentPoint[0];
-                    this.ArrowHead(shapeInfo, point, (int) num6, (int) num7, num2 + ((angle * 2) * (this.dblPai / 360.0)), false);
+                    this.ArrowHead(shapeInfo, point, (int) arrowLengthS, (int) arrowWidthS, radian + ((angle * 2) * (this.dblPai / 360.0)), false);
                 }
                 else
                 {
-                    point[0] = new System.Drawing.Point(((int) (Math.Cos(num2) * num6)) + pos.X, ((int) (Math.Sin(num2) * num6)) + pos.Y);
+                    point[0] = new System.Drawing.Point(((int) (Math.Cos(radian) * arrowLengthS)) + pos.X, ((int) (Math.Sin(radian) * arrowLengthS)) + pos.Y);
                     point[1] = currentPoint[0];
-                    this.ArrowHead(shapeInfo, point, (int) num6, (int) num7, num2, false);
+                    this.ArrowHead(shapeInfo, point, (int) arrowLengthS, (int) arrowWidthS, radian, false);
                 }
                 switch ((shapeInfo.shapeLine.arrowStyleS & 0xf))
                 {
                     case 1:
                         if (angle != 0)
                         {
-                            pointArray5[0] = new System.Drawing.Point(((int) (Math.Cos(num2 + ((angle * 2) * (this.dblPai / 360.0))) * (num6 - 3.0))) + currentPoint[0].X, ((int) (Math.Sin(num2 + ((angle * 2) * (this.dblPai / 360.0))) * (num6 - 3.0))) + currentPoint[0].Y);
+                            linePoint[0] = new System.Drawing.Point(((int) (Math.Cos(radian + ((angle * 2) * (this.dblPai / 360.0))) * (arrowLengthS - 3.0))) + currentPoint[0].X, ((int) (Math.Sin(radian + ((angle * 2) * (this.dblPai / 360.0))) * (arrowLengthS - 3.0))) + currentPoint[0].Y);
                             break;
                         }
-                        pointArray5[0] = new System.Drawing.Point((int) (Math.Cos(num2) * (num6 - 3.0)) + pos.X, (int) (Math.Sin(num2) * (num6 - 3.0)) + pos.Y);
+                        linePoint[0] = new System.Drawing.Point((int) (Math.Cos(radian) * (arrowLengthS - 3.0)) + pos.X, (int) (Math.Sin(radian) * (arrowLengthS - 3.0)) + pos.Y);
                         break;
 
                     case 5:
                         if (angle != 0)
                         {
-                            pointArray5[0] = new System.Drawing.Point(((int) (Math.Cos(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((num6 * 2.0) / 3.0))) + currentPoint[0].X, ((int) (Math.Sin(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((num6 * 2.0) / 3.0))) + currentPoint[0].Y);
+                            linePoint[0] = new System.Drawing.Point(((int) (Math.Cos(radian + ((angle * 2) * (this.dblPai / 360.0))) * ((arrowLengthS * 2.0) / 3.0))) + currentPoint[0].X, ((int) (Math.Sin(radian + ((angle * 2) * (this.dblPai / 360.0))) * ((arrowLengthS * 2.0) / 3.0))) + currentPoint[0].Y);
                             break;
                         }
-                        pointArray5[0] = new System.Drawing.Point((int) (Math.Cos(num2) * ((num6 * 2.0) / 3.0)) + pos.X, (int) (Math.Sin(num2) * ((num6 * 2.0) / 3.0)) + pos.Y);
+                        linePoint[0] = new System.Drawing.Point((int) (Math.Cos(radian) * ((arrowLengthS * 2.0) / 3.0)) + pos.X, (int) (Math.Sin(radian) * ((arrowLengthS * 2.0) / 3.0)) + pos.Y);
                         break;
 
                     default:
-                        pointArray5[0] = currentPoint[0];
+                        linePoint[0] = currentPoint[0];
                         break;
                 }
             }
             else
             {
-                pointArray5[0] = currentPoint[0];
+                linePoint[0] = currentPoint[0];
             }
             if (shapeInfo.shapeLine.arrowStyleE != 0)
             {
-                double num8 = 0.0;
-                double num9 = 0.0;
-                this.GetArrowPos((byte) (shapeInfo.shapeLine.arrowSizeE & 0xc0), shapeInfo.shapeLine.width, ref num8);
-                this.GetArrowPos((byte) (shapeInfo.shapeLine.arrowSizeE & 0x30), shapeInfo.shapeLine.width, ref num9);
-                num8 = this.draw.ConvertValue((uint) (((num8 * 12700.0) / 300.0) * 72.0));
-                num9 = this.draw.ConvertValue((uint) (((num9 * 12700.0) / 300.0) * 72.0));
+                double arrowLengthE = 0.0;
+                double arrowWidthE = 0.0;
+                this.GetArrowPos((byte) (shapeInfo.shapeLine.arrowSizeE & 0xc0), shapeInfo.shapeLine.width, ref arrowLengthE);
+                this.GetArrowPos((byte) (shapeInfo.shapeLine.arrowSizeE & 0x30), shapeInfo.shapeLine.width, ref arrowWidthE);
+                arrowLengthE = this.draw.ConvertValue((uint) (((arrowLengthE * 12700.0) / 300.0) * 72.0));
+                arrowWidthE = this.draw.ConvertValue((uint) (((arrowWidthE * 12700.0) / 300.0) * 72.0));
                 if (angle != 0)
                 {
-                    point[0] = new System.Drawing.Point(((int) (Math.Cos(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((double) (num5 - num8)))) + currentPoint[0].X, ((int) (Math.Sin(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((double) (num5 - num8)))) + currentPoint[0].Y);
+                    point[0] = new System.Drawing.Point(((int) (Math.Cos(radian + ((angle * 2) * (this.dblPai / 360.0))) * (length - arrowLengthE))) + currentPoint[0].X, ((int) (Math.Sin(radian + ((angle * 2) * (this.dblPai / 360.0))) * (length - arrowLengthE))) + currentPoint[0].Y);
                     point[1] = currentPoint[1];
-                    this.ArrowHead(shapeInfo, point, (int) num8, (int) num9, num2 + ((angle * 2) * (this.dblPai / 360.0)), true);
+                    this.ArrowHead(shapeInfo, point, (int) arrowLengthE, (int) arrowWidthE, radian + ((angle * 2) * (this.dblPai / 360.0)), true);
                 }
                 else
                 {
-                    point[0] = new System.Drawing.Point(((int) (Math.Cos(num2) * ((double) (num5 - num8)))) + pos.X, ((int) (Math.Sin(num2) * ((double) (num5 - num8)))) + pos.Y);
+                    point[0] = new System.Drawing.Point(((int) (Math.Cos(radian) * (length - arrowLengthE))) + pos.X, ((int) (Math.Sin(radian) * (length - arrowLengthE))) + pos.Y);
                     point[1] = currentPoint[1];
-                    this.ArrowHead(shapeInfo, point, (int) num8, (int) num9, num2, true);
+                    this.ArrowHead(shapeInfo, point, (int) arrowLengthE, (int) arrowWidthE, radian, true);
                 }
                 switch ((shapeInfo.shapeLine.arrowStyleE & 15))
                 {
                     case 1:
                         if (angle != 0)
                         {
-                            pointArray5[1] = new System.Drawing.Point(((int) (Math.Cos(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((double) ((num5 - num8) + 3.0)))) + currentPoint[0].X, ((int) (Math.Sin(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((double) ((num5 - num8) + 3.0)))) + currentPoint[0].Y);
+                            linePoint[1] = new System.Drawing.Point(((int) (Math.Cos(radian + ((angle * 2) * (this.dblPai / 360.0))) * ((length - arrowLengthE) + 3.0))) + currentPoint[0].X, ((int) (Math.Sin(radian + ((angle * 2) * (this.dblPai / 360.0))) * ((length - arrowLengthE) + 3.0))) + currentPoint[0].Y);
                             break;
                         }
-                        pointArray5[1] = new System.Drawing.Point((int) (Math.Cos(num2) * ((double) ((num5 - num8) + 3.0))) + pos.X, (int) (Math.Sin(num2) * ((double) ((num5 - num8) + 3.0))) + pos.Y);
+                        linePoint[1] = new System.Drawing.Point((int) (Math.Cos(radian) * ((length - arrowLengthE) + 3.0)) + pos.X, (int) (Math.Sin(radian) * ((length - arrowLengthE) + 3.0)) + pos.Y);
                         break;
 
                     case 5:
                         if (angle != 0)
                         {
-                            pointArray5[1] = new System.Drawing.Point(((int) (Math.Cos(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((double) (num5 - ((num8 * 2.0) / 3.0))))) + currentPoint[0].X, ((int) (Math.Sin(num2 + ((angle * 2) * (this.dblPai / 360.0))) * ((double) (num5 - ((num8 * 2.0) / 3.0))))) + currentPoint[0].Y);
+                            linePoint[1] = new System.Drawing.Point(((int) (Math.Cos(radian + ((angle * 2) * (this.dblPai / 360.0))) * (length - ((arrowLengthE * 2.0) / 3.0)))) + currentPoint[0].X, ((int) (Math.Sin(radian + ((angle * 2) * (this.dblPai / 360.0))) * (length - ((arrowLengthE * 2.0) / 3.0)))) + currentPoint[0].Y);
                             break;
                         }
-                        pointArray5[1] = new System.Drawing.Point((int) (Math.Cos(num2) * ((double) (num5 - ((num8 * 2.0) / 3.0)))) + pos.X, (int) (Math.Sin(num2) * ((double) (num5 - ((num8 * 2.0) / 3.0)))) + pos.Y);
+                        linePoint[1] = new System.Drawing.Point((int) (Math.Cos(radian) * (length - ((arrowLengthE * 2.0) / 3.0))) + pos.X, (int) (Math.Sin(radian) * (length - ((arrowLengthE * 2.0) / 3.0))) + pos.Y);
                         break;
 
                     default:
-                        pointArray5[1] = currentPoint[1];
+                        linePoint[1] = currentPoint[1];
                         break;
                 }
             }
             else
             {
-                pointArray5[1] = currentPoint[1];
+                linePoint[1] = currentPoint[1];
             }
             if ((shapeInfo.shapeLine.style & 15) != 0)
             {
-                this.draw.PolylineEx(pointArray5, 2, shapeInfo.shapeLine.width, shapeInfo.shapeLine.style, shapeInfo.shapeLine.foreColor, shapeInfo.shapeLine.backColor, null);
+                this.draw.PolylineEx(linePoint, 2, shapeInfo.shapeLine.width, shapeInfo.shapeLine.style, shapeInfo.shapeLine.foreColor, shapeInfo.shapeLine.backColor, null);
             }
         }
 
