@@ -1125,7 +1125,7 @@ namespace JalvoRia.ExcelCreator.Xls
 
         private void XlsShapeDraw(ViewGraphics g, Rectangle rc, ShapeInfo shapeInfo, bool flg)
         {
-            Size size = new Size(Math.Abs((int) (rc.Width - rc.X)), Math.Abs((int) (rc.Height - rc.Y)));
+            Size size = new Size(Math.Abs(rc.Width - rc.X), Math.Abs(rc.Height - rc.Y));
             Point pos = new Point(Math.Min(rc.X, rc.Width), Math.Min(rc.Y, rc.Height));
             ViewGraphics viewGraphics = this.draw.ViewGraphics;
             this.draw.ViewGraphics = g;
@@ -1398,7 +1398,7 @@ namespace JalvoRia.ExcelCreator.Xls
         private void XlsxShapeDraw(ViewGraphics g, Rectangle rc, ShapeInfo shapeInfo, bool flg)
         {
             Point pos = new Point(Math.Min(rc.X, rc.Width), Math.Min(rc.Y, rc.Height));
-            Size size = new Size(Math.Abs((int) (rc.Width - rc.X)), Math.Abs((int) (rc.Height - rc.Y)));
+            Size size = new Size(Math.Abs(rc.Width - rc.X), Math.Abs(rc.Height - rc.Y));
             ViewGraphics viewGraphics = this.draw.ViewGraphics;
             this.draw.ViewGraphics = g;
             if ((shapeInfo.shapeType == 1) && (shapeInfo.drawType != 3))
