@@ -40,41 +40,41 @@ namespace JalvoRia.ExcelCreator.Xls
             {
                 angle += rightAngle * 2.0;
             }
-            Point[] pointArray = new Point[5];
+            Point[] headPoint = new Point[5];
             switch ((0xf & (flg ? shapeInfo.shapeLine.arrowStyleE : shapeInfo.shapeLine.arrowStyleS)))
             {
                 case 1:
-                    pointArray[0] = new Point(((int) (Math.Cos(angle - rightAngle) * (pos2 / 2.0))) + pt[0].X, ((int) (Math.Sin(angle - rightAngle) * (pos2 / 2.0))) + pt[0].Y);
-                    pointArray[2] = new Point(((int) (Math.Cos(angle + rightAngle) * (pos2 / 2.0))) + pt[0].X, ((int) (Math.Sin(angle + rightAngle) * (pos2 / 2.0))) + pt[0].Y);
-                    pointArray[1] = pt[1];
-                    pointArray[3] = pt[0];
-                    this.draw.PolygonEx(pointArray, 4, shapeInfo.shapeLine.style & 0x7ff00, shapeInfo.shapeLine.foreColor, shapeInfo.shapeLine.backColor);
+                    headPoint[0] = new Point(((int) (Math.Cos(angle - rightAngle) * (pos2 / 2.0))) + pt[0].X, ((int) (Math.Sin(angle - rightAngle) * (pos2 / 2.0))) + pt[0].Y);
+                    headPoint[2] = new Point(((int) (Math.Cos(angle + rightAngle) * (pos2 / 2.0))) + pt[0].X, ((int) (Math.Sin(angle + rightAngle) * (pos2 / 2.0))) + pt[0].Y);
+                    headPoint[1] = pt[1];
+                    headPoint[3] = pt[0];
+                    this.draw.PolygonEx(headPoint, 4, shapeInfo.shapeLine.style & 0x7ff00, shapeInfo.shapeLine.foreColor, shapeInfo.shapeLine.backColor);
                     break;
 
                 case 5:
-                    pointArray[0] = new Point(((int) (Math.Cos(angle - rightAngle) * (pos2 / 2.0))) + pt[0].X, ((int) (Math.Sin(angle - rightAngle) * (pos2 / 2.0))) + pt[0].Y);
-                    pointArray[2] = new Point(((int) (Math.Cos(angle + rightAngle) * (pos2 / 2.0))) + pt[0].X, ((int) (Math.Sin(angle + rightAngle) * (pos2 / 2.0))) + pt[0].Y);
-                    pointArray[1] = pt[1];
-                    pointArray[3] = pt[0];
-                    this.draw.PolylineEx(pointArray, 3, shapeInfo.shapeLine.width, (shapeInfo.shapeLine.style & 0x3f00) | 9, shapeInfo.shapeLine.foreColor, shapeInfo.shapeLine.backColor, null);
+                    headPoint[0] = new Point(((int) (Math.Cos(angle - rightAngle) * (pos2 / 2.0))) + pt[0].X, ((int) (Math.Sin(angle - rightAngle) * (pos2 / 2.0))) + pt[0].Y);
+                    headPoint[2] = new Point(((int) (Math.Cos(angle + rightAngle) * (pos2 / 2.0))) + pt[0].X, ((int) (Math.Sin(angle + rightAngle) * (pos2 / 2.0))) + pt[0].Y);
+                    headPoint[1] = pt[1];
+                    headPoint[3] = pt[0];
+                    this.draw.PolylineEx(headPoint, 3, shapeInfo.shapeLine.width, (shapeInfo.shapeLine.style & 0x3f00) | 9, shapeInfo.shapeLine.foreColor, shapeInfo.shapeLine.backColor, null);
                     break;
 
                 case 2:
-                    pointArray[0] = new Point(((int) (Math.Cos(angle - rightAngle) * (pos2 / 2.0))) + pt[0].X, ((int) (Math.Sin(angle - rightAngle) * (pos2 / 2.0))) + pt[0].Y);
-                    pointArray[2] = new Point(((int) (Math.Cos(angle + rightAngle) * (pos2 / 2.0))) + pt[0].X, ((int) (Math.Sin(angle + rightAngle) * (pos2 / 2.0))) + pt[0].Y);
-                    pointArray[3] = new Point(((int) (Math.Cos(angle) * (pos1 / 3.0))) + pt[0].X, ((int) (Math.Sin(angle) * (pos1 / 3.0))) + pt[0].Y);
-                    pointArray[1] = pt[1];
-                    pointArray[4] = pointArray[0];
-                    this.draw.PolygonEx(pointArray, 5, shapeInfo.shapeLine.style & 0x7ff00, shapeInfo.shapeLine.foreColor, shapeInfo.shapeLine.backColor);
+                    headPoint[0] = new Point(((int) (Math.Cos(angle - rightAngle) * (pos2 / 2.0))) + pt[0].X, ((int) (Math.Sin(angle - rightAngle) * (pos2 / 2.0))) + pt[0].Y);
+                    headPoint[2] = new Point(((int) (Math.Cos(angle + rightAngle) * (pos2 / 2.0))) + pt[0].X, ((int) (Math.Sin(angle + rightAngle) * (pos2 / 2.0))) + pt[0].Y);
+                    headPoint[3] = new Point(((int) (Math.Cos(angle) * (pos1 / 3.0))) + pt[0].X, ((int) (Math.Sin(angle) * (pos1 / 3.0))) + pt[0].Y);
+                    headPoint[1] = pt[1];
+                    headPoint[4] = headPoint[0];
+                    this.draw.PolygonEx(headPoint, 5, shapeInfo.shapeLine.style & 0x7ff00, shapeInfo.shapeLine.foreColor, shapeInfo.shapeLine.backColor);
                     break;
 
                 case 3:
-                    pointArray[0] = new Point(((int) (Math.Cos(angle - rightAngle) * (pos2 / 2.0))) + pt[1].X, ((int) (Math.Sin(angle - rightAngle) * (pos2 / 2.0))) + pt[1].Y);
-                    pointArray[1] = new Point(((int) (Math.Cos(angle) * (pos1 / 2.0))) + pt[1].X, ((int) (Math.Sin(angle) * (pos1 / 2.0))) + pt[1].Y);
-                    pointArray[2] = new Point(((int) (Math.Cos(angle + rightAngle) * (pos2 / 2.0))) + pt[1].X, ((int) (Math.Sin(angle + rightAngle) * (pos2 / 2.0))) + pt[1].Y);
-                    pointArray[3] = new Point(pt[1].X - ((int) (Math.Cos(angle) * (pos1 / 2.0))), pt[1].Y - ((int) (Math.Sin(angle) * (pos1 / 2.0))));
-                    pointArray[4] = pointArray[0];
-                    this.draw.PolygonEx(pointArray, 5, shapeInfo.shapeLine.style & 0x7ff00, shapeInfo.shapeLine.foreColor, shapeInfo.shapeLine.backColor);
+                    headPoint[0] = new Point(((int) (Math.Cos(angle - rightAngle) * (pos2 / 2.0))) + pt[1].X, ((int) (Math.Sin(angle - rightAngle) * (pos2 / 2.0))) + pt[1].Y);
+                    headPoint[1] = new Point(((int) (Math.Cos(angle) * (pos1 / 2.0))) + pt[1].X, ((int) (Math.Sin(angle) * (pos1 / 2.0))) + pt[1].Y);
+                    headPoint[2] = new Point(((int) (Math.Cos(angle + rightAngle) * (pos2 / 2.0))) + pt[1].X, ((int) (Math.Sin(angle + rightAngle) * (pos2 / 2.0))) + pt[1].Y);
+                    headPoint[3] = new Point(pt[1].X - ((int) (Math.Cos(angle) * (pos1 / 2.0))), pt[1].Y - ((int) (Math.Sin(angle) * (pos1 / 2.0))));
+                    headPoint[4] = headPoint[0];
+                    this.draw.PolygonEx(headPoint, 5, shapeInfo.shapeLine.style & 0x7ff00, shapeInfo.shapeLine.foreColor, shapeInfo.shapeLine.backColor);
                     break;
 
                 case 4:
@@ -941,8 +941,8 @@ namespace JalvoRia.ExcelCreator.Xls
                 {
                     nLineWide = this.draw.ConvertValue((uint) shapeInfo.shapeLine.width / 2u);
                 }
-                Point[] pointArray = this.draw.MakePolyPoint(pt, ref nCount, false, nLineWide, false);
-                this.draw.PolygonEx(pointArray, nCount, shapeInfo.shapeFill.style, foreColor, shapeInfo.shapeFill.backColor);
+                Point[] fillPoint = this.draw.MakePolyPoint(pt, ref nCount, false, nLineWide, false);
+                this.draw.PolygonEx(fillPoint, nCount, shapeInfo.shapeFill.style, foreColor, shapeInfo.shapeFill.backColor);
             }
             if ((shapeInfo.shapeLine.style >= 0) && ((mode & 2) != 0))
             {
