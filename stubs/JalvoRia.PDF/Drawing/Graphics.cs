@@ -325,15 +325,15 @@ namespace JalvoRia.PDF.Drawing
 			Color color = pen.PenType == PenType.SolidColor ? pen.Color : BrushColor(pen.Brush);
 			if (color.A != 0)
 			{
-				XPen x = new XPen(ToXColor(color), pen.Width);
+				XPen xPen = new XPen(ToXColor(color), pen.Width);
 				if (pen.DashStyle == DashStyle.Custom)
-					x.DashPattern = Array.ConvertAll(pen.DashPattern, v => (double)v);
+					xPen.DashPattern = Array.ConvertAll(pen.DashPattern, v => (double)v);
 				else
-					x.DashStyle = (XDashStyle)(int)pen.DashStyle; // same order: Solid, Dash, Dot, DashDot, DashDotDot
-				x.DashOffset = pen.DashOffset;
-				x.LineJoin = pen.LineJoin == LineJoin.Round ? XLineJoin.Round : pen.LineJoin == LineJoin.Bevel ? XLineJoin.Bevel : XLineJoin.Miter;
-				x.LineCap = pen.StartCap == LineCap.Round ? XLineCap.Round : pen.StartCap == LineCap.Square ? XLineCap.Square : XLineCap.Flat;
-				Prepare().DrawPath(x, ToXPath(path));
+					xPen.DashStyle = (XDashStyle)(int)pen.DashStyle; // same order: Solid, Dash, Dot, DashDot, DashDotDot
+				xPen.DashOffset = pen.DashOffset;
+				xPen.LineJoin = pen.LineJoin == LineJoin.Round ? XLineJoin.Round : pen.LineJoin == LineJoin.Bevel ? XLineJoin.Bevel : XLineJoin.Miter;
+				xPen.LineCap = pen.StartCap == LineCap.Round ? XLineCap.Round : pen.StartCap == LineCap.Square ? XLineCap.Square : XLineCap.Flat;
+				Prepare().DrawPath(xPen, ToXPath(path));
 			}
 			path.Dispose();
 		}
@@ -385,28 +385,28 @@ namespace JalvoRia.PDF.Drawing
 		// A System.Drawing path as a PDFsharp path (lines and Béziers).
 		private static XGraphicsPath ToXPath(GraphicsPath path)
 		{
-			XGraphicsPath x = new XGraphicsPath();
-			x.FillMode = path.FillMode == FillMode.Winding ? XFillMode.Winding : XFillMode.Alternate;
+			XGraphicsPath xPath = new XGraphicsPath();
+			xPath.FillMode = path.FillMode == FillMode.Winding ? XFillMode.Winding : XFillMode.Alternate;
 			if (path.PointCount == 0)
-				return x;
+				return xPath;
 			PointF[] p = path.PathPoints;
 			byte[] t = path.PathTypes;
 			for (int i = 0; i < p.Length; i++)
 			{
 				int type = t[i] & 7;
 				if (type == 0)
-					x.StartFigure();
+					xPath.StartFigure();
 				else if (type == 1)
-					x.AddLine(p[i - 1].X, p[i - 1].Y, p[i].X, p[i].Y);
+					xPath.AddLine(p[i - 1].X, p[i - 1].Y, p[i].X, p[i].Y);
 				else if (type == 3 && i + 2 < p.Length)
 				{
-					x.AddBezier(p[i - 1].X, p[i - 1].Y, p[i].X, p[i].Y, p[i + 1].X, p[i + 1].Y, p[i + 2].X, p[i + 2].Y);
+					xPath.AddBezier(p[i - 1].X, p[i - 1].Y, p[i].X, p[i].Y, p[i + 1].X, p[i + 1].Y, p[i + 2].X, p[i + 2].Y);
 					i += 2;
 				}
 				if ((t[i] & 0x80) != 0)
-					x.CloseFigure();
+					xPath.CloseFigure();
 			}
-			return x;
+			return xPath;
 		}
 		#endregion
 
@@ -427,9 +427,9 @@ namespace JalvoRia.PDF.Drawing
 					dest.Size = new SizeF((float)(img.Width * upi / img.HorizontalResolution), (float)(img.Height * upi / img.VerticalResolution));
 				if (dest.Width <= 0 || dest.Height <= 0)
 					return;
-				XImage x;
+				XImage xImage;
 				if (jpeg && page.document.Resources.ImageType == ImageObject.ImageType.Jpeg)
-					x = XImage.FromStream(new MemoryStream(image.Data));
+					xImage = XImage.FromStream(new MemoryStream(image.Data));
 				else
 				{
 					Size px = img.Size;
@@ -443,10 +443,10 @@ namespace JalvoRia.PDF.Drawing
 					{
 						using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bmp))
 							g.DrawImage(img, 0, 0, px.Width, px.Height);
-						x = Encode(bmp, false, page.document.Resources.DisableTransparent);
+						xImage = Encode(bmp, false, page.document.Resources.DisableTransparent);
 					}
 				}
-				Prepare().DrawImage(x, dest.X, dest.Y, dest.Width, dest.Height);
+				Prepare().DrawImage(xImage, dest.X, dest.Y, dest.Width, dest.Height);
 			}
 		}
 
@@ -603,16 +603,16 @@ namespace JalvoRia.PDF.Drawing
 			string family = fallback ? FontResolver.FallbackFamily : FamilyOf(font);
 			XFontStyleEx style = (XFontStyleEx)(int)font.Style; // same bits: Bold, Italic, Underline, Strikeout
 			string key = family + "|" + em + "|" + style;
-			XFont x;
-			if (!fonts.TryGetValue(key, out x))
+			XFont xFont;
+			if (!fonts.TryGetValue(key, out xFont))
 			{
 				string[] whole = page.document.Resources.EmbedFonts;
 				bool embedWhole = whole != null && Array.Exists(whole, n => string.Equals(n, font.Name, StringComparison.OrdinalIgnoreCase)
 					|| string.Equals(n, font.OriginalFontName, StringComparison.OrdinalIgnoreCase));
-				fonts[key] = x = new XFont(family, em, style, new XPdfFontOptions(PdfFontEncoding.Unicode,
+				fonts[key] = xFont = new XFont(family, em, style, new XPdfFontOptions(PdfFontEncoding.Unicode,
 					embedWhole ? PdfFontEmbedding.EmbedCompleteFontFile : PdfFontEmbedding.TryComputeSubset));
 			}
-			return x;
+			return xFont;
 		}
 		#endregion
 	}
