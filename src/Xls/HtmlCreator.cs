@@ -655,7 +655,7 @@ namespace JalvoRia.ExcelCreator.Xls
 					if (result.Count == 0)
 					{
 						WebPagesAttribute jsonObject = new WebPagesAttribute();
-						jsonObject.PaperSize = new SizeF((float)viewData.paperWidth, (float)viewData.paperHeight);
+						jsonObject.PaperSize = new SizeF(viewData.paperWidth, viewData.paperHeight);
 						jsonObject.PaperName = viewData.paperName;
 						jsonObject.Orientation = viewData.orientation;
 
@@ -1865,7 +1865,7 @@ namespace JalvoRia.ExcelCreator.Xls
                         if (formatAttr.dgLeft > 0)
                         {
                             bool writeLeft = true;
-                            if (beforeFormatOn && ((CellAttrInfo)beforeFormat).dgRight == formatAttr.dgLeft)
+                            if (beforeFormatOn && beforeFormat.dgRight == formatAttr.dgLeft)
                             {
                                 writeLeft = false;
                             }
