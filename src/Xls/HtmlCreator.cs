@@ -580,8 +580,7 @@ namespace JalvoRia.ExcelCreator.Xls
             view.SetDpi(96, 96);
             view.Document = document;
 
-            int sheetCount = 0;
-            sheetCount = document.SetViewData(xlsCore, true, sheetOffset);
+            int sheetCount = document.SetViewData(xlsCore, true, sheetOffset);
 
             document.Close();
 
@@ -614,8 +613,7 @@ namespace JalvoRia.ExcelCreator.Xls
                 }
                 else
                 {
-                    string retHtmlTable = CreateTable(name, document.ViewData[i]);
-                    result.Add(retHtmlTable);
+                    result.Add(CreateTable(name, document.ViewData[i]));
                 }
             }
             return result;
@@ -676,8 +674,7 @@ namespace JalvoRia.ExcelCreator.Xls
             }
             else
             {
-                string retHtmlTable = CreateTable(name, viewData);
-				result.Add(retHtmlTable);
+                result.Add(CreateTable(name, viewData));
 			}
 			return result;
 		}
@@ -1659,7 +1656,7 @@ namespace JalvoRia.ExcelCreator.Xls
 
         private void WriteDataValidation(TableCreator tableCreator, ViewData viewData, Rectangle pageRect)
         {
-            if (viewData.dataValidations == null == true)
+            if (viewData.dataValidations == null)
             {
                 return;
             }
