@@ -773,10 +773,10 @@ namespace JalvoRia.ExcelCreator.Xls
                                                     , getFontSize(textInfo[i].fontPoint * viewData.scale / 100, tableScale)
                                                     , null, textInfo[i].fontName);
 
-                                int ulineboundary = 0;
+                                int textDecoration = 0;
                                 if (textInfo[i].fontULine != 0)
                                 {
-                                    ulineboundary = 1;
+                                    textDecoration = 1;
                                 }
 
                                 int fontStyle = textInfo[i].fontStyle;
@@ -790,9 +790,9 @@ namespace JalvoRia.ExcelCreator.Xls
                                 }
                                 if (fontStyle >= 4 && fontStyle <= 7)
                                 {
-                                    ulineboundary += 2;
+                                    textDecoration += 2;
                                 }
-                                switch (ulineboundary)
+                                switch (textDecoration)
                                 {
                                     case 1:
                                         tableCreator.AddStyleSheet(".underline", "text-decoration", "underline");
@@ -1237,10 +1237,10 @@ namespace JalvoRia.ExcelCreator.Xls
                                         , getFontSize(fontInfo.fontPoint * viewData.scale / 100, tableScale)
                                         , null, fontInfo.fontName);
 
-                    int ulineboundary = 0;
+                    int textDecoration = 0;
                     if (fontInfo.fontULine != 0)
                     {
-                        ulineboundary = 1;
+                        textDecoration = 1;
                     }
 
                     int fontStyle = fontInfo.fontStyle;
@@ -1254,9 +1254,9 @@ namespace JalvoRia.ExcelCreator.Xls
                     }
                     if (fontStyle >= 4 && fontStyle <= 7)
                     {
-                        ulineboundary += 2;
+                        textDecoration += 2;
                     }
-                    switch (ulineboundary)
+                    switch (textDecoration)
                     {
                         case 1:
                             tableCreator.AddStyleSheet(".underline", "text-decoration", "underline");
@@ -2087,13 +2087,13 @@ namespace JalvoRia.ExcelCreator.Xls
                                             , fontStyle, getFontVariant(), fontWeight
                                             , fontSize, null, fontName);
 
-                        int ulineboundary = 0;
+                        int textDecoration = 0;
                         tableCreator.DeleteClass(SelectMethod.StandardWrite, TableZone.Body, 0, x, y, "underline", true);
                         tableCreator.DeleteClass(SelectMethod.StandardWrite, TableZone.Body, 0, x, y, "line-through", true);
                         tableCreator.DeleteClass(SelectMethod.StandardWrite, TableZone.Body, 0, x, y, "under-through", true);
                         if (format.u > 0)
                         {
-                            ulineboundary = 1;
+                            textDecoration = 1;
                         }
                         else if (format.u < 0)
                         {
@@ -2101,18 +2101,18 @@ namespace JalvoRia.ExcelCreator.Xls
                             {
                                 if (fontInfo.fontULine != 0)
                                 {
-                                    ulineboundary = 1;
+                                    textDecoration = 1;
                                 }
                             }
                             else if (viewData.defFontULine != 0)
                             {
-                                ulineboundary = 1;
+                                textDecoration = 1;
                             }
                         }
 
                         if (format.strike > 0)
                         {
-                            ulineboundary += 2;
+                            textDecoration += 2;
                         }
                         else if (format.strike < 0)
                         {
@@ -2135,11 +2135,11 @@ namespace JalvoRia.ExcelCreator.Xls
                             }
                             if (style >= 4 && style <= 7)
                             {
-                                ulineboundary += 2;
+                                textDecoration += 2;
                             }
                         }
 
-                        switch (ulineboundary)
+                        switch (textDecoration)
                         {
                             case 1:
                                 tableCreator.AddStyleSheet(".underline", "text-decoration", "underline");
