@@ -1040,8 +1040,8 @@ namespace JalvoRia.ExcelCreator.Xls
             }
 
             CellAttrInfo attr = new CellAttrInfo();
-            CellAttrInfo gbefAttr = new CellAttrInfo();
-            bool gbefAttrOn = false;
+            CellAttrInfo beforeAttr = new CellAttrInfo();
+            bool beforeAttrOn = false;
             int cellNumber = viewData.cellData.Count;
             patterns = new Dictionary<string, string>();
             //セルのシート上の範囲を保存する(ページの位置に移した後も、ハイパーリンクはシートの位置で探す)
@@ -1146,15 +1146,15 @@ namespace JalvoRia.ExcelCreator.Xls
                 if (attr.dgLeft > 0)
                 {
                     bool writeLeft = true;
-                    if (gbefAttrOn)
+                    if (beforeAttrOn)
                     {
-                        CellData gbefCellData = viewData.cellData[i - 1];
-                        if(cellData.start.Y == gbefCellData.start.Y &&
-                            cellData.start.Height == gbefCellData.start.Height &&
-                            cellData.start.X - 1 == gbefCellData.start.Width &&
-                            viewData.cellWidth[gbefCellData.start.X + pageRect.X] != 0)
+                        CellData beforeCellData = viewData.cellData[i - 1];
+                        if(cellData.start.Y == beforeCellData.start.Y &&
+                            cellData.start.Height == beforeCellData.start.Height &&
+                            cellData.start.X - 1 == beforeCellData.start.Width &&
+                            viewData.cellWidth[beforeCellData.start.X + pageRect.X] != 0)
                         {
-                            if (gbefAttr.dgRight == attr.dgLeft)
+                            if (beforeAttr.dgRight == attr.dgLeft)
                             {
                                 writeLeft = false;
                             }
@@ -1170,8 +1170,8 @@ namespace JalvoRia.ExcelCreator.Xls
                     tableCreator.SetBorderRight(SelectMethod.StandardWrite, TableZone.Body, 0, cellData.start.X, cellData.start.Y, getBorderWeight(attr.dgRight), GetColorString(attr.icvRight), getBorderStyle(attr.dgRight));
                 }
 
-                gbefAttr = attr;
-                gbefAttrOn = true;
+                beforeAttr = attr;
+                beforeAttrOn = true;
 
                 FontInfo fontInfo = viewData.fontInfo[attr.ifnt];
 
