@@ -1454,7 +1454,7 @@ namespace JalvoRia.ExcelCreator.Xls
                     rect.Width = pageRect.X;
                 if (rect.Height < pageRect.Y)
                     rect.Height = pageRect.Y;
-                int count;
+                int index;
                 Rectangle rectOffset = new Rectangle();
 
                 //結合セルの一番左上から出力する
@@ -1512,30 +1512,30 @@ namespace JalvoRia.ExcelCreator.Xls
 
                 if (rect.X < rect.Width)
                 {
-                    for (count = rect.X; count < rect.Width; count++)
+                    for (index = rect.X; index < rect.Width; index++)
                     {
-                        rectOffset.Width += viewData.cellWidth[count];
+                        rectOffset.Width += viewData.cellWidth[index];
                     }
                 }
                 else
                 {
-                    for (count = rect.Width; count < rect.X; count++)
+                    for (index = rect.Width; index < rect.X; index++)
                     {
-                        rectOffset.Width -= viewData.cellWidth[count];
+                        rectOffset.Width -= viewData.cellWidth[index];
                     }
                 }
                 if (rect.Y < rect.Height)
                 {
-                    for (count = rect.Y; count < rect.Height; count++)
+                    for (index = rect.Y; index < rect.Height; index++)
                     {
-                        rectOffset.Height += viewData.cellHeight[count];
+                        rectOffset.Height += viewData.cellHeight[index];
                     }
                 }
                 else
                 {
-                    for (count = rect.Height; count < rect.Y; count++)
+                    for (index = rect.Height; index < rect.Y; index++)
                     {
-                        rectOffset.Height -= viewData.cellHeight[count];
+                        rectOffset.Height -= viewData.cellHeight[index];
                     }
                 }
 
