@@ -1616,30 +1616,30 @@ namespace JalvoRia.ExcelCreator.Xls
             MemoryStream ms = new MemoryStream(imageBinary);
             Image image = Image.FromStream(ms);
 
-            string outputValue = "image/jpeg";
+            string mimeType = "image/jpeg";
             if (image.RawFormat.Equals(System.Drawing.Imaging.ImageFormat.Gif))
             {
-                outputValue = "image/gif";
+                mimeType = "image/gif";
             }
             else if (image.RawFormat.Equals(System.Drawing.Imaging.ImageFormat.Jpeg))
             {
-                outputValue = "image/jpeg";
+                mimeType = "image/jpeg";
             }
             else if (image.RawFormat.Equals(System.Drawing.Imaging.ImageFormat.Bmp))
             {
-                outputValue = "image/bmp";
+                mimeType = "image/bmp";
             }
             else if (image.RawFormat.Equals(System.Drawing.Imaging.ImageFormat.Png))
             {
-                outputValue = "image/png";
+                mimeType = "image/png";
             }
             else if (image.RawFormat.Equals(System.Drawing.Imaging.ImageFormat.Emf))
             {
-                outputValue = "image/x-emf";
+                mimeType = "image/x-emf";
             }
             else if (image.RawFormat.Equals(System.Drawing.Imaging.ImageFormat.Wmf))
             {
-                outputValue = "image/x-wmf";
+                mimeType = "image/x-wmf";
             }
 
             if (image != null)
@@ -1651,7 +1651,7 @@ namespace JalvoRia.ExcelCreator.Xls
             ms.Dispose();
             image = null;
 
-            return outputValue;
+            return mimeType;
         }
 
         private void WriteDataValidation(TableCreator tableCreator, ViewData viewData, Rectangle pageRect)
@@ -2296,13 +2296,13 @@ namespace JalvoRia.ExcelCreator.Xls
             List<List<object>> rows = new List<List<object>>(pageRect.Height - pageRect.Y + 1);
             for (int y = 0; y < rows.Capacity; y++)
             {
-                List<object> col = new List<object>(width);
-                for (int x = 0; x < col.Capacity; x++)
+                List<object> row = new List<object>(width);
+                for (int x = 0; x < row.Capacity; x++)
                 {
-                    col.Add("");
+                    row.Add("");
                 }
 
-                rows.Add(col);
+                rows.Add(row);
             }
 
             int cellNumber = viewData.cellData.Count;
@@ -2436,8 +2436,8 @@ namespace JalvoRia.ExcelCreator.Xls
 
         private string GetDefinedColorString(int color)
         {
-            int retVal = document.GetPalette(color).ToArgb() & 0x00ffffff;
-            return "#" + retVal.ToString("X6");
+            int rgb = document.GetPalette(color).ToArgb() & 0x00ffffff;
+            return "#" + rgb.ToString("X6");
         }
 
         private string getBorderWeight(short style)
@@ -2627,17 +2627,17 @@ namespace JalvoRia.ExcelCreator.Xls
             }
 
             //区分ごとの色を取得
-            String[] formatss = fmt.Split(';');
-            if (formatss.Length >= 3)
+            String[] sections = fmt.Split(';');
+            if (sections.Length >= 3)
             {
-                zero = Format.GetFormatColor(formatss[2]);
+                zero = Format.GetFormatColor(sections[2]);
             }
-            if (formatss.Length >= 2)
+            if (sections.Length >= 2)
             {
-                minus = Format.GetFormatColor(formatss[1]);
+                minus = Format.GetFormatColor(sections[1]);
             }
-            plus = Format.GetFormatColor(formatss[0]);
-            String retFmt = formatss[0];
+            plus = Format.GetFormatColor(sections[0]);
+            String retFmt = sections[0];
 
             if (retFmt.Contains(";"))
             {
