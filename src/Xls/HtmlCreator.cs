@@ -2541,7 +2541,7 @@ namespace JalvoRia.ExcelCreator.Xls
         {
             switch (textAlign)
             {
-                case 0:     //標準設定
+                case (int)Halign.hlcGeneral:     //標準設定
                     if (type <= 1)
                     { //テキスト型 ⇒ 左寄せ
                         return TextAlign.Left;
@@ -2550,19 +2550,19 @@ namespace JalvoRia.ExcelCreator.Xls
                     { //その他 ⇒ 右寄せ
                         return TextAlign.Right;
                     }
-                case 1:     //左詰め
+                case (int)Halign.hlcLeft:     //左詰め
                     return TextAlign.Left;
-                case 2:     //中央
+                case (int)Halign.hlcCenter:     //中央
                     return TextAlign.Center;
-                case 3:     //右寄せ
+                case (int)Halign.hlcRight:     //右寄せ
                     return TextAlign.Right;
-                case 4:     //繰り返し
+                case (int)Halign.hlcFill:     //繰り返し
                     return TextAlign.Left;
-                case 5:     //両端揃え
+                case (int)Halign.hlcJustify:     //両端揃え
                     return TextAlign.Center;
-                case 6:     //選択範囲内で中央
+                case (int)Halign.hlcCenterContinuous:     //選択範囲内で中央
                     return TextAlign.Center;
-                case 7:     //均等割り付け
+                case (int)Halign.hlcDistributed:     //均等割り付け
                     return TextAlign.Justify;
             }
             return TextAlign.Left;
@@ -2572,15 +2572,15 @@ namespace JalvoRia.ExcelCreator.Xls
         {
             switch (verticalAlign)
             {
-                case 0:        //上詰め
+                case (int)Valign.vlcTop:        //上詰め
                     return VerticalAlign.Top;
-                case 1:        //中央
+                case (int)Valign.vlcCenter:        //中央
                     return VerticalAlign.Middle;
-                case 2:        //下詰め
+                case (int)Valign.vlcBottom:        //下詰め
                     return VerticalAlign.Bottom;
-                case 3:        //両端揃え
+                case (int)Valign.vlcJustify:        //両端揃え
                     return VerticalAlign.Middle;
-                case 4:        //均等割り付け
+                case (int)Valign.vlcDistributed:        //均等割り付け
                     return VerticalAlign.Middle;
             }
             return VerticalAlign.Middle;
