@@ -580,8 +580,7 @@ namespace JalvoRia.ExcelCreator.Xls
             view.SetDpi(96, 96);
             view.Document = document;
 
-            int sheetCount = 0;
-            sheetCount = document.SetViewData(xlsCore, true, sheetOffset);
+            int sheetCount = document.SetViewData(xlsCore, true, sheetOffset);
 
             document.Close();
 
@@ -614,8 +613,7 @@ namespace JalvoRia.ExcelCreator.Xls
                 }
                 else
                 {
-                    string retHtmlTable = CreateTable(name, document.ViewData[i]);
-                    result.Add(retHtmlTable);
+                    result.Add(CreateTable(name, document.ViewData[i]));
                 }
             }
             return result;
@@ -655,7 +653,7 @@ namespace JalvoRia.ExcelCreator.Xls
 					if (result.Count == 0)
 					{
 						WebPagesAttribute jsonObject = new WebPagesAttribute();
-						jsonObject.PaperSize = new SizeF((float)viewData.paperWidth, (float)viewData.paperHeight);
+						jsonObject.PaperSize = new SizeF(viewData.paperWidth, viewData.paperHeight);
 						jsonObject.PaperName = viewData.paperName;
 						jsonObject.Orientation = viewData.orientation;
 
@@ -676,8 +674,7 @@ namespace JalvoRia.ExcelCreator.Xls
             }
             else
             {
-                string retHtmlTable = CreateTable(name, viewData);
-				result.Add(retHtmlTable);
+                result.Add(CreateTable(name, viewData));
 			}
 			return result;
 		}
@@ -776,10 +773,10 @@ namespace JalvoRia.ExcelCreator.Xls
                                                     , getFontSize(textInfo[i].fontPoint * viewData.scale / 100, tableScale)
                                                     , null, textInfo[i].fontName);
 
-                                int ulineboundary = 0;
+                                int textDecoration = 0;
                                 if (textInfo[i].fontULine != 0)
                                 {
-                                    ulineboundary = 1;
+                                    textDecoration = 1;
                                 }
 
                                 int fontStyle = textInfo[i].fontStyle;
@@ -793,9 +790,9 @@ namespace JalvoRia.ExcelCreator.Xls
                                 }
                                 if (fontStyle >= 4 && fontStyle <= 7)
                                 {
-                                    ulineboundary += 2;
+                                    textDecoration += 2;
                                 }
-                                switch (ulineboundary)
+                                switch (textDecoration)
                                 {
                                     case 1:
                                         tableCreator.AddStyleSheet(".underline", "text-decoration", "underline");
@@ -1043,8 +1040,8 @@ namespace JalvoRia.ExcelCreator.Xls
             }
 
             CellAttrInfo attr = new CellAttrInfo();
-            CellAttrInfo gbefAttr = new CellAttrInfo();
-            bool gbefAttrOn = false;
+            CellAttrInfo beforeAttr = new CellAttrInfo();
+            bool beforeAttrOn = false;
             int cellNumber = viewData.cellData.Count;
             patterns = new Dictionary<string, string>();
             //セルのシート上の範囲を保存する(ページの位置に移した後も、ハイパーリンクはシートの位置で探す)
@@ -1149,15 +1146,15 @@ namespace JalvoRia.ExcelCreator.Xls
                 if (attr.dgLeft > 0)
                 {
                     bool writeLeft = true;
-                    if (gbefAttrOn)
+                    if (beforeAttrOn)
                     {
-                        CellData gbefCellData = viewData.cellData[i - 1];
-                        if(cellData.start.Y == gbefCellData.start.Y &&
-                            cellData.start.Height == gbefCellData.start.Height &&
-                            cellData.start.X - 1 == gbefCellData.start.Width &&
-                            viewData.cellWidth[gbefCellData.start.X + pageRect.X] != 0)
+                        CellData beforeCellData = viewData.cellData[i - 1];
+                        if(cellData.start.Y == beforeCellData.start.Y &&
+                            cellData.start.Height == beforeCellData.start.Height &&
+                            cellData.start.X - 1 == beforeCellData.start.Width &&
+                            viewData.cellWidth[beforeCellData.start.X + pageRect.X] != 0)
                         {
-                            if (gbefAttr.dgRight == attr.dgLeft)
+                            if (beforeAttr.dgRight == attr.dgLeft)
                             {
                                 writeLeft = false;
                             }
@@ -1173,8 +1170,8 @@ namespace JalvoRia.ExcelCreator.Xls
                     tableCreator.SetBorderRight(SelectMethod.StandardWrite, TableZone.Body, 0, cellData.start.X, cellData.start.Y, getBorderWeight(attr.dgRight), GetColorString(attr.icvRight), getBorderStyle(attr.dgRight));
                 }
 
-                gbefAttr = attr;
-                gbefAttrOn = true;
+                beforeAttr = attr;
+                beforeAttrOn = true;
 
                 FontInfo fontInfo = viewData.fontInfo[attr.ifnt];
 
@@ -1240,10 +1237,10 @@ namespace JalvoRia.ExcelCreator.Xls
                                         , getFontSize(fontInfo.fontPoint * viewData.scale / 100, tableScale)
                                         , null, fontInfo.fontName);
 
-                    int ulineboundary = 0;
+                    int textDecoration = 0;
                     if (fontInfo.fontULine != 0)
                     {
-                        ulineboundary = 1;
+                        textDecoration = 1;
                     }
 
                     int fontStyle = fontInfo.fontStyle;
@@ -1257,9 +1254,9 @@ namespace JalvoRia.ExcelCreator.Xls
                     }
                     if (fontStyle >= 4 && fontStyle <= 7)
                     {
-                        ulineboundary += 2;
+                        textDecoration += 2;
                     }
-                    switch (ulineboundary)
+                    switch (textDecoration)
                     {
                         case 1:
                             tableCreator.AddStyleSheet(".underline", "text-decoration", "underline");
@@ -1457,7 +1454,7 @@ namespace JalvoRia.ExcelCreator.Xls
                     rect.Width = pageRect.X;
                 if (rect.Height < pageRect.Y)
                     rect.Height = pageRect.Y;
-                int count;
+                int index;
                 Rectangle rectOffset = new Rectangle();
 
                 //結合セルの一番左上から出力する
@@ -1515,30 +1512,30 @@ namespace JalvoRia.ExcelCreator.Xls
 
                 if (rect.X < rect.Width)
                 {
-                    for (count = rect.X; count < rect.Width; count++)
+                    for (index = rect.X; index < rect.Width; index++)
                     {
-                        rectOffset.Width += viewData.cellWidth[count];
+                        rectOffset.Width += viewData.cellWidth[index];
                     }
                 }
                 else
                 {
-                    for (count = rect.Width; count < rect.X; count++)
+                    for (index = rect.Width; index < rect.X; index++)
                     {
-                        rectOffset.Width -= viewData.cellWidth[count];
+                        rectOffset.Width -= viewData.cellWidth[index];
                     }
                 }
                 if (rect.Y < rect.Height)
                 {
-                    for (count = rect.Y; count < rect.Height; count++)
+                    for (index = rect.Y; index < rect.Height; index++)
                     {
-                        rectOffset.Height += viewData.cellHeight[count];
+                        rectOffset.Height += viewData.cellHeight[index];
                     }
                 }
                 else
                 {
-                    for (count = rect.Height; count < rect.Y; count++)
+                    for (index = rect.Height; index < rect.Y; index++)
                     {
-                        rectOffset.Height -= viewData.cellHeight[count];
+                        rectOffset.Height -= viewData.cellHeight[index];
                     }
                 }
 
@@ -1619,30 +1616,30 @@ namespace JalvoRia.ExcelCreator.Xls
             MemoryStream ms = new MemoryStream(imageBinary);
             Image image = Image.FromStream(ms);
 
-            string outputValue = "image/jpeg";
+            string mimeType = "image/jpeg";
             if (image.RawFormat.Equals(System.Drawing.Imaging.ImageFormat.Gif))
             {
-                outputValue = "image/gif";
+                mimeType = "image/gif";
             }
             else if (image.RawFormat.Equals(System.Drawing.Imaging.ImageFormat.Jpeg))
             {
-                outputValue = "image/jpeg";
+                mimeType = "image/jpeg";
             }
             else if (image.RawFormat.Equals(System.Drawing.Imaging.ImageFormat.Bmp))
             {
-                outputValue = "image/bmp";
+                mimeType = "image/bmp";
             }
             else if (image.RawFormat.Equals(System.Drawing.Imaging.ImageFormat.Png))
             {
-                outputValue = "image/png";
+                mimeType = "image/png";
             }
             else if (image.RawFormat.Equals(System.Drawing.Imaging.ImageFormat.Emf))
             {
-                outputValue = "image/x-emf";
+                mimeType = "image/x-emf";
             }
             else if (image.RawFormat.Equals(System.Drawing.Imaging.ImageFormat.Wmf))
             {
-                outputValue = "image/x-wmf";
+                mimeType = "image/x-wmf";
             }
 
             if (image != null)
@@ -1654,12 +1651,12 @@ namespace JalvoRia.ExcelCreator.Xls
             ms.Dispose();
             image = null;
 
-            return outputValue;
+            return mimeType;
         }
 
         private void WriteDataValidation(TableCreator tableCreator, ViewData viewData, Rectangle pageRect)
         {
-            if (viewData.dataValidations == null == true)
+            if (viewData.dataValidations == null)
             {
                 return;
             }
@@ -1865,7 +1862,7 @@ namespace JalvoRia.ExcelCreator.Xls
                         if (formatAttr.dgLeft > 0)
                         {
                             bool writeLeft = true;
-                            if (beforeFormatOn && ((CellAttrInfo)beforeFormat).dgRight == formatAttr.dgLeft)
+                            if (beforeFormatOn && beforeFormat.dgRight == formatAttr.dgLeft)
                             {
                                 writeLeft = false;
                             }
@@ -2090,13 +2087,13 @@ namespace JalvoRia.ExcelCreator.Xls
                                             , fontStyle, getFontVariant(), fontWeight
                                             , fontSize, null, fontName);
 
-                        int ulineboundary = 0;
+                        int textDecoration = 0;
                         tableCreator.DeleteClass(SelectMethod.StandardWrite, TableZone.Body, 0, x, y, "underline", true);
                         tableCreator.DeleteClass(SelectMethod.StandardWrite, TableZone.Body, 0, x, y, "line-through", true);
                         tableCreator.DeleteClass(SelectMethod.StandardWrite, TableZone.Body, 0, x, y, "under-through", true);
                         if (format.u > 0)
                         {
-                            ulineboundary = 1;
+                            textDecoration = 1;
                         }
                         else if (format.u < 0)
                         {
@@ -2104,18 +2101,18 @@ namespace JalvoRia.ExcelCreator.Xls
                             {
                                 if (fontInfo.fontULine != 0)
                                 {
-                                    ulineboundary = 1;
+                                    textDecoration = 1;
                                 }
                             }
                             else if (viewData.defFontULine != 0)
                             {
-                                ulineboundary = 1;
+                                textDecoration = 1;
                             }
                         }
 
                         if (format.strike > 0)
                         {
-                            ulineboundary += 2;
+                            textDecoration += 2;
                         }
                         else if (format.strike < 0)
                         {
@@ -2138,11 +2135,11 @@ namespace JalvoRia.ExcelCreator.Xls
                             }
                             if (style >= 4 && style <= 7)
                             {
-                                ulineboundary += 2;
+                                textDecoration += 2;
                             }
                         }
 
-                        switch (ulineboundary)
+                        switch (textDecoration)
                         {
                             case 1:
                                 tableCreator.AddStyleSheet(".underline", "text-decoration", "underline");
@@ -2299,13 +2296,13 @@ namespace JalvoRia.ExcelCreator.Xls
             List<List<object>> rows = new List<List<object>>(pageRect.Height - pageRect.Y + 1);
             for (int y = 0; y < rows.Capacity; y++)
             {
-                List<object> col = new List<object>(width);
-                for (int x = 0; x < col.Capacity; x++)
+                List<object> row = new List<object>(width);
+                for (int x = 0; x < row.Capacity; x++)
                 {
-                    col.Add("");
+                    row.Add("");
                 }
 
-                rows.Add(col);
+                rows.Add(row);
             }
 
             int cellNumber = viewData.cellData.Count;
@@ -2439,8 +2436,8 @@ namespace JalvoRia.ExcelCreator.Xls
 
         private string GetDefinedColorString(int color)
         {
-            int retVal = document.GetPalette(color).ToArgb() & 0x00ffffff;
-            return "#" + retVal.ToString("X6");
+            int rgb = document.GetPalette(color).ToArgb() & 0x00ffffff;
+            return "#" + rgb.ToString("X6");
         }
 
         private string getBorderWeight(short style)
@@ -2544,7 +2541,7 @@ namespace JalvoRia.ExcelCreator.Xls
         {
             switch (textAlign)
             {
-                case 0:     //標準設定
+                case (int)Halign.hlcGeneral:     //標準設定
                     if (type <= 1)
                     { //テキスト型 ⇒ 左寄せ
                         return TextAlign.Left;
@@ -2553,19 +2550,19 @@ namespace JalvoRia.ExcelCreator.Xls
                     { //その他 ⇒ 右寄せ
                         return TextAlign.Right;
                     }
-                case 1:     //左詰め
+                case (int)Halign.hlcLeft:     //左詰め
                     return TextAlign.Left;
-                case 2:     //中央
+                case (int)Halign.hlcCenter:     //中央
                     return TextAlign.Center;
-                case 3:     //右寄せ
+                case (int)Halign.hlcRight:     //右寄せ
                     return TextAlign.Right;
-                case 4:     //繰り返し
+                case (int)Halign.hlcFill:     //繰り返し
                     return TextAlign.Left;
-                case 5:     //両端揃え
+                case (int)Halign.hlcJustify:     //両端揃え
                     return TextAlign.Center;
-                case 6:     //選択範囲内で中央
+                case (int)Halign.hlcCenterContinuous:     //選択範囲内で中央
                     return TextAlign.Center;
-                case 7:     //均等割り付け
+                case (int)Halign.hlcDistributed:     //均等割り付け
                     return TextAlign.Justify;
             }
             return TextAlign.Left;
@@ -2575,15 +2572,15 @@ namespace JalvoRia.ExcelCreator.Xls
         {
             switch (verticalAlign)
             {
-                case 0:        //上詰め
+                case (int)Valign.vlcTop:        //上詰め
                     return VerticalAlign.Top;
-                case 1:        //中央
+                case (int)Valign.vlcCenter:        //中央
                     return VerticalAlign.Middle;
-                case 2:        //下詰め
+                case (int)Valign.vlcBottom:        //下詰め
                     return VerticalAlign.Bottom;
-                case 3:        //両端揃え
+                case (int)Valign.vlcJustify:        //両端揃え
                     return VerticalAlign.Middle;
-                case 4:        //均等割り付け
+                case (int)Valign.vlcDistributed:        //均等割り付け
                     return VerticalAlign.Middle;
             }
             return VerticalAlign.Middle;
@@ -2630,17 +2627,17 @@ namespace JalvoRia.ExcelCreator.Xls
             }
 
             //区分ごとの色を取得
-            String[] formatss = fmt.Split(';');
-            if (formatss.Length >= 3)
+            String[] sections = fmt.Split(';');
+            if (sections.Length >= 3)
             {
-                zero = Format.GetFormatColor(formatss[2]);
+                zero = Format.GetFormatColor(sections[2]);
             }
-            if (formatss.Length >= 2)
+            if (sections.Length >= 2)
             {
-                minus = Format.GetFormatColor(formatss[1]);
+                minus = Format.GetFormatColor(sections[1]);
             }
-            plus = Format.GetFormatColor(formatss[0]);
-            String retFmt = formatss[0];
+            plus = Format.GetFormatColor(sections[0]);
+            String retFmt = sections[0];
 
             if (retFmt.Contains(";"))
             {
