@@ -3504,11 +3504,11 @@ namespace JalvoRia.ExcelCreator.Xls {
 				}
 				else
 				{
-					GraphicsPath aGheco = new GraphicsPath();
-					aGheco.AddPolygon(pt);
+					GraphicsPath path = new GraphicsPath();
+					path.AddPolygon(pt);
 
 					Region rgnOld = graphics.Graphics.Clip;
-					Region rgnTable = new Region(aGheco);
+					Region rgnTable = new Region(path);
 
 					rgnTable.Intersect(rgnOld);
 					graphics.SetClip(rgnTable, CombineMode.Replace);
@@ -3995,11 +3995,11 @@ namespace JalvoRia.ExcelCreator.Xls {
 			int green2 = color2.G;
 			int blue2 = color2.B;
 
-			GraphicsPath aGheco = new GraphicsPath();
-			aGheco.AddPolygon(pto);
+			GraphicsPath path = new GraphicsPath();
+			path.AddPolygon(pto);
 
 			Region rgnOld = graphics.Graphics.Clip;
-			Region rgnTable = new Region(aGheco);
+			Region rgnTable = new Region(path);
 
 			rgnTable.Intersect(rgnOld);
 			graphics.SetClip(rgnTable, CombineMode.Replace);
