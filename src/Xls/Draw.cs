@@ -3198,16 +3198,16 @@ namespace JalvoRia.ExcelCreator.Xls {
 								point[1] = pt[i];
 								point[2] = pt[i + 1];
 								wPtr = 3;
-								Point[] point2 = MakePolyPoint(point, ref wPtr, true, gaipl, false);
+								Point[] offsetPts = MakePolyPoint(point, ref wPtr, true, gaipl, false);
 								if (wPtr == 3)
 								{
-									gpPoint[1] = point2[1];
+									gpPoint[1] = offsetPts[1];
 
 									wPtr = 3;
-									point2 = MakePolyPoint(point, ref wPtr, false, gaip, false);
+									offsetPts = MakePolyPoint(point, ref wPtr, false, gaip, false);
 									if (wPtr == 3)
 									{
-										gpPoint[0] = point2[1];
+										gpPoint[0] = offsetPts[1];
 										gapMake = true;
 									}
 								}
@@ -3225,44 +3225,44 @@ namespace JalvoRia.ExcelCreator.Xls {
 						gapMake = false;
 						if ((((style & 0x3F00u) >> 8) != 0 || gaip > 1) && isLast)
 						{
-							bool flag = false;
+							bool hasJoint = false;
 							if (i == cnt - 2) {
 								if ((cnt > 2) && (pt[0].X == pt[cnt - 1].X && pt[0].Y == pt[cnt - 1].Y))
 								{
 									point[0] = pt[i];
 									point[1] = pt[i + 1];
 									point[2] = pt[1];
-									flag = true;
+									hasJoint = true;
 								}
 							} else {
 								point[0] = pt[i];
 								point[1] = pt[i + 1];
 								point[2] = pt[i + 2];
-								flag = true;
+								hasJoint = true;
 							}
 
-							if (flag)
+							if (hasJoint)
 							{
 								// 射影設定
-								Point[] point2 = new Point[2];
+								Point[] cornerPts = new Point[2];
 								wPtr = 3;
-								Point[] point3 = MakePolyPoint(point, ref wPtr, true, gaipl, false);
+								Point[] offsetPts = MakePolyPoint(point, ref wPtr, true, gaipl, false);
 								if (wPtr == 3)
 								{
-									point2[1] = gpPoint[2] = point3[1];
+									cornerPts[1] = gpPoint[2] = offsetPts[1];
 
 									wPtr = 3;
-									point3 = MakePolyPoint(point, ref wPtr, false, gaip, false);
+									offsetPts = MakePolyPoint(point, ref wPtr, false, gaip, false);
 									if (wPtr == 3)
 									{
-										point2[0] = gpPoint[3] = point3[1];
+										cornerPts[0] = gpPoint[3] = offsetPts[1];
 
 										gpPoint[4] = gpPoint[0];
 										graphics.DrawPolygon(pen, gpPoint);
 										graphics.FillPolygon(sBrush, gpPoint, FillMode.Winding);
 
-										gpPoint[0] = point2[0];
-										gpPoint[1] = point2[1];
+										gpPoint[0] = cornerPts[0];
+										gpPoint[1] = cornerPts[1];
 										gapMake = bOrder = true;
 									}
 								}
