@@ -635,8 +635,8 @@ namespace JalvoRia.ExcelCreator.Xls {
 						if (text.Length <= tSpase + 2) {
 							continue;
 						}
-						UVSString str1 = text.Substring(0, tSpase);
-						UVSString str2 = text.Substring(tSpase + 2);
+						UVSString before = text.Substring(0, tSpase);
+						UVSString after = text.Substring(tSpase + 2);
 						uint fillChar = text[tSpase + 1];
 						if (fillChar == 4) {
 							fillChar = 32;
@@ -654,17 +654,17 @@ namespace JalvoRia.ExcelCreator.Xls {
 						if (fillCount <= 0) {
 							continue;
 						}
-						UVSString str = str1.Clone();
+						UVSString filled = before.Clone();
 						for (int i2 = 0; i2 < fillCount; i2++) {
-							str += (int)fillChar;
+							filled += (int)fillChar;
 						}
-						textInfo[0].text = str.ToString();
+						textInfo[0].text = filled.ToString();
 						alcH = 1;
 						TextOut(textInfo, 1, org, rc, alcO97, alcV, alcK, alcH, fSFit, sIdnt, clip, angle, isComp);
-						if (str2.Length == 0) {
+						if (after.Length == 0) {
 							return;
 						}
-						text.Value = textInfo[0].text = str2.ToString();
+						text.Value = textInfo[0].text = after.ToString();
 						tSpase = -1;
 						len2 = 0;
 						info = 0;
@@ -1645,13 +1645,13 @@ namespace JalvoRia.ExcelCreator.Xls {
 							if (fontstrike != 0) {
 								double rad = Math.Atan((double)(basePt[1].Y - basePt[0].Y) / (double)(basePt[1].X - basePt[0].X)) + Math.PI / 2;
 
-								Point[] pts2 = new Point[2];
-								pts2[0].X = basePt[0].X - (int)(Math.Cos(rad) * lnSizeH[nCount] * wh_percent / 1000.0 / 2.0);
-								pts2[0].Y = basePt[0].Y - (int)(Math.Sin(rad) * lnSizeH[nCount] * wh_percent / 1000.0 / 2.0);
-								pts2[1].X = basePt[1].X - (int)(Math.Cos(rad) * lnSizeH[nCount] * wh_percent / 1000.0 / 2.0);
-								pts2[1].Y = basePt[1].Y - (int)(Math.Sin(rad) * lnSizeH[nCount] * wh_percent / 1000.0 / 2.0);
+								Point[] strikePts = new Point[2];
+								strikePts[0].X = basePt[0].X - (int)(Math.Cos(rad) * lnSizeH[nCount] * wh_percent / 1000.0 / 2.0);
+								strikePts[0].Y = basePt[0].Y - (int)(Math.Sin(rad) * lnSizeH[nCount] * wh_percent / 1000.0 / 2.0);
+								strikePts[1].X = basePt[1].X - (int)(Math.Cos(rad) * lnSizeH[nCount] * wh_percent / 1000.0 / 2.0);
+								strikePts[1].Y = basePt[1].Y - (int)(Math.Sin(rad) * lnSizeH[nCount] * wh_percent / 1000.0 / 2.0);
 								sizeLine = (int)(dpointD * 12700.0 / 10.0);
-								PolylineEx(pts2, 2, sizeLine, 1u, color, Color.White, null);
+								PolylineEx(strikePts, 2, sizeLine, 1u, color, Color.White, null);
 							}
 
 							if (fontuline != 0) {
