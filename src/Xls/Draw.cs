@@ -3605,20 +3605,20 @@ namespace JalvoRia.ExcelCreator.Xls {
 			gp.FillRectangle(tBwork, 0, 0, (int)(itWidth * 4 * valDpiX / 96.0f), (int)(itHeigh * 4 * valDpiY / 96.0f));
 			Bitmap wBitmap = new Bitmap(fitImage, (int)(itWidth * 4 * valDpiX / 96.0f), (int)(itHeigh * 4 * valDpiY / 96.0f));
 			
-			float dwMewHeigh = itHeigh * valDpiX / 96.0f * brushZoom;
+			float dwNewHeight = itHeigh * valDpiX / 96.0f * brushZoom;
 			float dwNewWidth = itWidth * valDpiY / 96.0f * brushZoom;
 
 			// ビューア論理解像度画像
-			Bitmap newImage = new Bitmap((int)(dwNewWidth * valDpiX / 96.0f), (int)(dwMewHeigh * valDpiY / 96.0f));
+			Bitmap newImage = new Bitmap((int)(dwNewWidth * valDpiX / 96.0f), (int)(dwNewHeight * valDpiY / 96.0f));
 			Graphics gp2 = Graphics.FromImage(newImage);
 
 			gp2.Clear(foreColor);
 			gp2.InterpolationMode = InterpolationMode.NearestNeighbor;
-			gp2.DrawImage(wBitmap, new RectangleF(0, 0, dwNewWidth * valDpiX / 96.0f, dwMewHeigh * valDpiY / 96.0f),
+			gp2.DrawImage(wBitmap, new RectangleF(0, 0, dwNewWidth * valDpiX / 96.0f, dwNewHeight * valDpiY / 96.0f),
 				new RectangleF(4.0f * valDpiX / 96.0f, 4.0f * valDpiY / 96.0f,
 				itWidth * valDpiX / 96.0f, itHeigh * valDpiY / 96.0f), GraphicsUnit.Pixel);
 
-			Bitmap result = new Bitmap(newImage, (int)dwNewWidth, (int)dwMewHeigh);
+			Bitmap result = new Bitmap(newImage, (int)dwNewWidth, (int)dwNewHeight);
 			gp.Dispose();
 			gp2.Dispose();
 			tBwork.Dispose();
