@@ -4282,18 +4282,17 @@ namespace JalvoRia.ExcelCreator.Xls {
 							} else {
 								deg = -rad;
 							}
-							int aOff = off;
 							siki = GetRadian(pt, it);
 							pp[iLoop].X =
-								(int)(Math.Cos(siki) * aOff + Math.Cos(siki + deg) * off) + pt[it + 1].X;
+								(int)(Math.Cos(siki) * off + Math.Cos(siki + deg) * off) + pt[it + 1].X;
 							pp[iLoop].Y =
-								(int)(Math.Sin(siki) * aOff + Math.Sin(siki + deg) * off) + pt[it + 1].Y;
+								(int)(Math.Sin(siki) * off + Math.Sin(siki + deg) * off) + pt[it + 1].Y;
 							iLoop++;
 							siki = GetRadian(pt, it + 1);
 							pp[iLoop].X =
-								(int)(Math.Cos(siki + rad * 2) * aOff + Math.Cos(siki + deg) * off) + pt[it + 1].X;
+								(int)(Math.Cos(siki + rad * 2) * off + Math.Cos(siki + deg) * off) + pt[it + 1].X;
 							pp[iLoop].Y =
-								(int)(Math.Sin(siki + rad * 2) * aOff + Math.Sin(siki + deg) * off) + pt[it + 1].Y;
+								(int)(Math.Sin(siki + rad * 2) * off + Math.Sin(siki + deg) * off) + pt[it + 1].Y;
 							continue;
 						}
 					}
