@@ -348,44 +348,44 @@ namespace JalvoRia.ExcelCreator.Xls {
 		}
 
 		public void LineOut(int sx, int sy, int ex, int ey, int style, int color) {
-			switch ((BorderStyle)style) {
-				case (BorderStyle)BOR_THIN:
+			switch (style) {
+				case BOR_THIN:
 					LineOut2(sx, sy, ex, ey, color, lineNormal, true);
 					break;
-				case (BorderStyle)BOR_THICK:
+				case BOR_THICK:
 					LineOut2(sx, sy, ex, ey, color, lineThick, true);
 					break;
-				case (BorderStyle)BOR_BROKEN:
+				case BOR_BROKEN:
 					LineOut2(sx, sy, ex, ey, color, lineBroken, true);
 					break;
-				case (BorderStyle)BOR_DOT:
+				case BOR_DOT:
 					LineOut2(sx, sy, ex, ey, color, lineDot, true);
 					break;
-				case (BorderStyle)BOR_THICK2:
+				case BOR_THICK2:
 					LineOut2(sx, sy, ex, ey, color, lineThick2, true);
 					break;
-				case (BorderStyle)BOR_DOUBLE:
+				case BOR_DOUBLE:
 					LineOut2(sx, sy, ex, ey, color, lineDouble, true);
 					break;
-				case (BorderStyle)BOR_SLENDER:
+				case BOR_SLENDER:
 					LineOut2(sx, sy, ex, ey, color, lineSlender, true);
 					break;
-				case (BorderStyle)BOR_MID_BROKEN:
+				case BOR_MID_BROKEN:
 					LineOut2(sx, sy, ex, ey, color, lineMidBroken, true);
 					break;
-				case (BorderStyle)BOR_SLN_CHAIN1:
+				case BOR_SLN_CHAIN1:
 					LineOut2(sx, sy, ex, ey, color, lineSlnChain1, true);
 					break;
-				case (BorderStyle)BOR_MID_CHAIN1:
+				case BOR_MID_CHAIN1:
 					LineOut2(sx, sy, ex, ey, color, lineMidChain1, true);
 					break;
-				case (BorderStyle)BOR_SLN_CHAIN2:
+				case BOR_SLN_CHAIN2:
 					LineOut2(sx, sy, ex, ey, color, lineSlnChain2, true);
 					break;
-				case (BorderStyle)BOR_MID_CHAIN2:
+				case BOR_MID_CHAIN2:
 					LineOut2(sx, sy, ex, ey, color, lineMidChain2, true);
 					break;
-				case (BorderStyle)BOR_MID_CHAINS:
+				case BOR_MID_CHAINS:
 					LineOut2(sx, sy, ex, ey, color, lineMidChains, true);
 					break;
 			}
