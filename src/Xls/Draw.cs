@@ -228,7 +228,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 					if (pattern == 13) {
 						line = line4;
 					}
-					pt = Tools.Round5((double)(15 * dpiX * zm / 100), 600.0);
+					pt = Tools.Round5(15 * dpiX * zm / 100, 600.0);
 					if (pt < 3) {
 						pt = 3;
 					}
@@ -265,7 +265,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 					if (pattern == 14) {
 						line = line4;
 					}
-					pt = Tools.Round5((double)(15 * dpiX * zm / 100), 600.0);
+					pt = Tools.Round5(15 * dpiX * zm / 100, 600.0);
 					if (pt < 3) {
 						pt = 3;
 					}
@@ -316,7 +316,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 			int vcnt = 0;
 
 			if (width < 2) {
-				graphics.DrawRectangle(new Pen(color), (float)x, (float)y, 0.5f, 0.5f);
+				graphics.DrawRectangle(new Pen(color), x, y, 0.5f, 0.5f);
 				return;
 			}
 
@@ -510,7 +510,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 			bool bStop;
 			int len;
 			int numHyp = 0;
-			int ultWidth = Tools.Round9((double)(zoom * 100), (double)Tools.Round9(dblPageZoom * 100.0, 96.0));
+			int ultWidth = Tools.Round9(zoom * 100, Tools.Round9(dblPageZoom * 100.0, 96.0));
 			if (sIdnt != 0)
 			{
 				sIdntWidth = (int)(dpointD * dpiX * ultWidth / 100.0 / 72.0 * sIdnt);
@@ -1037,7 +1037,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 				ys += lnSizeH[nCount];
 			}
 			if (lnCount > 1) {
-				ys += (Tools.Round9((double)(6 * dpiY * zoom / 100), 300.0) * (lnCount - 1));
+				ys += (Tools.Round9(6 * dpiY * zoom / 100, 300.0) * (lnCount - 1));
 			}
 			
 			int wh_percent = 1000;
@@ -1122,7 +1122,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 				isInfo = true;
 
 				if (nCount > 0) {
-					vSpase += lnSizeH[nCount - 1] * wh_percent / 1000 + Tools.Round9((double)(5 * dpiY * zoom / 100), 300.0);
+					vSpase += lnSizeH[nCount - 1] * wh_percent / 1000 + Tools.Round9(5 * dpiY * zoom / 100, 300.0);
 				}
 
 				if (drawtext.Length == 0) {
@@ -1795,7 +1795,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 			List<List<Size>> ptPos = new List<List<Size>>();
 
 			Color color = Color.Black;
-			int pitch = Tools.Round9((double)(6 * dpiX * zoom / 100), 300.0);
+			int pitch = Tools.Round9(6 * dpiX * zoom / 100, 300.0);
 
 			UVSString text = new UVSString();
 			UVSString drawtext = new UVSString();
@@ -1821,7 +1821,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 				sIdntY = (int)(dpointD * dpiY * zoom / 100.0 / 72.0) * sIdnt;
 			}
 
-			int sHeight = (org.Height - org.Y) * 100 / Tools.Round5((double)(pageZoom * 100), 96.0);
+			int sHeight = (org.Height - org.Y) * 100 / Tools.Round5(pageZoom * 100, 96.0);
 			sHeight = (sHeight * zoom / 100) - sIdntY;
 			int idnt = 0;
 			int len2 = 0;
@@ -2300,7 +2300,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 
 				if (nCount > 0)
 				{
-					y += (ySpace[nCount - 1] * wh_per / 1000 + Tools.Round9((double)(5 * dpiY * zoom / 100), 300.0));
+					y += (ySpace[nCount - 1] * wh_per / 1000 + Tools.Round9(5 * dpiY * zoom / 100, 300.0));
 				}
 				// 語句の行単位配置取りだし
 				if (drawtext.Length == 0) {
@@ -3168,7 +3168,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 				rad = GetRadian(pt, i);
 				int nx = Math.Abs(pt[i].X - pt[i + 1].X);
 				int ny = Math.Abs(pt[i].Y - pt[i + 1].Y);
-				wLen = (int)(Math.Sqrt((double)(nx * nx + ny * ny)) + 0.5);
+				wLen = (int)(Math.Sqrt(nx * nx + ny * ny) + 0.5);
 				g = 0;
 
 				while (g < wLen)
@@ -4565,7 +4565,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 			if (pattern == 9)
 			{
 				size = 8 * (dpiX * iMulZoom / 100 / 96);
-				size = Tools.Round5((double)size, 16.0) * 8;
+				size = Tools.Round5(size, 16.0) * 8;
 				if ((size < 8) || (graphics.GraphicsMode == GraphicsMode.Pdf))
 				{
 					size = 8;
@@ -4644,7 +4644,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 			if (pattern == 9)
 			{
 				size = 8 * (dpiX * iMulZoom / 100 / 96);
-				size = Tools.Round5((double)size, 16.0) * 8;
+				size = Tools.Round5(size, 16.0) * 8;
 				if (size < 8)
 				{
 					size = 8;
@@ -4747,7 +4747,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 			}
 
 			int zm = zoom;
-			make = (int)(System.Math.Sqrt((double)(System.Math.Abs((sx - ex) * (sx - ex)) + System.Math.Abs((sy - ey) * (sy - ey)))) + 0.5);
+			make = (int)(System.Math.Sqrt(System.Math.Abs((sx - ex) * (sx - ex)) + System.Math.Abs((sy - ey) * (sy - ey))) + 0.5);
 
 			// 二重線 再帰
 			if ((line[0] & 1) != 0) {
