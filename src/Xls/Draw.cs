@@ -87,7 +87,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 		private int fontULine;
 		private Point offset;
 		private int charWidth;
-		private ExcelFileType excelFileType = 0;
+		private ExcelFileType excelFileType = ExcelFileType.EXCEL97;
 		
 		private readonly double dblPai = 3.141592654;
 
