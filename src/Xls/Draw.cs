@@ -423,7 +423,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 			}
 
 			bool bOnly = false;
-			if (alcO97 == 0 && angle == 0 && alcK == 0 && alcH <= 3 && alcV <= 2 && fSFit == 0 && sIdnt == 0 && count == 1 && !isComp && dpiX == dpiY)
+			if (alcO97 == 0 && angle == 0 && alcK == 0 && alcH <= (int)Halign.hlcRight && alcV <= (int)Valign.vlcBottom && fSFit == 0 && sIdnt == 0 && count == 1 && !isComp && dpiX == dpiY)
 			{
 				bOnly = true;
 			}
@@ -518,7 +518,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 			int itOut = 0;
 			int clWidth = org.Width - org.X;
 			clWidth = clWidth * ultWidth / 100 - sIdntWidth;
-			if (alcH == 7)
+			if (alcH == (int)Halign.hlcDistributed)
 			{
 				clWidth -= sIdntWidth;
 			}
@@ -542,7 +542,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 			sUline[0] = 0;
 			if (textInfo[0].type == 1)
 			{
-				alcH = alcH != 0 ? alcH : 3;
+				alcH = alcH != (int)Halign.hlcGeneral ? alcH : (int)Halign.hlcRight;
 			}
 
 			double dpoint = dpointD;
@@ -659,7 +659,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 							filled += (int)fillChar;
 						}
 						textInfo[0].text = filled.ToString();
-						alcH = 1;
+						alcH = (int)Halign.hlcLeft;
 						TextOut(textInfo, 1, org, rc, alcO97, alcV, alcK, alcH, fSFit, sIdnt, clip, angle, isComp);
 						if (after.Length == 0) {
 							return;
@@ -671,7 +671,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 						fp = graphics.MeasureCharacterRanges(text, font);
 						hSpace[len2] = (int)fp.Width;
 						szMBC[len2] = (int)fp.X;
-						alcH = 3;
+						alcH = (int)Halign.hlcRight;
 						nCount = 0;
 						ofsLine[lnCount] = 0;
 						colLine[lnCount] = 0;
@@ -791,7 +791,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 
 				// 改行文範囲取り
 				bStop = false;
-				if (alcH == 5 || alcH == 7 || alcV == 3 || alcV == 4 || alcK != 0)
+				if (alcH == (int)Halign.hlcJustify || alcH == (int)Halign.hlcDistributed || alcV == (int)Valign.vlcJustify || alcV == (int)Valign.vlcDistributed || alcK != 0)
 				{
 					if (itOut + size2.Width > clWidth || (c == 10 && lnCount == 0))
 					{
@@ -923,8 +923,8 @@ namespace JalvoRia.ExcelCreator.Xls {
 				lnSizeH[lnCount] = lnSizeH[lnCount - 1];
 			}
 			lnCount++;
-			if ((lnCount > 1) && (alcV == 2) && ((lnSizeH[0] * 4 / 3) >= (rc.Height - rc.Y))) {
-				alcV = 0;
+			if ((lnCount > 1) && (alcV == (int)Valign.vlcBottom) && ((lnSizeH[0] * 4 / 3) >= (rc.Height - rc.Y))) {
+				alcV = (int)Valign.vlcTop;
 			}
 
 			isMbcs = true;
@@ -1066,9 +1066,9 @@ namespace JalvoRia.ExcelCreator.Xls {
 				}
 			}
 
-			if (lnCount > 1 && alcV == 1 && ys > rc.Height - rc.Y)
+			if (lnCount > 1 && alcV == (int)Valign.vlcCenter && ys > rc.Height - rc.Y)
 			{
-				alcV = 0;
+				alcV = (int)Valign.vlcTop;
 			}
 
 			int vSpase = 0;
@@ -1076,13 +1076,13 @@ namespace JalvoRia.ExcelCreator.Xls {
 			{
 				switch (alcV)
 				{
-				case 1:
+				case (int)Valign.vlcCenter:
 					rc.Y = ((rc.Height - rc.Y - (ys * wh_percent / 1000)) / 2 + rc.Y);
 					break;
-				case 2:
+				case (int)Valign.vlcBottom:
 					rc.Y = (rc.Height - (ys * wh_percent / 1000));
 					break;
-				case 4:
+				case (int)Valign.vlcDistributed:
 					if (lnCount == 1)
 					{
 						rc.Y = ((rc.Height - rc.Y - (ys * wh_percent / 1000)) / 2 + rc.Y);
@@ -1162,7 +1162,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 				{
 					if (nCount != 0)
 					{
-						if ((alcV == 3) || (alcV == 4))
+						if ((alcV == (int)Valign.vlcJustify) || (alcV == (int)Valign.vlcDistributed))
 						{
 							if ((rc.Height - rc.Y) >= ys)
 							{
@@ -1175,25 +1175,25 @@ namespace JalvoRia.ExcelCreator.Xls {
 
 					switch (alcH)
 					{
-					case 0:
-					case 1:
+					case (int)Halign.hlcGeneral:
+					case (int)Halign.hlcLeft:
 						x -= ofsVert / 2;
 						break;
-					case 2:
-					case 6:
+					case (int)Halign.hlcCenter:
+					case (int)Halign.hlcCenterContinuous:
 						x += ((rc.Width - rc.X) - width - (ofsVert / 2)) / 2;
 						if (!(alcK == 0 && fSFit == 0) && ((x + (ofsVert / 2)) < rc.X))
 						{
 							x = rc.X - ofsVert / 2;
 						}
 						break;
-					case 3:
+					case (int)Halign.hlcRight:
 						x = (rc.Width - width - (ofsVert / 2) - sIdntWidth);
 						if (!(alcK == 0 && fSFit == 0) && ((x + (ofsVert / 2)) < rc.X)) {
 							x = rc.X - ofsVert / 2;
 						}
 						break;
-					case 7:
+					case (int)Halign.hlcDistributed:
 						if (justCount[nCount] == 0) {
 							x += ((rc.Width - rc.X) - width - (ofsVert / 2)) / 2 - sIdntWidth;
 						}
@@ -1211,11 +1211,11 @@ namespace JalvoRia.ExcelCreator.Xls {
 					{
 						switch (alcV)
 						{
-						case 0:
+						case (int)Valign.vlcTop:
 							x = clWidth - width;
 							break;
-						case 1:
-						case 4:
+						case (int)Valign.vlcCenter:
+						case (int)Valign.vlcDistributed:
 							x = (clWidth - width) / 2;
 							break;
 						}
@@ -1224,11 +1224,11 @@ namespace JalvoRia.ExcelCreator.Xls {
 					{
 						switch (alcV)
 						{
-						case 1:
-						case 4:
+						case (int)Valign.vlcCenter:
+						case (int)Valign.vlcDistributed:
 							x = (clWidth - width) / 2;
 							break;
-						case 2:
+						case (int)Valign.vlcBottom:
 							x = (clWidth - width);
 							break;
 						}
@@ -1236,29 +1236,29 @@ namespace JalvoRia.ExcelCreator.Xls {
 
 					if (alcO97 == 90)
 					{
-						if (alcH == 5 && lnCount <= 1)
+						if (alcH == (int)Halign.hlcJustify && lnCount <= 1)
 						{
-							alcH = 1;
+							alcH = (int)Halign.hlcLeft;
 						}
-						if (alcH == 7 && lnCount <= 1)
+						if (alcH == (int)Halign.hlcDistributed && lnCount <= 1)
 						{
-							alcH = 2;
+							alcH = (int)Halign.hlcCenter;
 						}
 
 						switch (alcH)
 						{
-						case 0:
-						case 3:
+						case (int)Halign.hlcGeneral:
+						case (int)Halign.hlcRight:
 							rotPos = ((rc.Width - rc.X) - ys) + nCount * (ys / lnCount);
 							break;
-						case 1:
+						case (int)Halign.hlcLeft:
 							rotPos = nCount * (ys / lnCount);
 							break;
-						case 2:
+						case (int)Halign.hlcCenter:
 							rotPos = (rc.Width - rc.X) / 2 - ys / 2 + nCount * (ys / lnCount);
 							break;
-						case 5:
-						case 7:
+						case (int)Halign.hlcJustify:
+						case (int)Halign.hlcDistributed:
 							if (lnCount > 1)
 							{
 								rotPos = ((rc.Width - rc.X) - (ys / lnCount)) / (lnCount - 1) * nCount;
@@ -1268,29 +1268,29 @@ namespace JalvoRia.ExcelCreator.Xls {
 					}
 					else if (alcO97 == 180)
 					{
-						if (alcH == 5 && lnCount <= 1)
+						if (alcH == (int)Halign.hlcJustify && lnCount <= 1)
 						{
-							alcH = 3;
+							alcH = (int)Halign.hlcRight;
 						}
-						if (alcH == 7 && lnCount <= 1)
+						if (alcH == (int)Halign.hlcDistributed && lnCount <= 1)
 						{
-							alcH = 2;
+							alcH = (int)Halign.hlcCenter;
 						}
 
 						switch (alcH)
 						{
-						case 0:
-						case 1:
+						case (int)Halign.hlcGeneral:
+						case (int)Halign.hlcLeft:
 							rotPos = (lnCount - nCount) * (ys / lnCount);
 							break;
-						case 2:
+						case (int)Halign.hlcCenter:
 							rotPos = (rc.Width - rc.X) / 2 - ys / 2 + (lnCount - nCount) * (ys / lnCount);
 							break;
-						case 3:
+						case (int)Halign.hlcRight:
 							rotPos = ((rc.Width - rc.X) - ys) + (lnCount - nCount) * (ys / lnCount);
 							break;
-						case 5:
-						case 7:
+						case (int)Halign.hlcJustify:
+						case (int)Halign.hlcDistributed:
 							if (lnCount > 1) {
 								rotPos = (rc.Width - rc.X) - ((rc.Width - rc.X) - (ys / lnCount)) / (lnCount - 1) * nCount;
 							}
@@ -1575,7 +1575,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 							if (bOnly && fontuline == 0)
 							{
 								string ms = drawtext.Substring(tSpase).ToString();
-								if (alcH == 3)
+								if (alcH == (int)Halign.hlcRight)
 								{
 									if (graphics.GraphicsMode == GraphicsMode.Pdf || ms.Length != ms.Trim().Length)
 									{
@@ -1622,11 +1622,11 @@ namespace JalvoRia.ExcelCreator.Xls {
 										bMBC = true;
 									}
 									iCalcX += size2.Width;
-									if ((alcH == 5) && bMBC && (nCount != lnCount - 1) && sUline[nCount] == 0)
+									if ((alcH == (int)Halign.hlcJustify) && bMBC && (nCount != lnCount - 1) && sUline[nCount] == 0)
 									{
 										iCalcX += ((rc.Width - rc.X - width) / ((justCount[nCount] <= 0) ? 1 : justCount[nCount]));
 									}
-									if ((alcH == 7) && bMBC)
+									if ((alcH == (int)Halign.hlcDistributed) && bMBC)
 									{
 										iCalcX += ((rc.Width - rc.X - width - ofsVert - 2 * sIdntWidth) / ((justCount[nCount] <= 0) ? 1 : justCount[nCount]));
 									}
@@ -1727,11 +1727,11 @@ namespace JalvoRia.ExcelCreator.Xls {
 						{
 							spCheck = true;
 						}
-						if (alcH == 5 && spCheck && nCount != lnCount - 1 && sUline[nCount] == 0)
+						if (alcH == (int)Halign.hlcJustify && spCheck && nCount != lnCount - 1 && sUline[nCount] == 0)
 						{
 							x += ((rc.Width - rc.X - width) / ((justCount[nCount] <= 0) ? 1 : justCount[nCount]));
 						}
-						if (alcH == 7 && spCheck)
+						if (alcH == (int)Halign.hlcDistributed && spCheck)
 						{
 							x += ((rc.Width - rc.X - width - ofsVert - 2 * sIdntWidth) / ((justCount[nCount] <= 0) ? 1 : justCount[nCount]));
 						}
@@ -1873,7 +1873,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 				case 13:
 					continue;
 				case 1:
-					alcH = alcH != 0 ? alcH : 3;
+					alcH = alcH != (int)Halign.hlcGeneral ? alcH : (int)Halign.hlcRight;
 					continue;
 				case 11:
 					nCount++;
@@ -1974,7 +1974,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 				size2.Height = size2.Height * 11 / 10;
 
 				bStop = false;
-				if (alcH == 5 || alcH == 7 || alcV == 3 || alcV == 4 || alcK != 0)
+				if (alcH == (int)Halign.hlcJustify || alcH == (int)Halign.hlcDistributed || alcV == (int)Valign.vlcJustify || alcV == (int)Valign.vlcDistributed || alcK != 0)
 				{
 					if (tY + size2.Height >= sHeight)
 					{
@@ -2313,28 +2313,28 @@ namespace JalvoRia.ExcelCreator.Xls {
 				int a;
 				switch (alcH)
 				{
-				case 1:
+				case (int)Halign.hlcLeft:
 					for (a = nCount + 1; a < lnCount; a++)
 					{
 						x += hSpace[a] + pitch;
 					}
 					break;
-				case 0:
-				case 2:
+				case (int)Halign.hlcGeneral:
+				case (int)Halign.hlcCenter:
 					x += (((rc.Width - rc.X) - (szTalA)) / 2);
 					for (a = nCount + 1; a < lnCount; a++)
 					{
 						x += hSpace[a] + pitch;
 					}
 					break;
-				case 3:
+				case (int)Halign.hlcRight:
 					x = ((rc.Width - (szTalA)) - idnt);
 					for (a = nCount + 1; a < lnCount; a++)
 					{
 						x += hSpace[a] + pitch;
 					}
 					break;
-				case 5:
+				case (int)Halign.hlcJustify:
 					if (lnCount == 1)
 					{
 						x = ((rc.Width - (szTalA)) - idnt);
@@ -2352,7 +2352,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 						x += (rc.Width - rc.X - szTalA) * (lnCount - nCount - 1) / (lnCount > 1 ? (lnCount - 1) : 1);
 					}
 					break;
-				case 7:
+				case (int)Halign.hlcDistributed:
 					if (lnCount == 1)
 					{
 						x += (rc.Width - rc.X - szTalA) / 2;
@@ -2376,13 +2376,13 @@ namespace JalvoRia.ExcelCreator.Xls {
 				y = (rc.Y);
 				switch (alcV)
 				{
-				case 1:
+				case (int)Valign.vlcCenter:
 					y += (rc.Height - rc.Y - width) / 2;
 					break;
-				case 2:
+				case (int)Valign.vlcBottom:
 					y = (rc.Height - width);
 					break;
-				case 4:
+				case (int)Valign.vlcDistributed:
 					if (charNum[nCount] == 1)
 					{
 						y += (rc.Height - rc.Y - ySpace[nCount]) / 2;
@@ -2593,7 +2593,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 					pos++;
 					y += size2.Height;
 
-					if (alcV == 3)
+					if (alcV == (int)Valign.vlcJustify)
 					{
 						if ((len == 2 || c >= 256) && nCount != (lnCount - 1) && sUline[nCount] == 0)
 						{
@@ -2601,7 +2601,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 						}
 					}
 
-					if (alcV == 4)
+					if (alcV == (int)Valign.vlcDistributed)
 					{
 						if (len == 2 || c >= 256)
 						{
