@@ -510,14 +510,14 @@ namespace JalvoRia.ExcelCreator.Xls {
 			bool bStop;
 			int len;
 			int numHyp = 0;
-			int ultWidth = Tools.Round9(zoom * 100, Tools.Round9(dblPageZoom * 100.0, 96.0));
+			int zm = Tools.Round9(zoom * 100, Tools.Round9(dblPageZoom * 100.0, 96.0));
 			if (sIdnt != 0)
 			{
-				sIdntWidth = (int)(dpointD * dpiX * ultWidth / 100.0 / 72.0 * sIdnt);
+				sIdntWidth = (int)(dpointD * dpiX * zm / 100.0 / 72.0 * sIdnt);
 			}
 			int itOut = 0;
 			int clWidth = org.Width - org.X;
-			clWidth = clWidth * ultWidth / 100 - sIdntWidth;
+			clWidth = clWidth * zm / 100 - sIdntWidth;
 			if (alcH == (int)Halign.hlcDistributed)
 			{
 				clWidth -= sIdntWidth;
@@ -890,7 +890,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 					if (lnSizeH[lnCount] < cellHeight)
 					{
 						lnSizeH[lnCount] = cellHeight;
-						int t = (org.Height - org.Y) * ultWidth / 100;
+						int t = (org.Height - org.Y) * zm / 100;
 
 						if (alcO97 > 0 && alcO97 <= 90)
 						{
