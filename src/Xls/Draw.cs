@@ -87,7 +87,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 		private int fontULine;
 		private Point offset;
 		private int charWidth;
-		private ExcelFileType excelFileType = 0;
+		private ExcelFileType excelFileType = ExcelFileType.EXCEL97;
 		
 		private readonly double dblPai = 3.141592654;
 
@@ -228,7 +228,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 					if (pattern == 13) {
 						line = line4;
 					}
-					pt = Tools.Round5((double)(15 * dpiX * zm / 100), 600.0);
+					pt = Tools.Round5(15 * dpiX * zm / 100, 600.0);
 					if (pt < 3) {
 						pt = 3;
 					}
@@ -265,7 +265,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 					if (pattern == 14) {
 						line = line4;
 					}
-					pt = Tools.Round5((double)(15 * dpiX * zm / 100), 600.0);
+					pt = Tools.Round5(15 * dpiX * zm / 100, 600.0);
 					if (pt < 3) {
 						pt = 3;
 					}
@@ -316,7 +316,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 			int vcnt = 0;
 
 			if (width < 2) {
-				graphics.DrawRectangle(new Pen(color), (float)x, (float)y, 0.5f, 0.5f);
+				graphics.DrawRectangle(new Pen(color), x, y, 0.5f, 0.5f);
 				return;
 			}
 
@@ -348,44 +348,44 @@ namespace JalvoRia.ExcelCreator.Xls {
 		}
 
 		public void LineOut(int sx, int sy, int ex, int ey, int style, int color) {
-			switch ((BorderStyle)style) {
-				case (BorderStyle)BOR_THIN:
+			switch (style) {
+				case BOR_THIN:
 					LineOut2(sx, sy, ex, ey, color, lineNormal, true);
 					break;
-				case (BorderStyle)BOR_THICK:
+				case BOR_THICK:
 					LineOut2(sx, sy, ex, ey, color, lineThick, true);
 					break;
-				case (BorderStyle)BOR_BROKEN:
+				case BOR_BROKEN:
 					LineOut2(sx, sy, ex, ey, color, lineBroken, true);
 					break;
-				case (BorderStyle)BOR_DOT:
+				case BOR_DOT:
 					LineOut2(sx, sy, ex, ey, color, lineDot, true);
 					break;
-				case (BorderStyle)BOR_THICK2:
+				case BOR_THICK2:
 					LineOut2(sx, sy, ex, ey, color, lineThick2, true);
 					break;
-				case (BorderStyle)BOR_DOUBLE:
+				case BOR_DOUBLE:
 					LineOut2(sx, sy, ex, ey, color, lineDouble, true);
 					break;
-				case (BorderStyle)BOR_SLENDER:
+				case BOR_SLENDER:
 					LineOut2(sx, sy, ex, ey, color, lineSlender, true);
 					break;
-				case (BorderStyle)BOR_MID_BROKEN:
+				case BOR_MID_BROKEN:
 					LineOut2(sx, sy, ex, ey, color, lineMidBroken, true);
 					break;
-				case (BorderStyle)BOR_SLN_CHAIN1:
+				case BOR_SLN_CHAIN1:
 					LineOut2(sx, sy, ex, ey, color, lineSlnChain1, true);
 					break;
-				case (BorderStyle)BOR_MID_CHAIN1:
+				case BOR_MID_CHAIN1:
 					LineOut2(sx, sy, ex, ey, color, lineMidChain1, true);
 					break;
-				case (BorderStyle)BOR_SLN_CHAIN2:
+				case BOR_SLN_CHAIN2:
 					LineOut2(sx, sy, ex, ey, color, lineSlnChain2, true);
 					break;
-				case (BorderStyle)BOR_MID_CHAIN2:
+				case BOR_MID_CHAIN2:
 					LineOut2(sx, sy, ex, ey, color, lineMidChain2, true);
 					break;
-				case (BorderStyle)BOR_MID_CHAINS:
+				case BOR_MID_CHAINS:
 					LineOut2(sx, sy, ex, ey, color, lineMidChains, true);
 					break;
 			}
@@ -423,7 +423,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 			}
 
 			bool bOnly = false;
-			if (alcO97 == 0 && angle == 0 && alcK == 0 && alcH <= 3 && alcV <= 2 && fSFit == 0 && sIdnt == 0 && count == 1 && !isComp && dpiX == dpiY)
+			if (alcO97 == 0 && angle == 0 && alcK == 0 && alcH <= (int)Halign.hlcRight && alcV <= (int)Valign.vlcBottom && fSFit == 0 && sIdnt == 0 && count == 1 && !isComp && dpiX == dpiY)
 			{
 				bOnly = true;
 			}
@@ -510,15 +510,15 @@ namespace JalvoRia.ExcelCreator.Xls {
 			bool bStop;
 			int len;
 			int numHyp = 0;
-			int ultWidth = Tools.Round9((double)(zoom * 100), (double)Tools.Round9(dblPageZoom * 100.0, 96.0));
+			int zm = Tools.Round9(zoom * 100, Tools.Round9(dblPageZoom * 100.0, 96.0));
 			if (sIdnt != 0)
 			{
-				sIdntWidth = (int)(dpointD * dpiX * ultWidth / 100.0 / 72.0 * sIdnt);
+				sIdntWidth = (int)(dpointD * dpiX * zm / 100.0 / 72.0 * sIdnt);
 			}
 			int itOut = 0;
 			int clWidth = org.Width - org.X;
-			clWidth = clWidth * ultWidth / 100 - sIdntWidth;
-			if (alcH == 7)
+			clWidth = clWidth * zm / 100 - sIdntWidth;
+			if (alcH == (int)Halign.hlcDistributed)
 			{
 				clWidth -= sIdntWidth;
 			}
@@ -542,7 +542,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 			sUline[0] = 0;
 			if (textInfo[0].type == 1)
 			{
-				alcH = alcH != 0 ? alcH : 3;
+				alcH = alcH != (int)Halign.hlcGeneral ? alcH : (int)Halign.hlcRight;
 			}
 
 			double dpoint = dpointD;
@@ -635,8 +635,8 @@ namespace JalvoRia.ExcelCreator.Xls {
 						if (text.Length <= tSpase + 2) {
 							continue;
 						}
-						UVSString str1 = text.Substring(0, tSpase);
-						UVSString str2 = text.Substring(tSpase + 2);
+						UVSString before = text.Substring(0, tSpase);
+						UVSString after = text.Substring(tSpase + 2);
 						uint fillChar = text[tSpase + 1];
 						if (fillChar == 4) {
 							fillChar = 32;
@@ -654,24 +654,24 @@ namespace JalvoRia.ExcelCreator.Xls {
 						if (fillCount <= 0) {
 							continue;
 						}
-						UVSString str = str1.Clone();
+						UVSString filled = before.Clone();
 						for (int i2 = 0; i2 < fillCount; i2++) {
-							str += (int)fillChar;
+							filled += (int)fillChar;
 						}
-						textInfo[0].text = str.ToString();
-						alcH = 1;
+						textInfo[0].text = filled.ToString();
+						alcH = (int)Halign.hlcLeft;
 						TextOut(textInfo, 1, org, rc, alcO97, alcV, alcK, alcH, fSFit, sIdnt, clip, angle, isComp);
-						if (str2.Length == 0) {
+						if (after.Length == 0) {
 							return;
 						}
-						text.Value = textInfo[0].text = str2.ToString();
+						text.Value = textInfo[0].text = after.ToString();
 						tSpase = -1;
 						len2 = 0;
 						info = 0;
 						fp = graphics.MeasureCharacterRanges(text, font);
 						hSpace[len2] = (int)fp.Width;
 						szMBC[len2] = (int)fp.X;
-						alcH = 3;
+						alcH = (int)Halign.hlcRight;
 						nCount = 0;
 						ofsLine[lnCount] = 0;
 						colLine[lnCount] = 0;
@@ -791,7 +791,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 
 				// 改行文範囲取り
 				bStop = false;
-				if (alcH == 5 || alcH == 7 || alcV == 3 || alcV == 4 || alcK != 0)
+				if (alcH == (int)Halign.hlcJustify || alcH == (int)Halign.hlcDistributed || alcV == (int)Valign.vlcJustify || alcV == (int)Valign.vlcDistributed || alcK != 0)
 				{
 					if (itOut + size2.Width > clWidth || (c == 10 && lnCount == 0))
 					{
@@ -890,7 +890,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 					if (lnSizeH[lnCount] < cellHeight)
 					{
 						lnSizeH[lnCount] = cellHeight;
-						int t = (org.Height - org.Y) * ultWidth / 100;
+						int t = (org.Height - org.Y) * zm / 100;
 
 						if (alcO97 > 0 && alcO97 <= 90)
 						{
@@ -923,8 +923,8 @@ namespace JalvoRia.ExcelCreator.Xls {
 				lnSizeH[lnCount] = lnSizeH[lnCount - 1];
 			}
 			lnCount++;
-			if ((lnCount > 1) && (alcV == 2) && ((lnSizeH[0] * 4 / 3) >= (rc.Height - rc.Y))) {
-				alcV = 0;
+			if ((lnCount > 1) && (alcV == (int)Valign.vlcBottom) && ((lnSizeH[0] * 4 / 3) >= (rc.Height - rc.Y))) {
+				alcV = (int)Valign.vlcTop;
 			}
 
 			isMbcs = true;
@@ -1037,7 +1037,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 				ys += lnSizeH[nCount];
 			}
 			if (lnCount > 1) {
-				ys += (Tools.Round9((double)(6 * dpiY * zoom / 100), 300.0) * (lnCount - 1));
+				ys += (Tools.Round9(6 * dpiY * zoom / 100, 300.0) * (lnCount - 1));
 			}
 			
 			int wh_percent = 1000;
@@ -1066,9 +1066,9 @@ namespace JalvoRia.ExcelCreator.Xls {
 				}
 			}
 
-			if (lnCount > 1 && alcV == 1 && ys > rc.Height - rc.Y)
+			if (lnCount > 1 && alcV == (int)Valign.vlcCenter && ys > rc.Height - rc.Y)
 			{
-				alcV = 0;
+				alcV = (int)Valign.vlcTop;
 			}
 
 			int vSpase = 0;
@@ -1076,13 +1076,13 @@ namespace JalvoRia.ExcelCreator.Xls {
 			{
 				switch (alcV)
 				{
-				case 1:
+				case (int)Valign.vlcCenter:
 					rc.Y = ((rc.Height - rc.Y - (ys * wh_percent / 1000)) / 2 + rc.Y);
 					break;
-				case 2:
+				case (int)Valign.vlcBottom:
 					rc.Y = (rc.Height - (ys * wh_percent / 1000));
 					break;
-				case 4:
+				case (int)Valign.vlcDistributed:
 					if (lnCount == 1)
 					{
 						rc.Y = ((rc.Height - rc.Y - (ys * wh_percent / 1000)) / 2 + rc.Y);
@@ -1122,7 +1122,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 				isInfo = true;
 
 				if (nCount > 0) {
-					vSpase += lnSizeH[nCount - 1] * wh_percent / 1000 + Tools.Round9((double)(5 * dpiY * zoom / 100), 300.0);
+					vSpase += lnSizeH[nCount - 1] * wh_percent / 1000 + Tools.Round9(5 * dpiY * zoom / 100, 300.0);
 				}
 
 				if (drawtext.Length == 0) {
@@ -1162,7 +1162,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 				{
 					if (nCount != 0)
 					{
-						if ((alcV == 3) || (alcV == 4))
+						if ((alcV == (int)Valign.vlcJustify) || (alcV == (int)Valign.vlcDistributed))
 						{
 							if ((rc.Height - rc.Y) >= ys)
 							{
@@ -1175,25 +1175,25 @@ namespace JalvoRia.ExcelCreator.Xls {
 
 					switch (alcH)
 					{
-					case 0:
-					case 1:
+					case (int)Halign.hlcGeneral:
+					case (int)Halign.hlcLeft:
 						x -= ofsVert / 2;
 						break;
-					case 2:
-					case 6:
+					case (int)Halign.hlcCenter:
+					case (int)Halign.hlcCenterContinuous:
 						x += ((rc.Width - rc.X) - width - (ofsVert / 2)) / 2;
 						if (!(alcK == 0 && fSFit == 0) && ((x + (ofsVert / 2)) < rc.X))
 						{
 							x = rc.X - ofsVert / 2;
 						}
 						break;
-					case 3:
+					case (int)Halign.hlcRight:
 						x = (rc.Width - width - (ofsVert / 2) - sIdntWidth);
 						if (!(alcK == 0 && fSFit == 0) && ((x + (ofsVert / 2)) < rc.X)) {
 							x = rc.X - ofsVert / 2;
 						}
 						break;
-					case 7:
+					case (int)Halign.hlcDistributed:
 						if (justCount[nCount] == 0) {
 							x += ((rc.Width - rc.X) - width - (ofsVert / 2)) / 2 - sIdntWidth;
 						}
@@ -1211,11 +1211,11 @@ namespace JalvoRia.ExcelCreator.Xls {
 					{
 						switch (alcV)
 						{
-						case 0:
+						case (int)Valign.vlcTop:
 							x = clWidth - width;
 							break;
-						case 1:
-						case 4:
+						case (int)Valign.vlcCenter:
+						case (int)Valign.vlcDistributed:
 							x = (clWidth - width) / 2;
 							break;
 						}
@@ -1224,11 +1224,11 @@ namespace JalvoRia.ExcelCreator.Xls {
 					{
 						switch (alcV)
 						{
-						case 1:
-						case 4:
+						case (int)Valign.vlcCenter:
+						case (int)Valign.vlcDistributed:
 							x = (clWidth - width) / 2;
 							break;
-						case 2:
+						case (int)Valign.vlcBottom:
 							x = (clWidth - width);
 							break;
 						}
@@ -1236,29 +1236,29 @@ namespace JalvoRia.ExcelCreator.Xls {
 
 					if (alcO97 == 90)
 					{
-						if (alcH == 5 && lnCount <= 1)
+						if (alcH == (int)Halign.hlcJustify && lnCount <= 1)
 						{
-							alcH = 1;
+							alcH = (int)Halign.hlcLeft;
 						}
-						if (alcH == 7 && lnCount <= 1)
+						if (alcH == (int)Halign.hlcDistributed && lnCount <= 1)
 						{
-							alcH = 2;
+							alcH = (int)Halign.hlcCenter;
 						}
 
 						switch (alcH)
 						{
-						case 0:
-						case 3:
+						case (int)Halign.hlcGeneral:
+						case (int)Halign.hlcRight:
 							rotPos = ((rc.Width - rc.X) - ys) + nCount * (ys / lnCount);
 							break;
-						case 1:
+						case (int)Halign.hlcLeft:
 							rotPos = nCount * (ys / lnCount);
 							break;
-						case 2:
+						case (int)Halign.hlcCenter:
 							rotPos = (rc.Width - rc.X) / 2 - ys / 2 + nCount * (ys / lnCount);
 							break;
-						case 5:
-						case 7:
+						case (int)Halign.hlcJustify:
+						case (int)Halign.hlcDistributed:
 							if (lnCount > 1)
 							{
 								rotPos = ((rc.Width - rc.X) - (ys / lnCount)) / (lnCount - 1) * nCount;
@@ -1268,29 +1268,29 @@ namespace JalvoRia.ExcelCreator.Xls {
 					}
 					else if (alcO97 == 180)
 					{
-						if (alcH == 5 && lnCount <= 1)
+						if (alcH == (int)Halign.hlcJustify && lnCount <= 1)
 						{
-							alcH = 3;
+							alcH = (int)Halign.hlcRight;
 						}
-						if (alcH == 7 && lnCount <= 1)
+						if (alcH == (int)Halign.hlcDistributed && lnCount <= 1)
 						{
-							alcH = 2;
+							alcH = (int)Halign.hlcCenter;
 						}
 
 						switch (alcH)
 						{
-						case 0:
-						case 1:
+						case (int)Halign.hlcGeneral:
+						case (int)Halign.hlcLeft:
 							rotPos = (lnCount - nCount) * (ys / lnCount);
 							break;
-						case 2:
+						case (int)Halign.hlcCenter:
 							rotPos = (rc.Width - rc.X) / 2 - ys / 2 + (lnCount - nCount) * (ys / lnCount);
 							break;
-						case 3:
+						case (int)Halign.hlcRight:
 							rotPos = ((rc.Width - rc.X) - ys) + (lnCount - nCount) * (ys / lnCount);
 							break;
-						case 5:
-						case 7:
+						case (int)Halign.hlcJustify:
+						case (int)Halign.hlcDistributed:
 							if (lnCount > 1) {
 								rotPos = (rc.Width - rc.X) - ((rc.Width - rc.X) - (ys / lnCount)) / (lnCount - 1) * nCount;
 							}
@@ -1575,7 +1575,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 							if (bOnly && fontuline == 0)
 							{
 								string ms = drawtext.Substring(tSpase).ToString();
-								if (alcH == 3)
+								if (alcH == (int)Halign.hlcRight)
 								{
 									if (graphics.GraphicsMode == GraphicsMode.Pdf || ms.Length != ms.Trim().Length)
 									{
@@ -1622,11 +1622,11 @@ namespace JalvoRia.ExcelCreator.Xls {
 										bMBC = true;
 									}
 									iCalcX += size2.Width;
-									if ((alcH == 5) && bMBC && (nCount != lnCount - 1) && sUline[nCount] == 0)
+									if ((alcH == (int)Halign.hlcJustify) && bMBC && (nCount != lnCount - 1) && sUline[nCount] == 0)
 									{
 										iCalcX += ((rc.Width - rc.X - width) / ((justCount[nCount] <= 0) ? 1 : justCount[nCount]));
 									}
-									if ((alcH == 7) && bMBC)
+									if ((alcH == (int)Halign.hlcDistributed) && bMBC)
 									{
 										iCalcX += ((rc.Width - rc.X - width - ofsVert - 2 * sIdntWidth) / ((justCount[nCount] <= 0) ? 1 : justCount[nCount]));
 									}
@@ -1645,13 +1645,13 @@ namespace JalvoRia.ExcelCreator.Xls {
 							if (fontstrike != 0) {
 								double rad = Math.Atan((double)(basePt[1].Y - basePt[0].Y) / (double)(basePt[1].X - basePt[0].X)) + Math.PI / 2;
 
-								Point[] pts2 = new Point[2];
-								pts2[0].X = basePt[0].X - (int)(Math.Cos(rad) * lnSizeH[nCount] * wh_percent / 1000.0 / 2.0);
-								pts2[0].Y = basePt[0].Y - (int)(Math.Sin(rad) * lnSizeH[nCount] * wh_percent / 1000.0 / 2.0);
-								pts2[1].X = basePt[1].X - (int)(Math.Cos(rad) * lnSizeH[nCount] * wh_percent / 1000.0 / 2.0);
-								pts2[1].Y = basePt[1].Y - (int)(Math.Sin(rad) * lnSizeH[nCount] * wh_percent / 1000.0 / 2.0);
+								Point[] strikePts = new Point[2];
+								strikePts[0].X = basePt[0].X - (int)(Math.Cos(rad) * lnSizeH[nCount] * wh_percent / 1000.0 / 2.0);
+								strikePts[0].Y = basePt[0].Y - (int)(Math.Sin(rad) * lnSizeH[nCount] * wh_percent / 1000.0 / 2.0);
+								strikePts[1].X = basePt[1].X - (int)(Math.Cos(rad) * lnSizeH[nCount] * wh_percent / 1000.0 / 2.0);
+								strikePts[1].Y = basePt[1].Y - (int)(Math.Sin(rad) * lnSizeH[nCount] * wh_percent / 1000.0 / 2.0);
 								sizeLine = (int)(dpointD * 12700.0 / 10.0);
-								PolylineEx(pts2, 2, sizeLine, 1u, color, Color.White, null);
+								PolylineEx(strikePts, 2, sizeLine, 1u, color, Color.White, null);
 							}
 
 							if (fontuline != 0) {
@@ -1727,11 +1727,11 @@ namespace JalvoRia.ExcelCreator.Xls {
 						{
 							spCheck = true;
 						}
-						if (alcH == 5 && spCheck && nCount != lnCount - 1 && sUline[nCount] == 0)
+						if (alcH == (int)Halign.hlcJustify && spCheck && nCount != lnCount - 1 && sUline[nCount] == 0)
 						{
 							x += ((rc.Width - rc.X - width) / ((justCount[nCount] <= 0) ? 1 : justCount[nCount]));
 						}
-						if (alcH == 7 && spCheck)
+						if (alcH == (int)Halign.hlcDistributed && spCheck)
 						{
 							x += ((rc.Width - rc.X - width - ofsVert - 2 * sIdntWidth) / ((justCount[nCount] <= 0) ? 1 : justCount[nCount]));
 						}
@@ -1795,7 +1795,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 			List<List<Size>> ptPos = new List<List<Size>>();
 
 			Color color = Color.Black;
-			int pitch = Tools.Round9((double)(6 * dpiX * zoom / 100), 300.0);
+			int pitch = Tools.Round9(6 * dpiX * zoom / 100, 300.0);
 
 			UVSString text = new UVSString();
 			UVSString drawtext = new UVSString();
@@ -1821,7 +1821,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 				sIdntY = (int)(dpointD * dpiY * zoom / 100.0 / 72.0) * sIdnt;
 			}
 
-			int sHeight = (org.Height - org.Y) * 100 / Tools.Round5((double)(pageZoom * 100), 96.0);
+			int sHeight = (org.Height - org.Y) * 100 / Tools.Round5(pageZoom * 100, 96.0);
 			sHeight = (sHeight * zoom / 100) - sIdntY;
 			int idnt = 0;
 			int len2 = 0;
@@ -1873,7 +1873,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 				case 13:
 					continue;
 				case 1:
-					alcH = alcH != 0 ? alcH : 3;
+					alcH = alcH != (int)Halign.hlcGeneral ? alcH : (int)Halign.hlcRight;
 					continue;
 				case 11:
 					nCount++;
@@ -1974,7 +1974,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 				size2.Height = size2.Height * 11 / 10;
 
 				bStop = false;
-				if (alcH == 5 || alcH == 7 || alcV == 3 || alcV == 4 || alcK != 0)
+				if (alcH == (int)Halign.hlcJustify || alcH == (int)Halign.hlcDistributed || alcV == (int)Valign.vlcJustify || alcV == (int)Valign.vlcDistributed || alcK != 0)
 				{
 					if (tY + size2.Height >= sHeight)
 					{
@@ -2300,7 +2300,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 
 				if (nCount > 0)
 				{
-					y += (ySpace[nCount - 1] * wh_per / 1000 + Tools.Round9((double)(5 * dpiY * zoom / 100), 300.0));
+					y += (ySpace[nCount - 1] * wh_per / 1000 + Tools.Round9(5 * dpiY * zoom / 100, 300.0));
 				}
 				// 語句の行単位配置取りだし
 				if (drawtext.Length == 0) {
@@ -2313,28 +2313,28 @@ namespace JalvoRia.ExcelCreator.Xls {
 				int a;
 				switch (alcH)
 				{
-				case 1:
+				case (int)Halign.hlcLeft:
 					for (a = nCount + 1; a < lnCount; a++)
 					{
 						x += hSpace[a] + pitch;
 					}
 					break;
-				case 0:
-				case 2:
+				case (int)Halign.hlcGeneral:
+				case (int)Halign.hlcCenter:
 					x += (((rc.Width - rc.X) - (szTalA)) / 2);
 					for (a = nCount + 1; a < lnCount; a++)
 					{
 						x += hSpace[a] + pitch;
 					}
 					break;
-				case 3:
+				case (int)Halign.hlcRight:
 					x = ((rc.Width - (szTalA)) - idnt);
 					for (a = nCount + 1; a < lnCount; a++)
 					{
 						x += hSpace[a] + pitch;
 					}
 					break;
-				case 5:
+				case (int)Halign.hlcJustify:
 					if (lnCount == 1)
 					{
 						x = ((rc.Width - (szTalA)) - idnt);
@@ -2352,7 +2352,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 						x += (rc.Width - rc.X - szTalA) * (lnCount - nCount - 1) / (lnCount > 1 ? (lnCount - 1) : 1);
 					}
 					break;
-				case 7:
+				case (int)Halign.hlcDistributed:
 					if (lnCount == 1)
 					{
 						x += (rc.Width - rc.X - szTalA) / 2;
@@ -2376,13 +2376,13 @@ namespace JalvoRia.ExcelCreator.Xls {
 				y = (rc.Y);
 				switch (alcV)
 				{
-				case 1:
+				case (int)Valign.vlcCenter:
 					y += (rc.Height - rc.Y - width) / 2;
 					break;
-				case 2:
+				case (int)Valign.vlcBottom:
 					y = (rc.Height - width);
 					break;
-				case 4:
+				case (int)Valign.vlcDistributed:
 					if (charNum[nCount] == 1)
 					{
 						y += (rc.Height - rc.Y - ySpace[nCount]) / 2;
@@ -2593,7 +2593,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 					pos++;
 					y += size2.Height;
 
-					if (alcV == 3)
+					if (alcV == (int)Valign.vlcJustify)
 					{
 						if ((len == 2 || c >= 256) && nCount != (lnCount - 1) && sUline[nCount] == 0)
 						{
@@ -2601,7 +2601,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 						}
 					}
 
-					if (alcV == 4)
+					if (alcV == (int)Valign.vlcDistributed)
 					{
 						if (len == 2 || c >= 256)
 						{
@@ -3168,7 +3168,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 				rad = GetRadian(pt, i);
 				int nx = Math.Abs(pt[i].X - pt[i + 1].X);
 				int ny = Math.Abs(pt[i].Y - pt[i + 1].Y);
-				wLen = (int)(Math.Sqrt((double)(nx * nx + ny * ny)) + 0.5);
+				wLen = (int)(Math.Sqrt(nx * nx + ny * ny) + 0.5);
 				g = 0;
 
 				while (g < wLen)
@@ -3198,16 +3198,16 @@ namespace JalvoRia.ExcelCreator.Xls {
 								point[1] = pt[i];
 								point[2] = pt[i + 1];
 								wPtr = 3;
-								Point[] point2 = MakePolyPoint(point, ref wPtr, true, gaipl, false);
+								Point[] offsetPts = MakePolyPoint(point, ref wPtr, true, gaipl, false);
 								if (wPtr == 3)
 								{
-									gpPoint[1] = point2[1];
+									gpPoint[1] = offsetPts[1];
 
 									wPtr = 3;
-									point2 = MakePolyPoint(point, ref wPtr, false, gaip, false);
+									offsetPts = MakePolyPoint(point, ref wPtr, false, gaip, false);
 									if (wPtr == 3)
 									{
-										gpPoint[0] = point2[1];
+										gpPoint[0] = offsetPts[1];
 										gapMake = true;
 									}
 								}
@@ -3225,44 +3225,44 @@ namespace JalvoRia.ExcelCreator.Xls {
 						gapMake = false;
 						if ((((style & 0x3F00u) >> 8) != 0 || gaip > 1) && isLast)
 						{
-							bool flag = false;
+							bool hasJoint = false;
 							if (i == cnt - 2) {
 								if ((cnt > 2) && (pt[0].X == pt[cnt - 1].X && pt[0].Y == pt[cnt - 1].Y))
 								{
 									point[0] = pt[i];
 									point[1] = pt[i + 1];
 									point[2] = pt[1];
-									flag = true;
+									hasJoint = true;
 								}
 							} else {
 								point[0] = pt[i];
 								point[1] = pt[i + 1];
 								point[2] = pt[i + 2];
-								flag = true;
+								hasJoint = true;
 							}
 
-							if (flag)
+							if (hasJoint)
 							{
 								// 射影設定
-								Point[] point2 = new Point[2];
+								Point[] cornerPts = new Point[2];
 								wPtr = 3;
-								Point[] point3 = MakePolyPoint(point, ref wPtr, true, gaipl, false);
+								Point[] offsetPts = MakePolyPoint(point, ref wPtr, true, gaipl, false);
 								if (wPtr == 3)
 								{
-									point2[1] = gpPoint[2] = point3[1];
+									cornerPts[1] = gpPoint[2] = offsetPts[1];
 
 									wPtr = 3;
-									point3 = MakePolyPoint(point, ref wPtr, false, gaip, false);
+									offsetPts = MakePolyPoint(point, ref wPtr, false, gaip, false);
 									if (wPtr == 3)
 									{
-										point2[0] = gpPoint[3] = point3[1];
+										cornerPts[0] = gpPoint[3] = offsetPts[1];
 
 										gpPoint[4] = gpPoint[0];
 										graphics.DrawPolygon(pen, gpPoint);
 										graphics.FillPolygon(sBrush, gpPoint, FillMode.Winding);
 
-										gpPoint[0] = point2[0];
-										gpPoint[1] = point2[1];
+										gpPoint[0] = cornerPts[0];
+										gpPoint[1] = cornerPts[1];
 										gapMake = bOrder = true;
 									}
 								}
@@ -3504,11 +3504,11 @@ namespace JalvoRia.ExcelCreator.Xls {
 				}
 				else
 				{
-					GraphicsPath aGheco = new GraphicsPath();
-					aGheco.AddPolygon(pt);
+					GraphicsPath path = new GraphicsPath();
+					path.AddPolygon(pt);
 
 					Region rgnOld = graphics.Graphics.Clip;
-					Region rgnTable = new Region(aGheco);
+					Region rgnTable = new Region(path);
 
 					rgnTable.Intersect(rgnOld);
 					graphics.SetClip(rgnTable, CombineMode.Replace);
@@ -3605,20 +3605,20 @@ namespace JalvoRia.ExcelCreator.Xls {
 			gp.FillRectangle(tBwork, 0, 0, (int)(itWidth * 4 * valDpiX / 96.0f), (int)(itHeigh * 4 * valDpiY / 96.0f));
 			Bitmap wBitmap = new Bitmap(fitImage, (int)(itWidth * 4 * valDpiX / 96.0f), (int)(itHeigh * 4 * valDpiY / 96.0f));
 			
-			float dwMewHeigh = itHeigh * valDpiX / 96.0f * brushZoom;
+			float dwNewHeight = itHeigh * valDpiX / 96.0f * brushZoom;
 			float dwNewWidth = itWidth * valDpiY / 96.0f * brushZoom;
 
 			// ビューア論理解像度画像
-			Bitmap newImage = new Bitmap((int)(dwNewWidth * valDpiX / 96.0f), (int)(dwMewHeigh * valDpiY / 96.0f));
+			Bitmap newImage = new Bitmap((int)(dwNewWidth * valDpiX / 96.0f), (int)(dwNewHeight * valDpiY / 96.0f));
 			Graphics gp2 = Graphics.FromImage(newImage);
 
 			gp2.Clear(foreColor);
 			gp2.InterpolationMode = InterpolationMode.NearestNeighbor;
-			gp2.DrawImage(wBitmap, new RectangleF(0, 0, dwNewWidth * valDpiX / 96.0f, dwMewHeigh * valDpiY / 96.0f),
+			gp2.DrawImage(wBitmap, new RectangleF(0, 0, dwNewWidth * valDpiX / 96.0f, dwNewHeight * valDpiY / 96.0f),
 				new RectangleF(4.0f * valDpiX / 96.0f, 4.0f * valDpiY / 96.0f,
 				itWidth * valDpiX / 96.0f, itHeigh * valDpiY / 96.0f), GraphicsUnit.Pixel);
 
-			Bitmap result = new Bitmap(newImage, (int)dwNewWidth, (int)dwMewHeigh);
+			Bitmap result = new Bitmap(newImage, (int)dwNewWidth, (int)dwNewHeight);
 			gp.Dispose();
 			gp2.Dispose();
 			tBwork.Dispose();
@@ -3995,11 +3995,11 @@ namespace JalvoRia.ExcelCreator.Xls {
 			int green2 = color2.G;
 			int blue2 = color2.B;
 
-			GraphicsPath aGheco = new GraphicsPath();
-			aGheco.AddPolygon(pto);
+			GraphicsPath path = new GraphicsPath();
+			path.AddPolygon(pto);
 
 			Region rgnOld = graphics.Graphics.Clip;
-			Region rgnTable = new Region(aGheco);
+			Region rgnTable = new Region(path);
 
 			rgnTable.Intersect(rgnOld);
 			graphics.SetClip(rgnTable, CombineMode.Replace);
@@ -4282,18 +4282,17 @@ namespace JalvoRia.ExcelCreator.Xls {
 							} else {
 								deg = -rad;
 							}
-							int aOff = off;
 							siki = GetRadian(pt, it);
 							pp[iLoop].X =
-								(int)(Math.Cos(siki) * aOff + Math.Cos(siki + deg) * off) + pt[it + 1].X;
+								(int)(Math.Cos(siki) * off + Math.Cos(siki + deg) * off) + pt[it + 1].X;
 							pp[iLoop].Y =
-								(int)(Math.Sin(siki) * aOff + Math.Sin(siki + deg) * off) + pt[it + 1].Y;
+								(int)(Math.Sin(siki) * off + Math.Sin(siki + deg) * off) + pt[it + 1].Y;
 							iLoop++;
 							siki = GetRadian(pt, it + 1);
 							pp[iLoop].X =
-								(int)(Math.Cos(siki + rad * 2) * aOff + Math.Cos(siki + deg) * off) + pt[it + 1].X;
+								(int)(Math.Cos(siki + rad * 2) * off + Math.Cos(siki + deg) * off) + pt[it + 1].X;
 							pp[iLoop].Y =
-								(int)(Math.Sin(siki + rad * 2) * aOff + Math.Sin(siki + deg) * off) + pt[it + 1].Y;
+								(int)(Math.Sin(siki + rad * 2) * off + Math.Sin(siki + deg) * off) + pt[it + 1].Y;
 							continue;
 						}
 					}
@@ -4566,7 +4565,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 			if (pattern == 9)
 			{
 				size = 8 * (dpiX * iMulZoom / 100 / 96);
-				size = Tools.Round5((double)size, 16.0) * 8;
+				size = Tools.Round5(size, 16.0) * 8;
 				if ((size < 8) || (graphics.GraphicsMode == GraphicsMode.Pdf))
 				{
 					size = 8;
@@ -4645,7 +4644,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 			if (pattern == 9)
 			{
 				size = 8 * (dpiX * iMulZoom / 100 / 96);
-				size = Tools.Round5((double)size, 16.0) * 8;
+				size = Tools.Round5(size, 16.0) * 8;
 				if (size < 8)
 				{
 					size = 8;
@@ -4748,7 +4747,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 			}
 
 			int zm = zoom;
-			make = (int)(System.Math.Sqrt((double)(System.Math.Abs((sx - ex) * (sx - ex)) + System.Math.Abs((sy - ey) * (sy - ey)))) + 0.5);
+			make = (int)(System.Math.Sqrt(System.Math.Abs((sx - ex) * (sx - ex)) + System.Math.Abs((sy - ey) * (sy - ey))) + 0.5);
 
 			// 二重線 再帰
 			if ((line[0] & 1) != 0) {
