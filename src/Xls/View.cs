@@ -1676,27 +1676,27 @@ namespace JalvoRia.ExcelCreator.Xls
                         pageRect = rect;
                     }
                 }
-                bool sw0 = true;
+                bool isHidden = true;
                 for (DD = cellData.start.X; (DD <= cellData.start.Width) && (DD < viewData.cellWidth.Length); DD++)
                 {
                     if (viewData.cellWidth[DD] != 0)
                     {
-                        sw0 = false;
+                        isHidden = false;
                         break;
                     }
                 }
-                if (!sw0)
+                if (!isHidden)
                 {
-                    sw0 = true;
+                    isHidden = true;
                     for (DD = cellData.start.Y; (DD <= cellData.start.Height) && (DD < viewData.cellHeight.Length); DD++)
                     {
                         if (viewData.cellHeight[DD] != 0)
                         {
-                            sw0 = false;
+                            isHidden = false;
                             break;
                         }
                     }
-                    if (!sw0)
+                    if (!isHidden)
                     {
                         int X = viewData.marginArea.X + viewData.offset.X;
                         int Y = viewData.marginArea.Y + viewData.offset.Y;
@@ -1778,7 +1778,7 @@ namespace JalvoRia.ExcelCreator.Xls
 			CellAttrInfo attr = new CellAttrInfo();
 			int dPos = 0, iD;
             Rectangle rect;
-			bool sw0, sw;
+			bool isPrintTitle, sw;
             Rectangle prePageRect = new Rectangle(-1, -1, -1, -1);
 
             int oP = (nowPage < viewData.pageRect.Count ? nowPage : viewData.pageRect.Count - 1);
@@ -1788,7 +1788,7 @@ namespace JalvoRia.ExcelCreator.Xls
             }
             foreach (CellData cell in pageCellData)
             {
-                sw0 = false;
+                isPrintTitle = false;
                 sw = false;
                 Rectangle pageRect = viewData.pageRect[oP];
                 if (cell.start.Width < pageRect.X || cell.start.X > (pageRect.Width) ||
@@ -1796,38 +1796,38 @@ namespace JalvoRia.ExcelCreator.Xls
                 {
                     if (document.ApplyPrintTitle)
                     {
-                        sw0 = CheckColPrintTitle(viewData.printTitle, cell, pageRect);
+                        isPrintTitle = CheckColPrintTitle(viewData.printTitle, cell, pageRect);
                         sw = CheckRowPrintTitle(viewData.printTitle, cell, pageRect);
                     }
-                    if (!sw0 && !sw)
+                    if (!isPrintTitle && !sw)
                     {
                         continue;
                     }
                 }
-                bool flag = true;
+                bool isHidden = true;
                 for (iD = cell.start.X; (iD <= cell.start.Width) && (iD < viewData.cellWidth.Length); iD++)
                 {
                     if (viewData.cellWidth[iD] != 0)
                     {
-                        flag = false;
+                        isHidden = false;
                         break;
                     }
                 }
-                if (!flag)
+                if (!isHidden)
                 {
-                    flag = true;
+                    isHidden = true;
                     for (iD = cell.start.Y; (iD <= cell.start.Height) && (iD < viewData.cellHeight.Length); iD++)
                     {
                         if (viewData.cellHeight[iD] != 0)
                         {
-                            flag = false;
+                            isHidden = false;
                             break;
                         }
                     }
-                    if (!flag)
+                    if (!isHidden)
                     {
                         rect = cell.end;
-                        if (sw0 || sw)
+                        if (isPrintTitle || sw)
                         {
                             rect = cell.printTitleEnd;
                         }
@@ -1842,7 +1842,7 @@ namespace JalvoRia.ExcelCreator.Xls
                                 if (viewData.pagePrintTitle.Count > oP)
                                 {
                                     Rectangle rectPrintTitle = viewData.pagePrintTitle[oP];
-                                    if (sw0 && cell.start.Height <= rectPrintTitle.Height)
+                                    if (isPrintTitle && cell.start.Height <= rectPrintTitle.Height)
                                     {
                                         if (prePageRect.Width == -1 || prePageRect.Width < rect.Width)
                                         {
@@ -1856,7 +1856,7 @@ namespace JalvoRia.ExcelCreator.Xls
                                             prePageRect.Height = rect.Height;
                                         }
                                     }
-                                    if (!sw0 && !sw)
+                                    if (!isPrintTitle && !sw)
                                     {
                                         if (prePageRect.Width != -1 &&
                                             !CheckColPrintTitle(viewData.printTitle, cell, pageRect)
@@ -1920,7 +1920,7 @@ namespace JalvoRia.ExcelCreator.Xls
 			Rectangle rect;
             bool sw = false;
             CellData cellData;
-            bool swi, sw0;
+            bool isPrintTitle, isPrintTitleRow;
             Rectangle prePageRect = new Rectangle(-1, -1, -1, -1);
 
             int oP = (nowPage < viewData.pageRect.Count ? nowPage : viewData.pageRect.Count - 1);
@@ -1932,8 +1932,8 @@ namespace JalvoRia.ExcelCreator.Xls
                 int cc = pageCellData.Count;
                 for (int ii = 0; ii < cc; ii++)
                 {
-                    swi = false;
-                    sw0 = false;
+                    isPrintTitle = false;
+                    isPrintTitleRow = false;
                     cellData = pageCellData[ii];
                     Rectangle pageRect = viewData.pageRect[oP];
                     if (cellData.start.Width < pageRect.X || cellData.start.X > (pageRect.Width) ||
@@ -1941,39 +1941,39 @@ namespace JalvoRia.ExcelCreator.Xls
                     {
                         if (document.ApplyPrintTitle)
                         {
-                            swi = CheckColPrintTitle(viewData.printTitle, cellData, pageRect);
-                            sw0 = CheckRowPrintTitle(viewData.printTitle, cellData, pageRect);
+                            isPrintTitle = CheckColPrintTitle(viewData.printTitle, cellData, pageRect);
+                            isPrintTitleRow = CheckRowPrintTitle(viewData.printTitle, cellData, pageRect);
                         }
-                        if (!swi && !sw0)
+                        if (!isPrintTitle && !isPrintTitleRow)
                         {
                             sw = false;
                             continue;
                         }
                     }
-                    bool flag = true;
+                    bool isHidden = true;
                     for (iD = cellData.start.X; (iD <= cellData.start.Width) && (iD < viewData.cellWidth.Length); iD++)
                     {
                         if (viewData.cellWidth[iD] != 0)
                         {
-                            flag = false;
+                            isHidden = false;
                             break;
                         }
                     }
-                    if (!flag)
+                    if (!isHidden)
                     {
-                        flag = true;
+                        isHidden = true;
                         for (iD = cellData.start.Y; (iD <= cellData.start.Height) && (iD < viewData.cellHeight.Length); iD++)
                         {
                             if (viewData.cellHeight[iD] != 0)
                             {
-                                flag = false;
+                                isHidden = false;
                                 break;
                             }
                         }
-                        if (!flag)
+                        if (!isHidden)
                         {
                             rect = cellData.end;
-                            if (swi || sw0)
+                            if (isPrintTitle || isPrintTitleRow)
                             {
                                 rect = cellData.printTitleEnd;
                             }
@@ -1987,21 +1987,21 @@ namespace JalvoRia.ExcelCreator.Xls
                                     if (viewData.pagePrintTitle.Count > oP)
                                     {
                                         Rectangle rectPrintTitle = viewData.pagePrintTitle[oP];
-                                        if (swi && cellData.start.Height <= rectPrintTitle.Height)
+                                        if (isPrintTitle && cellData.start.Height <= rectPrintTitle.Height)
                                         {
                                             if (prePageRect.Width == -1 || prePageRect.Width < rect.Width)
                                             {
                                                 prePageRect.Width = rect.Width;
                                             }
                                         }
-                                        if (sw0 && cellData.start.Height <= rectPrintTitle.Height)
+                                        if (isPrintTitleRow && cellData.start.Height <= rectPrintTitle.Height)
                                         {
                                             if (prePageRect.Height == -1 || prePageRect.Height < rect.Height)
                                             {
                                                 prePageRect.Height = rect.Height;
                                             }
                                         }
-                                        if (!swi && !sw0)
+                                        if (!isPrintTitle && !isPrintTitleRow)
                                         {
                                             if (prePageRect.Width != -1 &&
                                                 !CheckColPrintTitle(viewData.printTitle, cellData, pageRect)
@@ -2133,7 +2133,7 @@ namespace JalvoRia.ExcelCreator.Xls
 			int zm = zoom * viewData.scale / 100;
             bool sw = false;
             int cWidth = 0;
-            bool sw0, sw0i;
+            bool isPrintTitleRow, isPrintTitle;
             Rectangle prePageRect = new Rectangle(-1, -1, -1, -1);
 
             int oP = (nowPage < viewData.pageRect.Count ? nowPage : viewData.pageRect.Count - 1);
@@ -2144,8 +2144,8 @@ namespace JalvoRia.ExcelCreator.Xls
             int cc = pageCellData.Count;
             for (int ii = 0; ii < cc; ii++)
             {
-                sw0i = false;
-                sw0 = false;
+                isPrintTitle = false;
+                isPrintTitleRow = false;
                 CellData cell = pageCellData[ii];
                 Rectangle pageRect = viewData.pageRect[oP];
 
@@ -2154,24 +2154,24 @@ namespace JalvoRia.ExcelCreator.Xls
                 {
                     if (document.ApplyPrintTitle)
                     {
-                        sw0i = CheckColPrintTitle(
+                        isPrintTitle = CheckColPrintTitle(
                             viewData.printTitle, cell, pageRect);
-                        sw0 = CheckRowPrintTitle(
+                        isPrintTitleRow = CheckRowPrintTitle(
                             viewData.printTitle, cell, pageRect);
                     }
-                    if (!sw0i && !sw0)
+                    if (!isPrintTitle && !isPrintTitleRow)
                     {
                         continue;
                     }
                 }
-                if (sw0i || sw0)
+                if (isPrintTitle || isPrintTitleRow)
                 {
                     if (viewData.pagePrintTitle.Count > oP)
                     {
                         Rectangle rectTitle = viewData.pagePrintTitle[oP];
-                        if (sw0)
+                        if (isPrintTitleRow)
                         {
-                            if (sw0i)
+                            if (isPrintTitle)
                             {
                                 rectTitle.Width = viewData.printTitle.Width > pageRect.X ? pageRect.X - 1 : viewData.printTitle.Width;
                                 rectTitle.Height = viewData.printTitle.Height > pageRect.Y ? pageRect.Y - 1 : viewData.printTitle.Height;
@@ -2190,29 +2190,29 @@ namespace JalvoRia.ExcelCreator.Xls
                         pageRect = rectTitle;
                     }
                 }
-                bool flag = true;
+                bool isHidden = true;
                 for (iD = cell.start.X; (iD <= cell.start.Width) &&
                     (iD < viewData.cellWidth.Length); iD++)
                 {
                     if (viewData.cellWidth[iD] != 0)
                     {
-                        flag = false;
+                        isHidden = false;
                         break;
                     }
                 }
-                if (!flag)
+                if (!isHidden)
                 {
-                    flag = true;
+                    isHidden = true;
                     for (iD = cell.start.Y; (iD <= cell.start.Height) &&
                         (iD < viewData.cellHeight.Length); iD++)
                     {
                         if (viewData.cellHeight[iD] != 0)
                         {
-                            flag = false;
+                            isHidden = false;
                             break;
                         }
                     }
-                    if (!flag)
+                    if (!isHidden)
                     {
                         document.Seek(cell.pos, SeekOrigin.Begin);
                         document.Read(ref dPos);
@@ -2229,7 +2229,7 @@ namespace JalvoRia.ExcelCreator.Xls
 
                             attr = viewData.attrInfo[dPos];
                             rect0 = cell.end;
-                            if (sw0i || sw0)
+                            if (isPrintTitle || isPrintTitleRow)
                             {
                                 rect0 = cell.printTitleEnd;
                             }
@@ -2375,7 +2375,7 @@ namespace JalvoRia.ExcelCreator.Xls
                                 {
                                     if (viewData.printTitle.X >= 0 || viewData.printTitle.Y >= 0)
                                     {
-                                        if (sw0i || sw0)
+                                        if (isPrintTitle || isPrintTitleRow)
                                         {
                                             rect.X = pageCellData[ii].printTitleEnd.X;
                                             rect.Width = pageCellData[ii].printTitleEnd.Width;
@@ -2415,14 +2415,14 @@ namespace JalvoRia.ExcelCreator.Xls
                                     if (viewData.pagePrintTitle.Count > oP)
                                     {
                                         Rectangle rectPrintTitle = viewData.pagePrintTitle[oP];
-                                        if (sw0i && cell.start.Height <= rectPrintTitle.Height)
+                                        if (isPrintTitle && cell.start.Height <= rectPrintTitle.Height)
                                         {
                                             if (prePageRect.Width == -1 || prePageRect.Width < rect.Width)
                                             {
                                                 prePageRect.Width = rect.Width;
                                             }
                                         }
-                                        if (sw0 && cell.start.Height <= rectPrintTitle.Height)
+                                        if (isPrintTitleRow && cell.start.Height <= rectPrintTitle.Height)
                                         {
                                             if (prePageRect.Height == -1 || prePageRect.Height < rect.Height)
                                             {
@@ -2517,7 +2517,7 @@ namespace JalvoRia.ExcelCreator.Xls
             
 			ViewGraphics saveG = draw.ViewGraphics;
 
-            bool sw0, sw;
+            bool isPrintTitle, sw;
             Rectangle rectPrintTitle;
 
             int oP = (nowPage < viewData.pageRect.Count ? nowPage : viewData.pageRect.Count - 1);
@@ -2532,7 +2532,7 @@ namespace JalvoRia.ExcelCreator.Xls
 					break;
 				}
 
-                sw0 = false;
+                isPrintTitle = false;
                 sw = false;
                 Rectangle pageRect = viewData.pageRect[oP];
                 rectPrintTitle = new Rectangle(-1, -1, -1, -1);
@@ -2551,7 +2551,7 @@ namespace JalvoRia.ExcelCreator.Xls
                             rectPrintTitle.Width = viewData.printTitle.Width > pageRect.X ? pageRect.X - 1 : viewData.printTitle.Width;
                             rectPrintTitle.Height = viewData.printTitle.Height > pageRect.Y ? pageRect.Y - 1 : viewData.printTitle.Height;
 
-                            sw = sw0 = CheckPrintTitleImage(rectPrintTitle, viewData.shapeInfo[ii].rect);
+                            sw = isPrintTitle = CheckPrintTitleImage(rectPrintTitle, viewData.shapeInfo[ii].rect);
                         }
                     }
                     if (viewData.printTitle.X >= 0 && !sw)
@@ -2559,12 +2559,12 @@ namespace JalvoRia.ExcelCreator.Xls
                         rectPrintTitle = viewData.pagePrintTitle[oP];
                         rectPrintTitle.Y = pageRect.Y;
                         rectPrintTitle.Height = pageRect.Height;
-                        sw0 = CheckPrintTitleImage(rectPrintTitle, viewData.shapeInfo[ii].rect);
+                        isPrintTitle = CheckPrintTitleImage(rectPrintTitle, viewData.shapeInfo[ii].rect);
                     }
 
                 }
 
-                if (sw0 || sw)
+                if (isPrintTitle || sw)
                 {
                     pageRect = rectPrintTitle;
                 }
@@ -2809,7 +2809,7 @@ namespace JalvoRia.ExcelCreator.Xls
 			int ii, iD;
 			Rectangle rect;
 			ViewGraphics saveG = draw.ViewGraphics;
-			bool sw0, sw;
+			bool isPrintTitle, sw;
 			Rectangle rectPrintTitle;
 
 			int oP = (nowPage < viewData.pageRect.Count ? nowPage : viewData.pageRect.Count - 1);
@@ -2823,7 +2823,7 @@ namespace JalvoRia.ExcelCreator.Xls
 				{
 					continue;
 				}
-				sw0 = false;
+				isPrintTitle = false;
 				sw = false;
                 Rectangle imgArea = new Rectangle(canvasImages[ii].x, canvasImages[ii].y, canvasImages[ii].x, canvasImages[ii].y);
 				Rectangle pageRect = viewData.pageRect[oP];
@@ -2844,7 +2844,7 @@ namespace JalvoRia.ExcelCreator.Xls
 							rectPrintTitle.Width = viewData.printTitle.Width > pageRect.X ? pageRect.X - 1 : viewData.printTitle.Width;
 							rectPrintTitle.Height = viewData.printTitle.Height > pageRect.Y ? pageRect.Y - 1 : viewData.printTitle.Height;
 
-							sw = sw0 = CheckPrintTitleImage(rectPrintTitle, imgArea);
+							sw = isPrintTitle = CheckPrintTitleImage(rectPrintTitle, imgArea);
 						}
 					}
 					if (viewData.printTitle.X >= 0 && !sw)
@@ -2852,10 +2852,10 @@ namespace JalvoRia.ExcelCreator.Xls
 						rectPrintTitle = viewData.pagePrintTitle[oP];
 						rectPrintTitle.Y = pageRect.Y;
 						rectPrintTitle.Height = pageRect.Height;
-						sw0 = CheckPrintTitleImage(rectPrintTitle, imgArea);
+						isPrintTitle = CheckPrintTitleImage(rectPrintTitle, imgArea);
 					}
 				}
-				if (sw0 || sw)
+				if (isPrintTitle || sw)
 				{
 					pageRect = rectPrintTitle;
 				}
