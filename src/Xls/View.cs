@@ -2951,18 +2951,18 @@ namespace JalvoRia.ExcelCreator.Xls
         /// <param name="all"></param>
         private void DrawHeaderFooter(ViewData viewData, Rectangle rcPaint, int current, int all)
 		{
-            int workDpiX = viewData.marginOrg.X * 10 * dpiX / 254;
-            int workDpiXWidth = viewData.marginOrg.Width * 10 * dpiX / 254;
+            int marginLeft = viewData.marginOrg.X * 10 * dpiX / 254;
+            int marginRight = viewData.marginOrg.Width * 10 * dpiX / 254;
             Rectangle rect0 = new Rectangle(
-                workDpiX,
+                marginLeft,
                 viewData.headerMargin,
-                viewData.paperWidth - workDpiXWidth,
+                viewData.paperWidth - marginRight,
                 viewData.paperHeight - viewData.marginArea.Y);
             Rectangle rect1 = new Rectangle(
-                workDpiX * zoom / 100,
+                marginLeft * zoom / 100,
                 viewData.headerMargin * zoom / 100,
                 (viewData.paperWidth * zoom / 100)
-                    - (workDpiXWidth * zoom / 100),
+                    - (marginRight * zoom / 100),
                 (viewData.paperHeight - viewData.marginArea.Y) * zoom / 100);
             if (isPrinting)
 			{
@@ -3000,18 +3000,18 @@ namespace JalvoRia.ExcelCreator.Xls
 					Array.Clear(textInfo, 0, textInfo.Length);
 				}
 			}
-            workDpiX = viewData.marginOrg.X * 10 * dpiX / 254;
-            workDpiXWidth = viewData.marginOrg.Width * 10 * dpiX / 254;
+            marginLeft = viewData.marginOrg.X * 10 * dpiX / 254;
+            marginRight = viewData.marginOrg.Width * 10 * dpiX / 254;
             rect0 = new Rectangle(
-                workDpiX,
+                marginLeft,
                 viewData.marginArea.Y,
-                viewData.paperWidth - workDpiXWidth,
+                viewData.paperWidth - marginRight,
                 viewData.paperHeight - viewData.footerMargin);
             rect1 = new Rectangle(
-                workDpiX * zoom / 100,
+                marginLeft * zoom / 100,
                 viewData.marginArea.Y * zoom / 100,
                 (viewData.paperWidth * zoom / 100)
-                    - (workDpiXWidth * zoom / 100),
+                    - (marginRight * zoom / 100),
                 (viewData.paperHeight - viewData.footerMargin) * zoom / 100);
             if (isPrinting)
 			{
