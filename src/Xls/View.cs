@@ -2052,20 +2052,20 @@ namespace JalvoRia.ExcelCreator.Xls
                                 }
                                 if (attr.dgLeft != 0)
                                 {
-                                    bool bh = true;
+                                    bool drawLeft = true;
                                     if (sw)
                                     {
-                                        CellData width = pageCellData[ii - 1];
-                                        if ((cellData.start.Y == width.start.Y)
-                                            && (cellData.start.Height == width.start.Height)
-                                            && cellData.start.X - 1 == width.start.Width
-                                            && viewData.cellWidth[width.start.X] != 0
+                                        CellData preCell = pageCellData[ii - 1];
+                                        if ((cellData.start.Y == preCell.start.Y)
+                                            && (cellData.start.Height == preCell.start.Height)
+                                            && cellData.start.X - 1 == preCell.start.Width
+                                            && viewData.cellWidth[preCell.start.X] != 0
                                             && preAttr.dgRight == attr.dgLeft)
                                         {
-                                            bh = false;
+                                            drawLeft = false;
                                         }
                                     }
-                                    if (bh)
+                                    if (drawLeft)
                                     {
                                         draw.LineOut(rect.X, rect.Y, rect.X, rect.Height,
                                             attr.dgLeft << 24, attr.icvLeft);
@@ -2124,8 +2124,8 @@ namespace JalvoRia.ExcelCreator.Xls
                 return;
             }
 			CellAttrInfo attr = new CellAttrInfo();
-			int dPos = 0, width = 0, cCnt = 0, iD;
-			int offset = 0;
+			int dPos = 0, textCount = 0, cCnt = 0, iD;
+			int nextPos = 0;
             int nextCount = 0;
 			Rectangle rect = new Rectangle(0, 0, 0, 0);
 			Rectangle rect0;
@@ -2219,9 +2219,9 @@ namespace JalvoRia.ExcelCreator.Xls
                         document.Read(ref cCnt);
                         if (cCnt != 0)
                         {
-                            width = document.GetTextInfoCount();
-                            TextInfo[] textInfo = new TextInfo[width];
-                            for (int ii1 = 0; ii1 < width; ii1++)
+                            textCount = document.GetTextInfoCount();
+                            TextInfo[] textInfo = new TextInfo[textCount];
+                            for (int ii1 = 0; ii1 < textCount; ii1++)
                             {
                                 textInfo[ii1] = new TextInfo();
                             }
@@ -2238,7 +2238,7 @@ namespace JalvoRia.ExcelCreator.Xls
                                 && textInfo[0].text.Length > 0)
                             {
                                 int x = cell.start.X + 1;
-                                CellAttrInfo preAttr = new CellAttrInfo();
+                                CellAttrInfo nextAttr = new CellAttrInfo();
                                 for (iD = ii + 1; iD < pageCellData.Count; iD++)
                                 {
                                     CellData cellC = pageCellData[iD];
@@ -2248,10 +2248,10 @@ namespace JalvoRia.ExcelCreator.Xls
                                         break;
                                     }
                                     document.Seek(cellC.pos, SeekOrigin.Begin);
-                                    document.Read(ref offset);
+                                    document.Read(ref nextPos);
                                     document.Read(ref nextCount);
-                                    preAttr = viewData.attrInfo[offset];
-                                    if (nextCount >= 1 || preAttr.alc !=
+                                    nextAttr = viewData.attrInfo[nextPos];
+                                    if (nextCount >= 1 || nextAttr.alc !=
                                         (byte)Halign.hlcCenterContinuous)
                                     {
                                         break;
@@ -2482,7 +2482,7 @@ namespace JalvoRia.ExcelCreator.Xls
                                 rect.Height - rect.Y);
                             if ((attr.trot != 0) || rcPaint.IntersectsWith(rectOut))
                             {
-                                draw.TextOut(textInfo, width, rectOrg, rect0,
+                                draw.TextOut(textInfo, textCount, rectOrg, rect0,
                                     attr.trot, attr.alcV, attr.fWrap, attr.alc,
                                     attr.fShrinkToFit, (int)attr.cIndent, rect,
                                     0, false, isMetaDraw);
@@ -2773,14 +2773,14 @@ namespace JalvoRia.ExcelCreator.Xls
                             rect0.Width * zoom / 100,
                             rect0.Height * zoom / 100);
                         document.Seek(shapeText.pos, SeekOrigin.Begin);
-                        int width = document.GetTextInfoCount();
-                        TextInfo[] textInfo = new TextInfo[width];
-                        for (int ii1 = 0; ii1 < width; ii1++)
+                        int textCount = document.GetTextInfoCount();
+                        TextInfo[] textInfo = new TextInfo[textCount];
+                        for (int ii1 = 0; ii1 < textCount; ii1++)
                         {
                             textInfo[ii1] = new TextInfo();
                         }
                         document.ReadTextInfo(textInfo);
-                        draw.TextOut(textInfo, width, rect0, rect, (int)shapeText.alcO97,
+                        draw.TextOut(textInfo, textCount, rect0, rect, (int)shapeText.alcO97,
                         (int)shapeText.alcV, 1, (int)shapeText.alcH, 0, 0, rectArea, 0, false);
                     }
                 }
