@@ -509,7 +509,7 @@ namespace JalvoRia.ExcelCreator.Xls
             doc.EUDCFiles = document.PdfEUDCFiles;
             #endregion
 
-            int i, j = 0;
+            int i, pageTotal = 0;
             for (i = 0; i < fileCount; i++)
             {
                 ViewData vd = document.ViewData[i];
@@ -517,7 +517,7 @@ namespace JalvoRia.ExcelCreator.Xls
                 {
                     if (vd.isVisible)
                     {
-                        j += vd.pageRectCount;
+                        pageTotal += vd.pageRectCount;
                     }
                 }
             }
@@ -525,7 +525,7 @@ namespace JalvoRia.ExcelCreator.Xls
             bool stop = false;
             for (i = 0; i < fileCount; i++)
 			{
-                now = SavePage(g, doc, i, now, j, writer, ref stop);
+                now = SavePage(g, doc, i, now, pageTotal, writer, ref stop);
                 if (stop)
                 {
                     break;
@@ -597,20 +597,20 @@ namespace JalvoRia.ExcelCreator.Xls
                 doc.Resources.EmbedFonts = document.PdfEmbedFonts;
             }
 
-            int i, j = 0;
+            int i, pageTotal = 0;
             for (i = 0; i < fileCount; i++)
             {
                 ViewData vd = document.ViewData[page + i];
                 if (i == 0 || (vd.dataCount > 0 || vd.shapeCount > 0 || vd.isVisible))
                 {
-                    j += vd.pageRectCount;
+                    pageTotal += vd.pageRectCount;
                 }
             }
             int now = 1;
             bool stop = false;
             for (i = 0; i < fileCount; i++)
             {
-                now = SavePage(g, doc, page + i, now, j, writer, ref stop);
+                now = SavePage(g, doc, page + i, now, pageTotal, writer, ref stop);
                 if (stop)
                 {
                     break;
@@ -650,7 +650,7 @@ namespace JalvoRia.ExcelCreator.Xls
 			saveCurrentPage = currentPage;
             saveWindowOrg = windowOrg;
 
-			int i, j = 0;
+			int i, pageTotal = 0;
 			for (i = 0; i < fileCount; i++)
 			{
 				ViewData vd = document.ViewData[i];
@@ -658,7 +658,7 @@ namespace JalvoRia.ExcelCreator.Xls
                 {
                     if (vd.isVisible)
                     {
-                        j += vd.pageRectCount;
+                        pageTotal += vd.pageRectCount;
                     }
                 }
             }
@@ -666,7 +666,7 @@ namespace JalvoRia.ExcelCreator.Xls
 			bool stop = false;
 			for (i = 0; i < fileCount; i++)
 			{
-				now = SaveImagePage(i, now, j, ref stop);
+				now = SaveImagePage(i, now, pageTotal, ref stop);
                 if (stop)
                 {
                     break;
