@@ -698,13 +698,13 @@ namespace JalvoRia.ExcelCreator.Xls
 		{
 			int i;
 			int j = 0;
-			int h0 = 0;
+			int fontHeight = 0;
 			int iColumn = 0, iRow = 0;
 
 			// 文字のサイズ設定準備
-			h0 = ExTools.GetFontHeight((int)(vd.defFontPoint * 10));
+			fontHeight = ExTools.GetFontHeight((int)(vd.defFontPoint * 10));
 
-			h0 = (int)(h0 * dpiY / (double)300);
+			fontHeight = (int)(fontHeight * dpiY / 300.0);
 
 			if (defFontName != vd.defFontName ||
 				defFontPoint != vd.defFontPoint)
@@ -779,9 +779,9 @@ namespace JalvoRia.ExcelCreator.Xls
             vd.cellHeight = new int[_rowCount];
 
 			// 列・行幅設定
-			int fp;
-			double mod = 0.0;
-            double maxHeight = 0.0;
+			int rowHeight;
+			double exactHeight = 0.0;
+            double heightCarry = 0.0;
             double hgt;
 
 			for (i = 0; i < _columnCount; i++)
@@ -789,23 +789,23 @@ namespace JalvoRia.ExcelCreator.Xls
                 vd.cellWidth[i] = Tools.Round5(
                     vd.widthOrg[i] * charWidth, 256) * vd.scale / 100;
             }
-            maxHeight = 0;
+            heightCarry = 0;
             for (i = 0; i < _rowCount; i++)
             {
                 hgt = vd.heightOrg[i] / 100.0;
-                fp = (fontRatio == 1.0)
+                rowHeight = (fontRatio == 1.0)
                     ? (int)(hgt * heightRatio * dpiY / 72)
-                    : (int)(h0 * hgt / 409);
-                mod = fp;
-                vd.cellHeight[i] = fp * vd.scale / 100;
+                    : (int)(fontHeight * hgt / 409);
+                exactHeight = rowHeight;
+                vd.cellHeight[i] = rowHeight * vd.scale / 100;
 
                 // 縮尺時に切り捨てられた小数部分を次の行へ繰り越す
                 if ((vd.scale != 100) && (vd.cellHeight[i] > 1))
                 {
-                    mod = mod * vd.scale / 100.0;
-                    maxHeight = maxHeight + (mod - vd.cellHeight[i]);
-                    vd.cellHeight[i] = vd.cellHeight[i] + (int)Math.Truncate(maxHeight);
-                    maxHeight = maxHeight - Math.Truncate(maxHeight);
+                    exactHeight = exactHeight * vd.scale / 100.0;
+                    heightCarry = heightCarry + (exactHeight - vd.cellHeight[i]);
+                    vd.cellHeight[i] = vd.cellHeight[i] + (int)Math.Truncate(heightCarry);
+                    heightCarry = heightCarry - Math.Truncate(heightCarry);
                 }
             }
 
@@ -814,7 +814,7 @@ namespace JalvoRia.ExcelCreator.Xls
             iRow = vd.breakH.Count - 1;
             
 			int RR = 0, PL = 0;
-            int iX = 0, pageCount = 0;
+            int pageNumber = 0, pageCount = 0;
 
             Rectangle[] aPA = null;
             if (document.PdfApplyPrintArea && vd.printAreas != null && vd.printAreas.Length > 0)
@@ -1053,8 +1053,8 @@ namespace JalvoRia.ExcelCreator.Xls
                     {
                         for (el = 1; el < iLoopMax2; el++)
                         {
-                            iX++;
-                            if (area.Check(iX))
+                            pageNumber++;
+                            if (area.Check(pageNumber))
                             {
                                 if (pageArray != null)
                                 {
