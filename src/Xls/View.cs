@@ -1273,9 +1273,9 @@ namespace JalvoRia.ExcelCreator.Xls
             Size size = Size.Empty;
 
             IntPtr dc = graphics.GetHdc();
-            IntPtr mgfont = Tools.SelectObject(dc, font.ToHfont());
+            IntPtr oldFont = Tools.SelectObject(dc, font.ToHfont());
             GetTextExtentPoint32(dc, text, text.Length, out size);
-            Tools.DeleteObject(Tools.SelectObject(dc, mgfont));
+            Tools.DeleteObject(Tools.SelectObject(dc, oldFont));
             graphics.ReleaseHdc(dc);
 
             return size;
@@ -1445,9 +1445,9 @@ namespace JalvoRia.ExcelCreator.Xls
             zoom = 100;
             ViewGraphics save = draw.ViewGraphics;
             Bitmap img = new Bitmap(10, 10);
-            Graphics g0 = Graphics.FromImage(img);
-            g0.PageUnit = GraphicsUnit.Pixel;
-            ViewGraphics g = new ViewGraphics(g0, GraphicsMode.Calc);
+            Graphics graph = Graphics.FromImage(img);
+            graph.PageUnit = GraphicsUnit.Pixel;
+            ViewGraphics g = new ViewGraphics(graph, GraphicsMode.Calc);
             draw.ViewGraphics = g;
             draw.NoDraw = true;
             draw.MetaOut = true;
@@ -1480,7 +1480,7 @@ namespace JalvoRia.ExcelCreator.Xls
             draw.PageZoom = 96.0 * viewData.scale / 100.0;
             draw.Zoom = zoom * viewData.scale / 100;
             draw.ViewGraphics = save;
-            g0.Dispose();
+            graph.Dispose();
             img.Dispose();
             g = null;
             draw.MetaOut = false;
