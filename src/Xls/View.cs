@@ -711,7 +711,7 @@ namespace JalvoRia.ExcelCreator.Xls
 			{
 				defaultRowHeight = Tools.GetDefaultRowHeight(vd.defFontName, vd.defFontPoint);
 				fontRatio = GetCharSize(vd.defFontName, vd.defFontPoint, ref charWidth, ref charHeight);
-				heightRatio = (double)(charHeight + fontRatio * (int)(0.014 * dpiY + 2.0)) / (defaultRowHeight * dpiY / 72.0);
+				heightRatio = (charHeight + fontRatio * (int)(0.014 * dpiY + 2.0)) / (defaultRowHeight * dpiY / 72.0);
 				defFontName = vd.defFontName;
 				defFontPoint = vd.defFontPoint;
 			}
@@ -2484,7 +2484,7 @@ namespace JalvoRia.ExcelCreator.Xls
                             {
                                 draw.TextOut(textInfo, textCount, rectOrg, rect0,
                                     attr.trot, attr.alcV, attr.fWrap, attr.alc,
-                                    attr.fShrinkToFit, (int)attr.cIndent, rect,
+                                    attr.fShrinkToFit, attr.cIndent, rect,
                                     0, false, isMetaDraw);
                             }
                         }
@@ -2676,13 +2676,13 @@ namespace JalvoRia.ExcelCreator.Xls
                 }
                 else
                 {
-                    int stCnX = (int)((int)(((((double)(viewData.defFontPoint / 72)) * 96)) + 0.5) / 2.0 + 0.5);
-                    int dCnX = (int)((int)(((((double)(viewData.defFontPoint / 72)) * dpiX)) + 0.5) / 2.0 + 0.5);
+                    int stCnX = (int)((int)(viewData.defFontPoint / 72 * 96 + 0.5) / 2.0 + 0.5);
+                    int dCnX = (int)((int)(viewData.defFontPoint / 72 * dpiX + 0.5) / 2.0 + 0.5);
                     Rectangle _rectA = new Rectangle(
                         rectA.X > 0 ? rectA.X * dCnX / stCnX : 0,
-                        rectA.Y > 0 ? (int)((((double)(rectA.Y * dpiY / 96)) * heightRatio)) : 0,
+                        rectA.Y > 0 ? (int)(rectA.Y * dpiY / 96 * heightRatio) : 0,
                         rectA.Width > 0 ? rectA.Width * dCnX / stCnX : 0,
-                        rectA.Height > 0 ? (int)((((double)(rectA.Height * dpiY / 96)) * heightRatio)) : 0);
+                        rectA.Height > 0 ? (int)(rectA.Height * dpiY / 96 * heightRatio) : 0);
                     rect.X += _rectA.X * viewData.scale / 100;
                     rect.Width += _rectA.Width * viewData.scale / 100;
                     rect.Y += _rectA.Y * viewData.scale / 100;
@@ -2697,7 +2697,7 @@ namespace JalvoRia.ExcelCreator.Xls
                 
 				ShapeInfo info;
 				info = viewData.shapeInfo[ii];
-                if (info.shapeType != (int)MsoShapeType.msoShapeTypeRectangle || (long)info.shapeLine.width != 0)
+                if (info.shapeType != (int)MsoShapeType.msoShapeTypeRectangle || info.shapeLine.width != 0)
                 {
                     if (info.shapeObject.oleImage != null)
                     {
@@ -2780,8 +2780,8 @@ namespace JalvoRia.ExcelCreator.Xls
                             textInfo[ii1] = new TextInfo();
                         }
                         document.ReadTextInfo(textInfo);
-                        draw.TextOut(textInfo, textCount, rect0, rect, (int)shapeText.alcO97,
-                        (int)shapeText.alcV, 1, (int)shapeText.alcH, 0, 0, rectArea, 0, false);
+                        draw.TextOut(textInfo, textCount, rect0, rect, shapeText.alcO97,
+                        shapeText.alcV, 1, shapeText.alcH, 0, 0, rectArea, 0, false);
                     }
                 }
             }
