@@ -2278,7 +2278,7 @@ namespace JalvoRia.ExcelCreator.Xls
                             }
                             if (attr.alc == 8)
                             {
-                                attr.alc = 7;
+                                attr.alc = (int)Halign.hlcDistributed;
                             }
                             int PL = 0;
                             // 印刷タイトル存在時は印刷先頭列の長さを加算
@@ -2742,22 +2742,22 @@ namespace JalvoRia.ExcelCreator.Xls
                             rect0.Height * zoom / 100);
 
                         // 文字配置に応じて余白を設定する
-                        switch ((int)shapeText.alcH)
+                        switch (shapeText.alcH)
                         {
-                            case 0:
-                            case 1:
+                            case (int)Halign.hlcGeneral:
+                            case (int)Halign.hlcLeft:
                                 shapeText.margin.Width = 5;
                                 break;
-                            case 3:
+                            case (int)Halign.hlcRight:
                                 shapeText.margin.X = 5;
                                 break;
                         }
-                        switch ((int)shapeText.alcV)
+                        switch (shapeText.alcV)
                         {
-                            case 0:
+                            case (int)Valign.vlcTop:
                                 shapeText.margin.Height = 5;
                                 break;
-                            case 2:
+                            case (int)Valign.vlcBottom:
                                 shapeText.margin.Y = 5;
                                 break;
                         }
