@@ -423,13 +423,13 @@ namespace JalvoRia.ExcelCreator.Xls
             Rectangle prnPageRect = new Rectangle(0, 0, 32767, 32767);
             DrawHeaderFooter(viewData, prnPageRect, current, all);
 
-            int w25 = Tools.Round5(1.0 / (25.4 / dpiX), 1.0);
-            int w25_2 = Tools.Round5(1.0 / (25.4 / dpiY), 1.0);
+            int dotsPerMmX = Tools.Round5(1.0 / (25.4 / dpiX), 1.0);
+            int dotsPerMmY = Tools.Round5(1.0 / (25.4 / dpiY), 1.0);
             Rectangle rect = new Rectangle(
                 viewData.marginArea.X - invalidArea.X,
                 viewData.marginArea.Y - invalidArea.Y,
-                viewData.paperWidth - viewData.marginArea.X - viewData.marginArea.Width + w25,
-                viewData.paperHeight - viewData.marginArea.Y - viewData.marginArea.Height + w25_2);
+                viewData.paperWidth - viewData.marginArea.X - viewData.marginArea.Width + dotsPerMmX,
+                viewData.paperHeight - viewData.marginArea.Y - viewData.marginArea.Height + dotsPerMmY);
 
             Region clip = new Region(rect);
             g.Graphics.SetClip(clip, CombineMode.Replace);
