@@ -423,13 +423,13 @@ namespace JalvoRia.ExcelCreator.Xls
             Rectangle prnPageRect = new Rectangle(0, 0, 32767, 32767);
             DrawHeaderFooter(viewData, prnPageRect, current, all);
 
-            int w25 = Tools.Round5(1.0 / (25.4 / dpiX), 1.0);
-            int w25_2 = Tools.Round5(1.0 / (25.4 / dpiY), 1.0);
+            int dotsPerMmX = Tools.Round5(1.0 / (25.4 / dpiX), 1.0);
+            int dotsPerMmY = Tools.Round5(1.0 / (25.4 / dpiY), 1.0);
             Rectangle rect = new Rectangle(
                 viewData.marginArea.X - invalidArea.X,
                 viewData.marginArea.Y - invalidArea.Y,
-                viewData.paperWidth - viewData.marginArea.X - viewData.marginArea.Width + w25,
-                viewData.paperHeight - viewData.marginArea.Y - viewData.marginArea.Height + w25_2);
+                viewData.paperWidth - viewData.marginArea.X - viewData.marginArea.Width + dotsPerMmX,
+                viewData.paperHeight - viewData.marginArea.Y - viewData.marginArea.Height + dotsPerMmY);
 
             Region clip = new Region(rect);
             g.Graphics.SetClip(clip, CombineMode.Replace);
@@ -509,7 +509,7 @@ namespace JalvoRia.ExcelCreator.Xls
             doc.EUDCFiles = document.PdfEUDCFiles;
             #endregion
 
-            int i, j = 0;
+            int i, pageTotal = 0;
             for (i = 0; i < fileCount; i++)
             {
                 ViewData vd = document.ViewData[i];
@@ -517,7 +517,7 @@ namespace JalvoRia.ExcelCreator.Xls
                 {
                     if (vd.isVisible)
                     {
-                        j += vd.pageRectCount;
+                        pageTotal += vd.pageRectCount;
                     }
                 }
             }
@@ -525,7 +525,7 @@ namespace JalvoRia.ExcelCreator.Xls
             bool stop = false;
             for (i = 0; i < fileCount; i++)
 			{
-                now = SavePage(g, doc, i, now, j, writer, ref stop);
+                now = SavePage(g, doc, i, now, pageTotal, writer, ref stop);
                 if (stop)
                 {
                     break;
@@ -597,20 +597,20 @@ namespace JalvoRia.ExcelCreator.Xls
                 doc.Resources.EmbedFonts = document.PdfEmbedFonts;
             }
 
-            int i, j = 0;
+            int i, pageTotal = 0;
             for (i = 0; i < fileCount; i++)
             {
                 ViewData vd = document.ViewData[page + i];
                 if (i == 0 || (vd.dataCount > 0 || vd.shapeCount > 0 || vd.isVisible))
                 {
-                    j += vd.pageRectCount;
+                    pageTotal += vd.pageRectCount;
                 }
             }
             int now = 1;
             bool stop = false;
             for (i = 0; i < fileCount; i++)
             {
-                now = SavePage(g, doc, page + i, now, j, writer, ref stop);
+                now = SavePage(g, doc, page + i, now, pageTotal, writer, ref stop);
                 if (stop)
                 {
                     break;
@@ -650,7 +650,7 @@ namespace JalvoRia.ExcelCreator.Xls
 			saveCurrentPage = currentPage;
             saveWindowOrg = windowOrg;
 
-			int i, j = 0;
+			int i, pageTotal = 0;
 			for (i = 0; i < fileCount; i++)
 			{
 				ViewData vd = document.ViewData[i];
@@ -658,7 +658,7 @@ namespace JalvoRia.ExcelCreator.Xls
                 {
                     if (vd.isVisible)
                     {
-                        j += vd.pageRectCount;
+                        pageTotal += vd.pageRectCount;
                     }
                 }
             }
@@ -666,7 +666,7 @@ namespace JalvoRia.ExcelCreator.Xls
 			bool stop = false;
 			for (i = 0; i < fileCount; i++)
 			{
-				now = SaveImagePage(i, now, j, ref stop);
+				now = SaveImagePage(i, now, pageTotal, ref stop);
                 if (stop)
                 {
                     break;
@@ -698,20 +698,20 @@ namespace JalvoRia.ExcelCreator.Xls
 		{
 			int i;
 			int j = 0;
-			int h0 = 0;
+			int fontHeight = 0;
 			int iColumn = 0, iRow = 0;
 
 			// 文字のサイズ設定準備
-			h0 = ExTools.GetFontHeight((int)(vd.defFontPoint * 10));
+			fontHeight = ExTools.GetFontHeight((int)(vd.defFontPoint * 10));
 
-			h0 = (int)(h0 * dpiY / (double)300);
+			fontHeight = (int)(fontHeight * dpiY / 300.0);
 
 			if (defFontName != vd.defFontName ||
 				defFontPoint != vd.defFontPoint)
 			{
 				defaultRowHeight = Tools.GetDefaultRowHeight(vd.defFontName, vd.defFontPoint);
 				fontRatio = GetCharSize(vd.defFontName, vd.defFontPoint, ref charWidth, ref charHeight);
-				heightRatio = (double)(charHeight + fontRatio * (int)(0.014 * dpiY + 2.0)) / (defaultRowHeight * dpiY / 72.0);
+				heightRatio = (charHeight + fontRatio * (int)(0.014 * dpiY + 2.0)) / (defaultRowHeight * dpiY / 72.0);
 				defFontName = vd.defFontName;
 				defFontPoint = vd.defFontPoint;
 			}
@@ -779,9 +779,9 @@ namespace JalvoRia.ExcelCreator.Xls
             vd.cellHeight = new int[_rowCount];
 
 			// 列・行幅設定
-			int fp;
-			double mod = 0.0;
-            double maxHeight = 0.0;
+			int rowHeight;
+			double exactHeight = 0.0;
+            double heightCarry = 0.0;
             double hgt;
 
 			for (i = 0; i < _columnCount; i++)
@@ -789,23 +789,23 @@ namespace JalvoRia.ExcelCreator.Xls
                 vd.cellWidth[i] = Tools.Round5(
                     vd.widthOrg[i] * charWidth, 256) * vd.scale / 100;
             }
-            maxHeight = 0;
+            heightCarry = 0;
             for (i = 0; i < _rowCount; i++)
             {
                 hgt = vd.heightOrg[i] / 100.0;
-                fp = (fontRatio == 1.0)
+                rowHeight = (fontRatio == 1.0)
                     ? (int)(hgt * heightRatio * dpiY / 72)
-                    : (int)(h0 * hgt / 409);
-                mod = fp;
-                vd.cellHeight[i] = fp * vd.scale / 100;
+                    : (int)(fontHeight * hgt / 409);
+                exactHeight = rowHeight;
+                vd.cellHeight[i] = rowHeight * vd.scale / 100;
 
                 // 縮尺時に切り捨てられた小数部分を次の行へ繰り越す
                 if ((vd.scale != 100) && (vd.cellHeight[i] > 1))
                 {
-                    mod = mod * vd.scale / 100.0;
-                    maxHeight = maxHeight + (mod - vd.cellHeight[i]);
-                    vd.cellHeight[i] = vd.cellHeight[i] + (int)Math.Truncate(maxHeight);
-                    maxHeight = maxHeight - Math.Truncate(maxHeight);
+                    exactHeight = exactHeight * vd.scale / 100.0;
+                    heightCarry = heightCarry + (exactHeight - vd.cellHeight[i]);
+                    vd.cellHeight[i] = vd.cellHeight[i] + (int)Math.Truncate(heightCarry);
+                    heightCarry = heightCarry - Math.Truncate(heightCarry);
                 }
             }
 
@@ -814,7 +814,7 @@ namespace JalvoRia.ExcelCreator.Xls
             iRow = vd.breakH.Count - 1;
             
 			int RR = 0, PL = 0;
-            int iX = 0, pageCount = 0;
+            int pageNumber = 0, pageCount = 0;
 
             Rectangle[] aPA = null;
             if (document.PdfApplyPrintArea && vd.printAreas != null && vd.printAreas.Length > 0)
@@ -1053,8 +1053,8 @@ namespace JalvoRia.ExcelCreator.Xls
                     {
                         for (el = 1; el < iLoopMax2; el++)
                         {
-                            iX++;
-                            if (area.Check(iX))
+                            pageNumber++;
+                            if (area.Check(pageNumber))
                             {
                                 if (pageArray != null)
                                 {
@@ -1273,9 +1273,9 @@ namespace JalvoRia.ExcelCreator.Xls
             Size size = Size.Empty;
 
             IntPtr dc = graphics.GetHdc();
-            IntPtr mgfont = Tools.SelectObject(dc, font.ToHfont());
+            IntPtr oldFont = Tools.SelectObject(dc, font.ToHfont());
             GetTextExtentPoint32(dc, text, text.Length, out size);
-            Tools.DeleteObject(Tools.SelectObject(dc, mgfont));
+            Tools.DeleteObject(Tools.SelectObject(dc, oldFont));
             graphics.ReleaseHdc(dc);
 
             return size;
@@ -1445,9 +1445,9 @@ namespace JalvoRia.ExcelCreator.Xls
             zoom = 100;
             ViewGraphics save = draw.ViewGraphics;
             Bitmap img = new Bitmap(10, 10);
-            Graphics g0 = Graphics.FromImage(img);
-            g0.PageUnit = GraphicsUnit.Pixel;
-            ViewGraphics g = new ViewGraphics(g0, GraphicsMode.Calc);
+            Graphics graph = Graphics.FromImage(img);
+            graph.PageUnit = GraphicsUnit.Pixel;
+            ViewGraphics g = new ViewGraphics(graph, GraphicsMode.Calc);
             draw.ViewGraphics = g;
             draw.NoDraw = true;
             draw.MetaOut = true;
@@ -1480,7 +1480,7 @@ namespace JalvoRia.ExcelCreator.Xls
             draw.PageZoom = 96.0 * viewData.scale / 100.0;
             draw.Zoom = zoom * viewData.scale / 100;
             draw.ViewGraphics = save;
-            g0.Dispose();
+            graph.Dispose();
             img.Dispose();
             g = null;
             draw.MetaOut = false;
@@ -1676,27 +1676,27 @@ namespace JalvoRia.ExcelCreator.Xls
                         pageRect = rect;
                     }
                 }
-                bool sw0 = true;
+                bool isHidden = true;
                 for (DD = cellData.start.X; (DD <= cellData.start.Width) && (DD < viewData.cellWidth.Length); DD++)
                 {
                     if (viewData.cellWidth[DD] != 0)
                     {
-                        sw0 = false;
+                        isHidden = false;
                         break;
                     }
                 }
-                if (!sw0)
+                if (!isHidden)
                 {
-                    sw0 = true;
+                    isHidden = true;
                     for (DD = cellData.start.Y; (DD <= cellData.start.Height) && (DD < viewData.cellHeight.Length); DD++)
                     {
                         if (viewData.cellHeight[DD] != 0)
                         {
-                            sw0 = false;
+                            isHidden = false;
                             break;
                         }
                     }
-                    if (!sw0)
+                    if (!isHidden)
                     {
                         int X = viewData.marginArea.X + viewData.offset.X;
                         int Y = viewData.marginArea.Y + viewData.offset.Y;
@@ -1778,7 +1778,7 @@ namespace JalvoRia.ExcelCreator.Xls
 			CellAttrInfo attr = new CellAttrInfo();
 			int dPos = 0, iD;
             Rectangle rect;
-			bool sw0, sw;
+			bool isPrintTitle, sw;
             Rectangle prePageRect = new Rectangle(-1, -1, -1, -1);
 
             int oP = (nowPage < viewData.pageRect.Count ? nowPage : viewData.pageRect.Count - 1);
@@ -1788,7 +1788,7 @@ namespace JalvoRia.ExcelCreator.Xls
             }
             foreach (CellData cell in pageCellData)
             {
-                sw0 = false;
+                isPrintTitle = false;
                 sw = false;
                 Rectangle pageRect = viewData.pageRect[oP];
                 if (cell.start.Width < pageRect.X || cell.start.X > (pageRect.Width) ||
@@ -1796,38 +1796,38 @@ namespace JalvoRia.ExcelCreator.Xls
                 {
                     if (document.ApplyPrintTitle)
                     {
-                        sw0 = CheckColPrintTitle(viewData.printTitle, cell, pageRect);
+                        isPrintTitle = CheckColPrintTitle(viewData.printTitle, cell, pageRect);
                         sw = CheckRowPrintTitle(viewData.printTitle, cell, pageRect);
                     }
-                    if (!sw0 && !sw)
+                    if (!isPrintTitle && !sw)
                     {
                         continue;
                     }
                 }
-                bool flag = true;
+                bool isHidden = true;
                 for (iD = cell.start.X; (iD <= cell.start.Width) && (iD < viewData.cellWidth.Length); iD++)
                 {
                     if (viewData.cellWidth[iD] != 0)
                     {
-                        flag = false;
+                        isHidden = false;
                         break;
                     }
                 }
-                if (!flag)
+                if (!isHidden)
                 {
-                    flag = true;
+                    isHidden = true;
                     for (iD = cell.start.Y; (iD <= cell.start.Height) && (iD < viewData.cellHeight.Length); iD++)
                     {
                         if (viewData.cellHeight[iD] != 0)
                         {
-                            flag = false;
+                            isHidden = false;
                             break;
                         }
                     }
-                    if (!flag)
+                    if (!isHidden)
                     {
                         rect = cell.end;
-                        if (sw0 || sw)
+                        if (isPrintTitle || sw)
                         {
                             rect = cell.printTitleEnd;
                         }
@@ -1842,7 +1842,7 @@ namespace JalvoRia.ExcelCreator.Xls
                                 if (viewData.pagePrintTitle.Count > oP)
                                 {
                                     Rectangle rectPrintTitle = viewData.pagePrintTitle[oP];
-                                    if (sw0 && cell.start.Height <= rectPrintTitle.Height)
+                                    if (isPrintTitle && cell.start.Height <= rectPrintTitle.Height)
                                     {
                                         if (prePageRect.Width == -1 || prePageRect.Width < rect.Width)
                                         {
@@ -1856,7 +1856,7 @@ namespace JalvoRia.ExcelCreator.Xls
                                             prePageRect.Height = rect.Height;
                                         }
                                     }
-                                    if (!sw0 && !sw)
+                                    if (!isPrintTitle && !sw)
                                     {
                                         if (prePageRect.Width != -1 &&
                                             !CheckColPrintTitle(viewData.printTitle, cell, pageRect)
@@ -1920,7 +1920,7 @@ namespace JalvoRia.ExcelCreator.Xls
 			Rectangle rect;
             bool sw = false;
             CellData cellData;
-            bool swi, sw0;
+            bool isPrintTitle, isPrintTitleRow;
             Rectangle prePageRect = new Rectangle(-1, -1, -1, -1);
 
             int oP = (nowPage < viewData.pageRect.Count ? nowPage : viewData.pageRect.Count - 1);
@@ -1932,8 +1932,8 @@ namespace JalvoRia.ExcelCreator.Xls
                 int cc = pageCellData.Count;
                 for (int ii = 0; ii < cc; ii++)
                 {
-                    swi = false;
-                    sw0 = false;
+                    isPrintTitle = false;
+                    isPrintTitleRow = false;
                     cellData = pageCellData[ii];
                     Rectangle pageRect = viewData.pageRect[oP];
                     if (cellData.start.Width < pageRect.X || cellData.start.X > (pageRect.Width) ||
@@ -1941,39 +1941,39 @@ namespace JalvoRia.ExcelCreator.Xls
                     {
                         if (document.ApplyPrintTitle)
                         {
-                            swi = CheckColPrintTitle(viewData.printTitle, cellData, pageRect);
-                            sw0 = CheckRowPrintTitle(viewData.printTitle, cellData, pageRect);
+                            isPrintTitle = CheckColPrintTitle(viewData.printTitle, cellData, pageRect);
+                            isPrintTitleRow = CheckRowPrintTitle(viewData.printTitle, cellData, pageRect);
                         }
-                        if (!swi && !sw0)
+                        if (!isPrintTitle && !isPrintTitleRow)
                         {
                             sw = false;
                             continue;
                         }
                     }
-                    bool flag = true;
+                    bool isHidden = true;
                     for (iD = cellData.start.X; (iD <= cellData.start.Width) && (iD < viewData.cellWidth.Length); iD++)
                     {
                         if (viewData.cellWidth[iD] != 0)
                         {
-                            flag = false;
+                            isHidden = false;
                             break;
                         }
                     }
-                    if (!flag)
+                    if (!isHidden)
                     {
-                        flag = true;
+                        isHidden = true;
                         for (iD = cellData.start.Y; (iD <= cellData.start.Height) && (iD < viewData.cellHeight.Length); iD++)
                         {
                             if (viewData.cellHeight[iD] != 0)
                             {
-                                flag = false;
+                                isHidden = false;
                                 break;
                             }
                         }
-                        if (!flag)
+                        if (!isHidden)
                         {
                             rect = cellData.end;
-                            if (swi || sw0)
+                            if (isPrintTitle || isPrintTitleRow)
                             {
                                 rect = cellData.printTitleEnd;
                             }
@@ -1987,21 +1987,21 @@ namespace JalvoRia.ExcelCreator.Xls
                                     if (viewData.pagePrintTitle.Count > oP)
                                     {
                                         Rectangle rectPrintTitle = viewData.pagePrintTitle[oP];
-                                        if (swi && cellData.start.Height <= rectPrintTitle.Height)
+                                        if (isPrintTitle && cellData.start.Height <= rectPrintTitle.Height)
                                         {
                                             if (prePageRect.Width == -1 || prePageRect.Width < rect.Width)
                                             {
                                                 prePageRect.Width = rect.Width;
                                             }
                                         }
-                                        if (sw0 && cellData.start.Height <= rectPrintTitle.Height)
+                                        if (isPrintTitleRow && cellData.start.Height <= rectPrintTitle.Height)
                                         {
                                             if (prePageRect.Height == -1 || prePageRect.Height < rect.Height)
                                             {
                                                 prePageRect.Height = rect.Height;
                                             }
                                         }
-                                        if (!swi && !sw0)
+                                        if (!isPrintTitle && !isPrintTitleRow)
                                         {
                                             if (prePageRect.Width != -1 &&
                                                 !CheckColPrintTitle(viewData.printTitle, cellData, pageRect)
@@ -2052,20 +2052,20 @@ namespace JalvoRia.ExcelCreator.Xls
                                 }
                                 if (attr.dgLeft != 0)
                                 {
-                                    bool bh = true;
+                                    bool drawLeft = true;
                                     if (sw)
                                     {
-                                        CellData width = pageCellData[ii - 1];
-                                        if ((cellData.start.Y == width.start.Y)
-                                            && (cellData.start.Height == width.start.Height)
-                                            && cellData.start.X - 1 == width.start.Width
-                                            && viewData.cellWidth[width.start.X] != 0
+                                        CellData preCell = pageCellData[ii - 1];
+                                        if ((cellData.start.Y == preCell.start.Y)
+                                            && (cellData.start.Height == preCell.start.Height)
+                                            && cellData.start.X - 1 == preCell.start.Width
+                                            && viewData.cellWidth[preCell.start.X] != 0
                                             && preAttr.dgRight == attr.dgLeft)
                                         {
-                                            bh = false;
+                                            drawLeft = false;
                                         }
                                     }
-                                    if (bh)
+                                    if (drawLeft)
                                     {
                                         draw.LineOut(rect.X, rect.Y, rect.X, rect.Height,
                                             attr.dgLeft << 24, attr.icvLeft);
@@ -2124,8 +2124,8 @@ namespace JalvoRia.ExcelCreator.Xls
                 return;
             }
 			CellAttrInfo attr = new CellAttrInfo();
-			int dPos = 0, width = 0, cCnt = 0, iD;
-			int offset = 0;
+			int dPos = 0, textCount = 0, cCnt = 0, iD;
+			int nextPos = 0;
             int nextCount = 0;
 			Rectangle rect = new Rectangle(0, 0, 0, 0);
 			Rectangle rect0;
@@ -2133,7 +2133,7 @@ namespace JalvoRia.ExcelCreator.Xls
 			int zm = zoom * viewData.scale / 100;
             bool sw = false;
             int cWidth = 0;
-            bool sw0, sw0i;
+            bool isPrintTitleRow, isPrintTitle;
             Rectangle prePageRect = new Rectangle(-1, -1, -1, -1);
 
             int oP = (nowPage < viewData.pageRect.Count ? nowPage : viewData.pageRect.Count - 1);
@@ -2144,8 +2144,8 @@ namespace JalvoRia.ExcelCreator.Xls
             int cc = pageCellData.Count;
             for (int ii = 0; ii < cc; ii++)
             {
-                sw0i = false;
-                sw0 = false;
+                isPrintTitle = false;
+                isPrintTitleRow = false;
                 CellData cell = pageCellData[ii];
                 Rectangle pageRect = viewData.pageRect[oP];
 
@@ -2154,24 +2154,24 @@ namespace JalvoRia.ExcelCreator.Xls
                 {
                     if (document.ApplyPrintTitle)
                     {
-                        sw0i = CheckColPrintTitle(
+                        isPrintTitle = CheckColPrintTitle(
                             viewData.printTitle, cell, pageRect);
-                        sw0 = CheckRowPrintTitle(
+                        isPrintTitleRow = CheckRowPrintTitle(
                             viewData.printTitle, cell, pageRect);
                     }
-                    if (!sw0i && !sw0)
+                    if (!isPrintTitle && !isPrintTitleRow)
                     {
                         continue;
                     }
                 }
-                if (sw0i || sw0)
+                if (isPrintTitle || isPrintTitleRow)
                 {
                     if (viewData.pagePrintTitle.Count > oP)
                     {
                         Rectangle rectTitle = viewData.pagePrintTitle[oP];
-                        if (sw0)
+                        if (isPrintTitleRow)
                         {
-                            if (sw0i)
+                            if (isPrintTitle)
                             {
                                 rectTitle.Width = viewData.printTitle.Width > pageRect.X ? pageRect.X - 1 : viewData.printTitle.Width;
                                 rectTitle.Height = viewData.printTitle.Height > pageRect.Y ? pageRect.Y - 1 : viewData.printTitle.Height;
@@ -2190,38 +2190,38 @@ namespace JalvoRia.ExcelCreator.Xls
                         pageRect = rectTitle;
                     }
                 }
-                bool flag = true;
+                bool isHidden = true;
                 for (iD = cell.start.X; (iD <= cell.start.Width) &&
                     (iD < viewData.cellWidth.Length); iD++)
                 {
                     if (viewData.cellWidth[iD] != 0)
                     {
-                        flag = false;
+                        isHidden = false;
                         break;
                     }
                 }
-                if (!flag)
+                if (!isHidden)
                 {
-                    flag = true;
+                    isHidden = true;
                     for (iD = cell.start.Y; (iD <= cell.start.Height) &&
                         (iD < viewData.cellHeight.Length); iD++)
                     {
                         if (viewData.cellHeight[iD] != 0)
                         {
-                            flag = false;
+                            isHidden = false;
                             break;
                         }
                     }
-                    if (!flag)
+                    if (!isHidden)
                     {
                         document.Seek(cell.pos, SeekOrigin.Begin);
                         document.Read(ref dPos);
                         document.Read(ref cCnt);
                         if (cCnt != 0)
                         {
-                            width = document.GetTextInfoCount();
-                            TextInfo[] textInfo = new TextInfo[width];
-                            for (int ii1 = 0; ii1 < width; ii1++)
+                            textCount = document.GetTextInfoCount();
+                            TextInfo[] textInfo = new TextInfo[textCount];
+                            for (int ii1 = 0; ii1 < textCount; ii1++)
                             {
                                 textInfo[ii1] = new TextInfo();
                             }
@@ -2229,7 +2229,7 @@ namespace JalvoRia.ExcelCreator.Xls
 
                             attr = viewData.attrInfo[dPos];
                             rect0 = cell.end;
-                            if (sw0i || sw0)
+                            if (isPrintTitle || isPrintTitleRow)
                             {
                                 rect0 = cell.printTitleEnd;
                             }
@@ -2238,7 +2238,7 @@ namespace JalvoRia.ExcelCreator.Xls
                                 && textInfo[0].text.Length > 0)
                             {
                                 int x = cell.start.X + 1;
-                                CellAttrInfo preAttr = new CellAttrInfo();
+                                CellAttrInfo nextAttr = new CellAttrInfo();
                                 for (iD = ii + 1; iD < pageCellData.Count; iD++)
                                 {
                                     CellData cellC = pageCellData[iD];
@@ -2248,10 +2248,10 @@ namespace JalvoRia.ExcelCreator.Xls
                                         break;
                                     }
                                     document.Seek(cellC.pos, SeekOrigin.Begin);
-                                    document.Read(ref offset);
+                                    document.Read(ref nextPos);
                                     document.Read(ref nextCount);
-                                    preAttr = viewData.attrInfo[offset];
-                                    if (nextCount >= 1 || preAttr.alc !=
+                                    nextAttr = viewData.attrInfo[nextPos];
+                                    if (nextCount >= 1 || nextAttr.alc !=
                                         (byte)Halign.hlcCenterContinuous)
                                     {
                                         break;
@@ -2278,7 +2278,7 @@ namespace JalvoRia.ExcelCreator.Xls
                             }
                             if (attr.alc == 8)
                             {
-                                attr.alc = 7;
+                                attr.alc = (int)Halign.hlcDistributed;
                             }
                             int PL = 0;
                             // 印刷タイトル存在時は印刷先頭列の長さを加算
@@ -2375,7 +2375,7 @@ namespace JalvoRia.ExcelCreator.Xls
                                 {
                                     if (viewData.printTitle.X >= 0 || viewData.printTitle.Y >= 0)
                                     {
-                                        if (sw0i || sw0)
+                                        if (isPrintTitle || isPrintTitleRow)
                                         {
                                             rect.X = pageCellData[ii].printTitleEnd.X;
                                             rect.Width = pageCellData[ii].printTitleEnd.Width;
@@ -2415,14 +2415,14 @@ namespace JalvoRia.ExcelCreator.Xls
                                     if (viewData.pagePrintTitle.Count > oP)
                                     {
                                         Rectangle rectPrintTitle = viewData.pagePrintTitle[oP];
-                                        if (sw0i && cell.start.Height <= rectPrintTitle.Height)
+                                        if (isPrintTitle && cell.start.Height <= rectPrintTitle.Height)
                                         {
                                             if (prePageRect.Width == -1 || prePageRect.Width < rect.Width)
                                             {
                                                 prePageRect.Width = rect.Width;
                                             }
                                         }
-                                        if (sw0 && cell.start.Height <= rectPrintTitle.Height)
+                                        if (isPrintTitleRow && cell.start.Height <= rectPrintTitle.Height)
                                         {
                                             if (prePageRect.Height == -1 || prePageRect.Height < rect.Height)
                                             {
@@ -2482,9 +2482,9 @@ namespace JalvoRia.ExcelCreator.Xls
                                 rect.Height - rect.Y);
                             if ((attr.trot != 0) || rcPaint.IntersectsWith(rectOut))
                             {
-                                draw.TextOut(textInfo, width, rectOrg, rect0,
+                                draw.TextOut(textInfo, textCount, rectOrg, rect0,
                                     attr.trot, attr.alcV, attr.fWrap, attr.alc,
-                                    attr.fShrinkToFit, (int)attr.cIndent, rect,
+                                    attr.fShrinkToFit, attr.cIndent, rect,
                                     0, false, isMetaDraw);
                             }
                         }
@@ -2517,7 +2517,7 @@ namespace JalvoRia.ExcelCreator.Xls
             
 			ViewGraphics saveG = draw.ViewGraphics;
 
-            bool sw0, sw;
+            bool isPrintTitle, sw;
             Rectangle rectPrintTitle;
 
             int oP = (nowPage < viewData.pageRect.Count ? nowPage : viewData.pageRect.Count - 1);
@@ -2532,7 +2532,7 @@ namespace JalvoRia.ExcelCreator.Xls
 					break;
 				}
 
-                sw0 = false;
+                isPrintTitle = false;
                 sw = false;
                 Rectangle pageRect = viewData.pageRect[oP];
                 rectPrintTitle = new Rectangle(-1, -1, -1, -1);
@@ -2551,7 +2551,7 @@ namespace JalvoRia.ExcelCreator.Xls
                             rectPrintTitle.Width = viewData.printTitle.Width > pageRect.X ? pageRect.X - 1 : viewData.printTitle.Width;
                             rectPrintTitle.Height = viewData.printTitle.Height > pageRect.Y ? pageRect.Y - 1 : viewData.printTitle.Height;
 
-                            sw = sw0 = CheckPrintTitleImage(rectPrintTitle, viewData.shapeInfo[ii].rect);
+                            sw = isPrintTitle = CheckPrintTitleImage(rectPrintTitle, viewData.shapeInfo[ii].rect);
                         }
                     }
                     if (viewData.printTitle.X >= 0 && !sw)
@@ -2559,12 +2559,12 @@ namespace JalvoRia.ExcelCreator.Xls
                         rectPrintTitle = viewData.pagePrintTitle[oP];
                         rectPrintTitle.Y = pageRect.Y;
                         rectPrintTitle.Height = pageRect.Height;
-                        sw0 = CheckPrintTitleImage(rectPrintTitle, viewData.shapeInfo[ii].rect);
+                        isPrintTitle = CheckPrintTitleImage(rectPrintTitle, viewData.shapeInfo[ii].rect);
                     }
 
                 }
 
-                if (sw0 || sw)
+                if (isPrintTitle || sw)
                 {
                     pageRect = rectPrintTitle;
                 }
@@ -2676,13 +2676,13 @@ namespace JalvoRia.ExcelCreator.Xls
                 }
                 else
                 {
-                    int stCnX = (int)((int)(((((double)(viewData.defFontPoint / 72)) * 96)) + 0.5) / 2.0 + 0.5);
-                    int dCnX = (int)((int)(((((double)(viewData.defFontPoint / 72)) * dpiX)) + 0.5) / 2.0 + 0.5);
+                    int stCnX = (int)((int)(viewData.defFontPoint / 72 * 96 + 0.5) / 2.0 + 0.5);
+                    int dCnX = (int)((int)(viewData.defFontPoint / 72 * dpiX + 0.5) / 2.0 + 0.5);
                     Rectangle _rectA = new Rectangle(
                         rectA.X > 0 ? rectA.X * dCnX / stCnX : 0,
-                        rectA.Y > 0 ? (int)((((double)(rectA.Y * dpiY / 96)) * heightRatio)) : 0,
+                        rectA.Y > 0 ? (int)(rectA.Y * dpiY / 96 * heightRatio) : 0,
                         rectA.Width > 0 ? rectA.Width * dCnX / stCnX : 0,
-                        rectA.Height > 0 ? (int)((((double)(rectA.Height * dpiY / 96)) * heightRatio)) : 0);
+                        rectA.Height > 0 ? (int)(rectA.Height * dpiY / 96 * heightRatio) : 0);
                     rect.X += _rectA.X * viewData.scale / 100;
                     rect.Width += _rectA.Width * viewData.scale / 100;
                     rect.Y += _rectA.Y * viewData.scale / 100;
@@ -2697,7 +2697,7 @@ namespace JalvoRia.ExcelCreator.Xls
                 
 				ShapeInfo info;
 				info = viewData.shapeInfo[ii];
-                if (info.shapeType != (int)MsoShapeType.msoShapeTypeRectangle || (long)info.shapeLine.width != 0)
+                if (info.shapeType != (int)MsoShapeType.msoShapeTypeRectangle || info.shapeLine.width != 0)
                 {
                     if (info.shapeObject.oleImage != null)
                     {
@@ -2742,22 +2742,22 @@ namespace JalvoRia.ExcelCreator.Xls
                             rect0.Height * zoom / 100);
 
                         // 文字配置に応じて余白を設定する
-                        switch ((int)shapeText.alcH)
+                        switch (shapeText.alcH)
                         {
-                            case 0:
-                            case 1:
+                            case (int)Halign.hlcGeneral:
+                            case (int)Halign.hlcLeft:
                                 shapeText.margin.Width = 5;
                                 break;
-                            case 3:
+                            case (int)Halign.hlcRight:
                                 shapeText.margin.X = 5;
                                 break;
                         }
-                        switch ((int)shapeText.alcV)
+                        switch (shapeText.alcV)
                         {
-                            case 0:
+                            case (int)Valign.vlcTop:
                                 shapeText.margin.Height = 5;
                                 break;
-                            case 2:
+                            case (int)Valign.vlcBottom:
                                 shapeText.margin.Y = 5;
                                 break;
                         }
@@ -2773,15 +2773,15 @@ namespace JalvoRia.ExcelCreator.Xls
                             rect0.Width * zoom / 100,
                             rect0.Height * zoom / 100);
                         document.Seek(shapeText.pos, SeekOrigin.Begin);
-                        int width = document.GetTextInfoCount();
-                        TextInfo[] textInfo = new TextInfo[width];
-                        for (int ii1 = 0; ii1 < width; ii1++)
+                        int textCount = document.GetTextInfoCount();
+                        TextInfo[] textInfo = new TextInfo[textCount];
+                        for (int ii1 = 0; ii1 < textCount; ii1++)
                         {
                             textInfo[ii1] = new TextInfo();
                         }
                         document.ReadTextInfo(textInfo);
-                        draw.TextOut(textInfo, width, rect0, rect, (int)shapeText.alcO97,
-                        (int)shapeText.alcV, 1, (int)shapeText.alcH, 0, 0, rectArea, 0, false);
+                        draw.TextOut(textInfo, textCount, rect0, rect, shapeText.alcO97,
+                        shapeText.alcV, 1, shapeText.alcH, 0, 0, rectArea, 0, false);
                     }
                 }
             }
@@ -2809,7 +2809,7 @@ namespace JalvoRia.ExcelCreator.Xls
 			int ii, iD;
 			Rectangle rect;
 			ViewGraphics saveG = draw.ViewGraphics;
-			bool sw0, sw;
+			bool isPrintTitle, sw;
 			Rectangle rectPrintTitle;
 
 			int oP = (nowPage < viewData.pageRect.Count ? nowPage : viewData.pageRect.Count - 1);
@@ -2823,7 +2823,7 @@ namespace JalvoRia.ExcelCreator.Xls
 				{
 					continue;
 				}
-				sw0 = false;
+				isPrintTitle = false;
 				sw = false;
                 Rectangle imgArea = new Rectangle(canvasImages[ii].x, canvasImages[ii].y, canvasImages[ii].x, canvasImages[ii].y);
 				Rectangle pageRect = viewData.pageRect[oP];
@@ -2844,7 +2844,7 @@ namespace JalvoRia.ExcelCreator.Xls
 							rectPrintTitle.Width = viewData.printTitle.Width > pageRect.X ? pageRect.X - 1 : viewData.printTitle.Width;
 							rectPrintTitle.Height = viewData.printTitle.Height > pageRect.Y ? pageRect.Y - 1 : viewData.printTitle.Height;
 
-							sw = sw0 = CheckPrintTitleImage(rectPrintTitle, imgArea);
+							sw = isPrintTitle = CheckPrintTitleImage(rectPrintTitle, imgArea);
 						}
 					}
 					if (viewData.printTitle.X >= 0 && !sw)
@@ -2852,10 +2852,10 @@ namespace JalvoRia.ExcelCreator.Xls
 						rectPrintTitle = viewData.pagePrintTitle[oP];
 						rectPrintTitle.Y = pageRect.Y;
 						rectPrintTitle.Height = pageRect.Height;
-						sw0 = CheckPrintTitleImage(rectPrintTitle, imgArea);
+						isPrintTitle = CheckPrintTitleImage(rectPrintTitle, imgArea);
 					}
 				}
-				if (sw0 || sw)
+				if (isPrintTitle || sw)
 				{
 					pageRect = rectPrintTitle;
 				}
@@ -2951,18 +2951,18 @@ namespace JalvoRia.ExcelCreator.Xls
         /// <param name="all"></param>
         private void DrawHeaderFooter(ViewData viewData, Rectangle rcPaint, int current, int all)
 		{
-            int workDpiX = viewData.marginOrg.X * 10 * dpiX / 254;
-            int workDpiXWidth = viewData.marginOrg.Width * 10 * dpiX / 254;
+            int marginLeft = viewData.marginOrg.X * 10 * dpiX / 254;
+            int marginRight = viewData.marginOrg.Width * 10 * dpiX / 254;
             Rectangle rect0 = new Rectangle(
-                workDpiX,
+                marginLeft,
                 viewData.headerMargin,
-                viewData.paperWidth - workDpiXWidth,
+                viewData.paperWidth - marginRight,
                 viewData.paperHeight - viewData.marginArea.Y);
             Rectangle rect1 = new Rectangle(
-                workDpiX * zoom / 100,
+                marginLeft * zoom / 100,
                 viewData.headerMargin * zoom / 100,
                 (viewData.paperWidth * zoom / 100)
-                    - (workDpiXWidth * zoom / 100),
+                    - (marginRight * zoom / 100),
                 (viewData.paperHeight - viewData.marginArea.Y) * zoom / 100);
             if (isPrinting)
 			{
@@ -3000,18 +3000,18 @@ namespace JalvoRia.ExcelCreator.Xls
 					Array.Clear(textInfo, 0, textInfo.Length);
 				}
 			}
-            workDpiX = viewData.marginOrg.X * 10 * dpiX / 254;
-            workDpiXWidth = viewData.marginOrg.Width * 10 * dpiX / 254;
+            marginLeft = viewData.marginOrg.X * 10 * dpiX / 254;
+            marginRight = viewData.marginOrg.Width * 10 * dpiX / 254;
             rect0 = new Rectangle(
-                workDpiX,
+                marginLeft,
                 viewData.marginArea.Y,
-                viewData.paperWidth - workDpiXWidth,
+                viewData.paperWidth - marginRight,
                 viewData.paperHeight - viewData.footerMargin);
             rect1 = new Rectangle(
-                workDpiX * zoom / 100,
+                marginLeft * zoom / 100,
                 viewData.marginArea.Y * zoom / 100,
                 (viewData.paperWidth * zoom / 100)
-                    - (workDpiXWidth * zoom / 100),
+                    - (marginRight * zoom / 100),
                 (viewData.paperHeight - viewData.footerMargin) * zoom / 100);
             if (isPrinting)
 			{
