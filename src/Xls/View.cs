@@ -2221,9 +2221,9 @@ namespace JalvoRia.ExcelCreator.Xls
                         {
                             textCount = document.GetTextInfoCount();
                             TextInfo[] textInfo = new TextInfo[textCount];
-                            for (int ii1 = 0; ii1 < textCount; ii1++)
+                            for (int textIndex = 0; textIndex < textCount; textIndex++)
                             {
-                                textInfo[ii1] = new TextInfo();
+                                textInfo[textIndex] = new TextInfo();
                             }
                             document.ReadTextInfo(textInfo);
 
@@ -2775,9 +2775,9 @@ namespace JalvoRia.ExcelCreator.Xls
                         document.Seek(shapeText.pos, SeekOrigin.Begin);
                         int textCount = document.GetTextInfoCount();
                         TextInfo[] textInfo = new TextInfo[textCount];
-                        for (int ii1 = 0; ii1 < textCount; ii1++)
+                        for (int textIndex = 0; textIndex < textCount; textIndex++)
                         {
-                            textInfo[ii1] = new TextInfo();
+                            textInfo[textIndex] = new TextInfo();
                         }
                         document.ReadTextInfo(textInfo);
                         draw.TextOut(textInfo, textCount, rect0, rect, shapeText.alcO97,
