@@ -2676,17 +2676,17 @@ namespace JalvoRia.ExcelCreator.Xls
                 }
                 else
                 {
-                    int stCnX = (int)((int)(viewData.defFontPoint / 72 * 96 + 0.5) / 2.0 + 0.5);
-                    int dCnX = (int)((int)(viewData.defFontPoint / 72 * dpiX + 0.5) / 2.0 + 0.5);
-                    Rectangle _rectA = new Rectangle(
-                        rectA.X > 0 ? rectA.X * dCnX / stCnX : 0,
+                    int halfEmAt96Dpi = (int)((int)(viewData.defFontPoint / 72 * 96 + 0.5) / 2.0 + 0.5);
+                    int halfEmAtDpiX = (int)((int)(viewData.defFontPoint / 72 * dpiX + 0.5) / 2.0 + 0.5);
+                    Rectangle relativeDots = new Rectangle(
+                        rectA.X > 0 ? rectA.X * halfEmAtDpiX / halfEmAt96Dpi : 0,
                         rectA.Y > 0 ? (int)(rectA.Y * dpiY / 96 * heightRatio) : 0,
-                        rectA.Width > 0 ? rectA.Width * dCnX / stCnX : 0,
+                        rectA.Width > 0 ? rectA.Width * halfEmAtDpiX / halfEmAt96Dpi : 0,
                         rectA.Height > 0 ? (int)(rectA.Height * dpiY / 96 * heightRatio) : 0);
-                    rect.X += _rectA.X * viewData.scale / 100;
-                    rect.Width += _rectA.Width * viewData.scale / 100;
-                    rect.Y += _rectA.Y * viewData.scale / 100;
-                    rect.Height += _rectA.Height * viewData.scale / 100;
+                    rect.X += relativeDots.X * viewData.scale / 100;
+                    rect.Width += relativeDots.Width * viewData.scale / 100;
+                    rect.Y += relativeDots.Y * viewData.scale / 100;
+                    rect.Height += relativeDots.Height * viewData.scale / 100;
                 }
                 
 				rect0 = rect;
