@@ -2953,12 +2953,12 @@ namespace JalvoRia.ExcelCreator.Xls
 		{
             int marginLeft = viewData.marginOrg.X * 10 * dpiX / 254;
             int marginRight = viewData.marginOrg.Width * 10 * dpiX / 254;
-            Rectangle rect0 = new Rectangle(
+            Rectangle rectOrg = new Rectangle(
                 marginLeft,
                 viewData.headerMargin,
                 viewData.paperWidth - marginRight,
                 viewData.paperHeight - viewData.marginArea.Y);
-            Rectangle rect1 = new Rectangle(
+            Rectangle rectZoom = new Rectangle(
                 marginLeft * zoom / 100,
                 viewData.headerMargin * zoom / 100,
                 (viewData.paperWidth * zoom / 100)
@@ -2966,21 +2966,21 @@ namespace JalvoRia.ExcelCreator.Xls
                 (viewData.paperHeight - viewData.marginArea.Y) * zoom / 100);
             if (isPrinting)
 			{
-				rect0.X -= invalidArea.X;
-				rect0.Y -= invalidArea.Y;
-				rect0.Width -= invalidArea.X;
-				rect0.Height -= invalidArea.Y;
-				rect1 = rect0;
+				rectOrg.X -= invalidArea.X;
+				rectOrg.Y -= invalidArea.Y;
+				rectOrg.Width -= invalidArea.X;
+				rectOrg.Height -= invalidArea.Y;
+				rectZoom = rectOrg;
 			}
 			// ヘッダ部印刷
-			if (rcPaint.IntersectsWith(rect1))
+			if (rcPaint.IntersectsWith(rectZoom))
 			{
 				TextInfo[] textInfo =
 					Format.FormatHeaderFooterString(
 						viewData.headerString, 0, current, all, viewData.sheetName);
 				if (textInfo != null)
 				{
-					draw.TextOut(textInfo, textInfo.Length, rect0, rect1, 0, 0, 0, 1, 0, 0, rect1, 0, true);
+					draw.TextOut(textInfo, textInfo.Length, rectOrg, rectZoom, 0, 0, 0, (int)Halign.hlcLeft, 0, 0, rectZoom, 0, true);
 					Array.Clear(textInfo, 0, textInfo.Length);
 				}
 				textInfo =
@@ -2988,7 +2988,7 @@ namespace JalvoRia.ExcelCreator.Xls
 						viewData.headerString, 1, current, all, viewData.sheetName);
 				if (textInfo != null)
 				{
-					draw.TextOut(textInfo, textInfo.Length, rect0, rect1, 0, 0, 0, 2, 0, 0, rect1, 0, true);
+					draw.TextOut(textInfo, textInfo.Length, rectOrg, rectZoom, 0, 0, 0, (int)Halign.hlcCenter, 0, 0, rectZoom, 0, true);
 					Array.Clear(textInfo, 0, textInfo.Length);
 				}
 				textInfo =
@@ -2996,18 +2996,18 @@ namespace JalvoRia.ExcelCreator.Xls
 						viewData.headerString, 2, current, all, viewData.sheetName);
 				if (textInfo != null)
 				{
-					draw.TextOut(textInfo, textInfo.Length, rect0, rect1, 0, 0, 0, 3, 0, 0, rect1, 0, true);
+					draw.TextOut(textInfo, textInfo.Length, rectOrg, rectZoom, 0, 0, 0, (int)Halign.hlcRight, 0, 0, rectZoom, 0, true);
 					Array.Clear(textInfo, 0, textInfo.Length);
 				}
 			}
             marginLeft = viewData.marginOrg.X * 10 * dpiX / 254;
             marginRight = viewData.marginOrg.Width * 10 * dpiX / 254;
-            rect0 = new Rectangle(
+            rectOrg = new Rectangle(
                 marginLeft,
                 viewData.marginArea.Y,
                 viewData.paperWidth - marginRight,
                 viewData.paperHeight - viewData.footerMargin);
-            rect1 = new Rectangle(
+            rectZoom = new Rectangle(
                 marginLeft * zoom / 100,
                 viewData.marginArea.Y * zoom / 100,
                 (viewData.paperWidth * zoom / 100)
@@ -3015,27 +3015,27 @@ namespace JalvoRia.ExcelCreator.Xls
                 (viewData.paperHeight - viewData.footerMargin) * zoom / 100);
             if (isPrinting)
 			{
-				rect0.X -= invalidArea.X;
-				rect0.Y -= invalidArea.Y;
-				rect0.Width -= invalidArea.X;
-				rect0.Height -= invalidArea.Y;
-				rect1 = rect0;
+				rectOrg.X -= invalidArea.X;
+				rectOrg.Y -= invalidArea.Y;
+				rectOrg.Width -= invalidArea.X;
+				rectOrg.Height -= invalidArea.Y;
+				rectZoom = rectOrg;
 			}
 			// フッタ部印刷
-			if (rcPaint.IntersectsWith(rect1))
+			if (rcPaint.IntersectsWith(rectZoom))
 			{
 				Rectangle rect;
-				rect = rect1;
+				rect = rectZoom;
                 if (isSaveSvg)
                 {
-                    rect1.Height += 10 * dpiY / 254;
+                    rectZoom.Height += 10 * dpiY / 254;
                 }
 				TextInfo[] textInfo =
 					Format.FormatHeaderFooterString(
 						viewData.footerString, 0, current, all, viewData.sheetName);
 				if (textInfo != null)
 				{
-					draw.TextOut(textInfo, textInfo.Length, rect0, rect, 0, 2, 0, 1, 0, 0, rect1, 0, true);
+					draw.TextOut(textInfo, textInfo.Length, rectOrg, rect, 0, (int)Valign.vlcBottom, 0, (int)Halign.hlcLeft, 0, 0, rectZoom, 0, true);
 					Array.Clear(textInfo, 0, textInfo.Length);
 				}
 				textInfo =
@@ -3043,7 +3043,7 @@ namespace JalvoRia.ExcelCreator.Xls
 						viewData.footerString, 1, current, all, viewData.sheetName);
 				if (textInfo != null)
 				{
-					draw.TextOut(textInfo, textInfo.Length, rect0, rect, 0, 2, 0, 2, 0, 0, rect1, 0, true);
+					draw.TextOut(textInfo, textInfo.Length, rectOrg, rect, 0, (int)Valign.vlcBottom, 0, (int)Halign.hlcCenter, 0, 0, rectZoom, 0, true);
 					Array.Clear(textInfo, 0, textInfo.Length);
 				}
 				textInfo =
@@ -3051,7 +3051,7 @@ namespace JalvoRia.ExcelCreator.Xls
 						viewData.footerString, 2, current, all, viewData.sheetName);
 				if (textInfo != null)
 				{
-					draw.TextOut(textInfo, textInfo.Length, rect0, rect, 0, 2, 0, 3, 0, 0, rect1, 0, true);
+					draw.TextOut(textInfo, textInfo.Length, rectOrg, rect, 0, (int)Valign.vlcBottom, 0, (int)Halign.hlcRight, 0, 0, rectZoom, 0, true);
 					Array.Clear(textInfo, 0, textInfo.Length);
 				}
 			}
