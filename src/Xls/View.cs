@@ -1233,7 +1233,7 @@ namespace JalvoRia.ExcelCreator.Xls
             Hdc hdc = new Hdc("");
             Graphics g = Graphics.FromHdc(hdc.HDC);
 
-            Font font = new Font(fontName, (float)Tools.Round5(dpiY * fontPoint, 72), FontStyle.Regular, GraphicsUnit.Pixel, (byte)0);
+            Font font = new Font(fontName, Tools.Round5(dpiY * fontPoint, 72), FontStyle.Regular, GraphicsUnit.Pixel, 0);
             Size size = MeasureText(g, "9", font);
             cWidth = size.Width;
             cHeight = size.Height;
@@ -1253,7 +1253,7 @@ namespace JalvoRia.ExcelCreator.Xls
             Hdc hdc = new Hdc("");
             Graphics g = Graphics.FromHdc(hdc.HDC);
 
-            Font font = new Font(fontName, (float)Tools.Round5(dpiY * fontPoint, 72), FontStyle.Regular, GraphicsUnit.Pixel, (byte)0);
+            Font font = new Font(fontName, Tools.Round5(dpiY * fontPoint, 72), FontStyle.Regular, GraphicsUnit.Pixel, 0);
             Size size = MeasureText(g, "9", font);
             cWidth = size.Width;
             cHeight = size.Height;
@@ -2458,18 +2458,18 @@ namespace JalvoRia.ExcelCreator.Xls
                                 sw = true;
                             }
                             rectOrg.X += Tools.Round9(
-                                (int)(cWidth * viewData.scale / 100), 3);
+                                cWidth * viewData.scale / 100, 3);
                             rectOrg.Width -= Tools.Round9(
-                                (int)(cWidth * viewData.scale / 100), 3);
+                                cWidth * viewData.scale / 100, 3);
                             rectOrg.Y += Tools.Round9(
                                 3 * dpiY * viewData.scale / 100, 300);
                             rectOrg.Height -= Tools.Round9(
                                 3 * dpiY * viewData.scale / 100, 300);
 
                             rect0.X += Tools.Round9(
-                                (int)(cWidth * zm / 100), 3);
+                                cWidth * zm / 100, 3);
                             rect0.Width -= Tools.Round9(
-                                (int)(cWidth * zm / 100), 3);
+                                cWidth * zm / 100, 3);
                             rect0.Y += Tools.Round9(
                                 3 * dpiY * zm / 100, 300);
                             rect0.Height -= Tools.Round9(
