@@ -3060,13 +3060,7 @@ namespace JalvoRia.ExcelCreator.Xls
 
 		private IntPtr CreateEnhMetafile()
 		{
-			Rectangle rc;
-			rc = new Rectangle(0, 0, 0, 0);
-			IntPtr aa;
-
-            aa = CreateEnhMetaFile(new IntPtr(0), null, new IntPtr(0), null);
-
-			return aa;
+			return CreateEnhMetaFile(new IntPtr(0), null, new IntPtr(0), null);
         }
 
         private Metafile CloseEnhMetafile(IntPtr hDC)
