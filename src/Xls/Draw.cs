@@ -476,9 +476,9 @@ namespace JalvoRia.ExcelCreator.Xls {
 
 			RectangleF fp = graphics.MeasureCharacterRanges("0123456789", font);
 
-			Size size2 = new Size((int)fp.Width / 10, (int)fp.X);
-			int itSize = size2.Width;
-			int ti_cy = size2.Height;
+			Size charSize = new Size((int)fp.Width / 10, (int)fp.X);
+			int itSize = charSize.Width;
+			int ti_cy = charSize.Height;
 
 			int lnCount = 0;
 			int[] ofsLine = new int[DRAW_TEXT_SIZE];
@@ -642,15 +642,15 @@ namespace JalvoRia.ExcelCreator.Xls {
 							fillChar = 32;
 						}
 						if ((fillChar >= 48) && (fillChar <= 57)) {
-							size2.Width = itSize;
+							charSize.Width = itSize;
 						} else {
 							UVSString cText = new UVSString(UVSString.ConvertFromUtf32(fillChar));
 							fp = graphics.MeasureCharacterRanges(cText, font);
-							size2.Width = (int)fp.Width;
-							size2.Height = (int)fp.Height;
+							charSize.Width = (int)fp.Width;
+							charSize.Height = (int)fp.Height;
 						}
 
-						int fillCount = (clWidth - cellWidth) / (size2.Width != 0 ? size2.Width : 1);
+						int fillCount = (clWidth - cellWidth) / (charSize.Width != 0 ? charSize.Width : 1);
 						if (fillCount <= 0) {
 							continue;
 						}
@@ -778,22 +778,22 @@ namespace JalvoRia.ExcelCreator.Xls {
 				bool isWide = c >= 256;
 				len = 1;
 				if ((c >= 48) && (c <= 57)) {
-					size2.Width = itSize;
-					size2.Height = ti_cy;
+					charSize.Width = itSize;
+					charSize.Height = ti_cy;
 				} else {
 					UVSString cText = new UVSString(UVSString.ConvertFromUtf32(c));
 					fp = graphics.MeasureCharacterRanges(cText, font);
-					size2.Width = ((int)fp.Width != 0) ? (int)fp.Width : itSize;
-					size2.Height = ((int)fp.Height != 0) ? (int)fp.Height : ti_cy;
+					charSize.Width = ((int)fp.Width != 0) ? (int)fp.Width : itSize;
+					charSize.Height = ((int)fp.Height != 0) ? (int)fp.Height : ti_cy;
 				}
-				cellWidth += size2.Width;
-				size2.Height = size2.Height * dpiY / dpiX;
+				cellWidth += charSize.Width;
+				charSize.Height = charSize.Height * dpiY / dpiX;
 
 				// 改行文範囲取り
 				bStop = false;
 				if (alcH == (int)Halign.hlcJustify || alcH == (int)Halign.hlcDistributed || alcV == (int)Valign.vlcJustify || alcV == (int)Valign.vlcDistributed || alcK != 0)
 				{
-					if (itOut + size2.Width > clWidth || (c == 10 && lnCount == 0))
+					if (itOut + charSize.Width > clWidth || (c == 10 && lnCount == 0))
 					{
 						int iPos = (lnCount == 0) ? 0 : ofsLine[lnCount];
 						UVSString s = text.Substring(iPos, tSpase + 1 - iPos);
@@ -881,7 +881,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 						ULinColor = true;
 						save_i = tSpase + len;
 					}
-					int cellHeight = size2.Height;
+					int cellHeight = charSize.Height;
 					if (((fontstyle & FONT_SUPER) != 0) || ((fontstyle & FONT_SUB) != 0))
 					{
 						cellHeight = (cellHeight * 3) / 2;
@@ -894,21 +894,21 @@ namespace JalvoRia.ExcelCreator.Xls {
 
 						if (alcO97 > 0 && alcO97 <= 90)
 						{
-							clWidth = (int)((t - size2.Height * Math.Cos(alcO97 * 2 * dblPai / 360)) / Math.Sin(alcO97 * 2 * dblPai / 360));
+							clWidth = (int)((t - charSize.Height * Math.Cos(alcO97 * 2 * dblPai / 360)) / Math.Sin(alcO97 * 2 * dblPai / 360));
 						}
 						else if (alcO97 != 0)
 						{
-							clWidth = (int)((t - size2.Height * Math.Cos((alcO97 - 90) * 2 * dblPai / 360)) / Math.Sin((alcO97 - 90) * 2 * dblPai / 360));
+							clWidth = (int)((t - charSize.Height * Math.Cos((alcO97 - 90) * 2 * dblPai / 360)) / Math.Sin((alcO97 - 90) * 2 * dblPai / 360));
 						}
 					}
 
-					ptPos[lnCount][nCount] = size2;
+					ptPos[lnCount][nCount] = charSize;
 					nCount++;
 					if (c == 10) {
 						tSpase--;
 					}
 
-					itOut += size2.Width;
+					itOut += charSize.Width;
 					tSpase += len - 1;
 					bWait = false;
 				}
@@ -1397,34 +1397,34 @@ namespace JalvoRia.ExcelCreator.Xls {
 
 						if (bOnly && fontuline == 0)
 						{
-							size2 = new Size(0, 0);
+							charSize = new Size(0, 0);
 							Size[] pPtr = ptPos[nCount];
 							for (int i = 0; i < pPtr.Length; i++)
 							{
 								Size it_size = pPtr[i];
-								size2.Width += it_size.Width * wh_percent / 1000;
-								size2.Height = Math.Max(it_size.Height * wh_percent / 1000, size2.Height);
+								charSize.Width += it_size.Width * wh_percent / 1000;
+								charSize.Height = Math.Max(it_size.Height * wh_percent / 1000, charSize.Height);
 							}
 						}
 						else
 						{
-							size2.Width = ptPos[nCount][spaceCount].Width * wh_percent / 1000;
-							size2.Height = ptPos[nCount][spaceCount].Height * wh_percent / 1000;
+							charSize.Width = ptPos[nCount][spaceCount].Width * wh_percent / 1000;
+							charSize.Height = ptPos[nCount][spaceCount].Height * wh_percent / 1000;
 						}
-						if (size2.Width <= 0)
+						if (charSize.Width <= 0)
 						{
-							size2.Width = 1;
+							charSize.Width = 1;
 						}
-						if (size2.Height <= 0)
+						if (charSize.Height <= 0)
 						{
-							size2.Height = 1;
+							charSize.Height = 1;
 						}
 						spaceCount++;
 
 						if ((fontstyle & FONT_SUPER) != 0) {
 							encPt = 0;
 						} else {
-							encPt = lnSizeH[nCount] * wh_percent / 1000 - size2.Height;
+							encPt = lnSizeH[nCount] * wh_percent / 1000 - charSize.Height;
 							if (((fontstyle & FONT_SUB) == 0) && ((sUlKana[nCount] & FONT_SUB) != 0))
 							{
 								encPt -= (lnSizeH[nCount] * 2 / 10);
@@ -1455,7 +1455,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 									{
 										basePt[0] = new Point(ix + (int)(Math.Cos((90 - alcO97) * 2 * dblPai / 360) * lnSizeH[nCount]), iy + (int)(Math.Sin((90 - alcO97) * 2 * dblPai / 360) * lnSizeH[nCount]));
 									}
-									basePt[1] = new Point(ix + (int)(Math.Cos((-alcO97) * 2 * dblPai / 360) * size2.Width), iy + (int)(Math.Sin((-alcO97) * 2 * dblPai / 360) * size2.Width));
+									basePt[1] = new Point(ix + (int)(Math.Cos((-alcO97) * 2 * dblPai / 360) * charSize.Width), iy + (int)(Math.Sin((-alcO97) * 2 * dblPai / 360) * charSize.Width));
 									basePt[1] = new Point(basePt[1].X + (int)(Math.Cos((90 - alcO97) * 2 * dblPai / 360) * lnSizeH[nCount]), basePt[1].Y + (int)(Math.Sin((90 - alcO97) * 2 * dblPai / 360) * lnSizeH[nCount]));
 								}
 							}
@@ -1481,7 +1481,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 									{
 										basePt[0] = new Point(ix + (int)(Math.Cos(alcO97 * 2 * dblPai / 360) * lnSizeH[nCount]), iy + (int)(Math.Sin(alcO97 * 2 * dblPai / 360) * lnSizeH[nCount]));
 									}
-									basePt[1] = new Point(ix + (int)(Math.Cos((alcO97 - 90) * 2 * dblPai / 360) * size2.Width), iy + (int)(Math.Sin((alcO97 - 90) * 2 * dblPai / 360) * size2.Width));
+									basePt[1] = new Point(ix + (int)(Math.Cos((alcO97 - 90) * 2 * dblPai / 360) * charSize.Width), iy + (int)(Math.Sin((alcO97 - 90) * 2 * dblPai / 360) * charSize.Width));
 									basePt[1] = new Point(basePt[1].X + (int)(Math.Cos(alcO97 * 2 * dblPai / 360) * lnSizeH[nCount]), basePt[1].Y + (int)(Math.Sin(alcO97 * 2 * dblPai / 360) * lnSizeH[nCount]));
 								}
 							}
@@ -1516,7 +1516,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 									{
 										basePt[0] = new Point(wx + (int)(Math.Cos((angle + 90) * 2 * dblPai / 360) * lnSizeH[nCount]), wy + (int)(Math.Sin((angle + 90) * 2 * dblPai / 360) * lnSizeH[nCount]));
 									}
-									basePt[1] = new Point(wx + (int)(Math.Cos((angle) * 2 * dblPai / 360) * size2.Width), wy + (int)(Math.Sin((angle) * 2 * dblPai / 360) * size2.Width));
+									basePt[1] = new Point(wx + (int)(Math.Cos((angle) * 2 * dblPai / 360) * charSize.Width), wy + (int)(Math.Sin((angle) * 2 * dblPai / 360) * charSize.Width));
 									basePt[1] = new Point(basePt[1].X + (int)(Math.Cos((angle + 90) * 2 * dblPai / 360) * lnSizeH[nCount]), basePt[1].Y + (int)(Math.Sin((angle + 90) * 2 * dblPai / 360) * lnSizeH[nCount]));
 								}
 							}
@@ -1532,7 +1532,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 									{
 										basePt[0] = new Point(x + ofs, vSpase + lnSizeH[nCount] * wh_percent / 1000);
 									}
-									basePt[1] = new Point(x + size2.Width + ofs, basePt[0].Y);
+									basePt[1] = new Point(x + charSize.Width + ofs, basePt[0].Y);
 								}
 							}
 
@@ -1621,7 +1621,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 									{
 										bMBC = true;
 									}
-									iCalcX += size2.Width;
+									iCalcX += charSize.Width;
 									if ((alcH == (int)Halign.hlcJustify) && bMBC && (nCount != lnCount - 1) && sUline[nCount] == 0)
 									{
 										iCalcX += ((rc.Width - rc.X - width) / ((justCount[nCount] <= 0) ? 1 : justCount[nCount]));
@@ -1630,7 +1630,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 									{
 										iCalcX += ((rc.Width - rc.X - width - ofsVert - 2 * sIdntWidth) / ((justCount[nCount] <= 0) ? 1 : justCount[nCount]));
 									}
-									if ((iCalcX > clip.X) && ((ix + rtX) < clip.Width) && ((iy + rtY + size2.Height) > clip.Y) && ((iy + rtY) < clip.Height))
+									if ((iCalcX > clip.X) && ((ix + rtX) < clip.Width) && ((iy + rtY + charSize.Height) > clip.Y) && ((iy + rtY) < clip.Height))
 									{
 										graphics.DrawString(ms, font, new SolidBrush(color), ix + rtX, iy + rtY);
 									}
@@ -1691,8 +1691,8 @@ namespace JalvoRia.ExcelCreator.Xls {
 							spPt = 0;
 						}
 
-						if ((size2.Width - spPt) > 0) {
-							x += (size2.Width - spPt);
+						if ((charSize.Width - spPt) > 0) {
+							x += (charSize.Width - spPt);
 						} else {
 							x++;
 						}
@@ -1780,9 +1780,9 @@ namespace JalvoRia.ExcelCreator.Xls {
 
 			RectangleF fp = graphics.MeasureCharacterRanges("0123456789", font);
 
-			Size size2 = new Size((int)fp.Width / 10, (int)fp.X);
-			int itSize = size2.Width;
-			int ti_cy = size2.Height;
+			Size charSize = new Size((int)fp.Width / 10, (int)fp.X);
+			int itSize = charSize.Width;
+			int ti_cy = charSize.Height;
 
 			int lnCount = 0;
 			List<int> ofsLine = new List<int>();
@@ -1963,20 +1963,20 @@ namespace JalvoRia.ExcelCreator.Xls {
 				bool isWide = c >= 256;
 				len = 1;
 				if ((c >= 48) && (c <= 57)) {
-					size2.Width = itSize;
-					size2.Height = ti_cy;
+					charSize.Width = itSize;
+					charSize.Height = ti_cy;
 				} else {
 					UVSString cText = new UVSString(UVSString.ConvertFromUtf32(c));
 					fp = graphics.MeasureCharacterRanges(cText, font);
-					size2.Width = ((int)fp.Width != 0) ? (int)fp.Width : itSize;
-					size2.Height = ((int)fp.Height != 0) ? (int)fp.Height : ti_cy;
+					charSize.Width = ((int)fp.Width != 0) ? (int)fp.Width : itSize;
+					charSize.Height = ((int)fp.Height != 0) ? (int)fp.Height : ti_cy;
 				}
-				size2.Height = size2.Height * 11 / 10;
+				charSize.Height = charSize.Height * 11 / 10;
 
 				bStop = false;
 				if (alcH == (int)Halign.hlcJustify || alcH == (int)Halign.hlcDistributed || alcV == (int)Valign.vlcJustify || alcV == (int)Valign.vlcDistributed || alcK != 0)
 				{
-					if (tY + size2.Height >= sHeight)
+					if (tY + charSize.Height >= sHeight)
 					{
 						bStop = true;
 					}
@@ -2029,19 +2029,19 @@ namespace JalvoRia.ExcelCreator.Xls {
 
 					if (hSpace.Count <= lnCount)
 					{
-						hSpace.Add(size2.Width);
+						hSpace.Add(charSize.Width);
 					}
-					else if (hSpace[lnCount] < size2.Width)
+					else if (hSpace[lnCount] < charSize.Width)
 					{
-						hSpace[lnCount] = size2.Width;
+						hSpace[lnCount] = charSize.Width;
 					}
 					List<Size> pPtr = ptPos[lnCount];
-					pPtr.Add(size2);
+					pPtr.Add(charSize);
 					ptPos[lnCount] = pPtr;
 					if (c == 10) {
 						nCount--;
 					}
-					tY += size2.Height;
+					tY += charSize.Height;
 					nCount += len - 1;
 					bWait = false;
 				}
@@ -2494,25 +2494,25 @@ namespace JalvoRia.ExcelCreator.Xls {
 					}
 					len = 1;
 					Size it_size = ptPos[nCount][pos];
-					size2.Width = it_size.Width * wh_per / 1000;
-					size2.Height = it_size.Height * wh_per / 1000;
+					charSize.Width = it_size.Width * wh_per / 1000;
+					charSize.Height = it_size.Height * wh_per / 1000;
 					if (!bSpace) {
 						Region rgnOld = graphics.Graphics.Clip;
 						Region rgnTable = new Region(new Rectangle(clip.X, clip.Y, clip.Width - clip.X + 1 + ((angle != 0) ? hSpace[nCount] : 0), clip.Height - clip.Y + 1));
 
 						ofsHrzn = (hSpace[nCount] - it_size.Width) / 2 * wh_per / 1000;
-						ofsHrzn += GetOffset(UVSString.ConvertFromUtf32(c), size2).Width;
-						ofsVert = GetOffset(UVSString.ConvertFromUtf32(c), size2).Height;
+						ofsHrzn += GetOffset(UVSString.ConvertFromUtf32(c), charSize).Width;
+						ofsVert = GetOffset(UVSString.ConvertFromUtf32(c), charSize).Height;
 
 						if (angle != 0)
 						{
 							if (graphics.GraphicsMode == GraphicsMode.Pdf)
 							{
-								ofsHrzn = size2.Height * 85 / 100;
+								ofsHrzn = charSize.Height * 85 / 100;
 							}
 							else
 							{
-								ofsHrzn = size2.Height * 105 / 100;
+								ofsHrzn = charSize.Height * 105 / 100;
 							}
 						}
 
@@ -2553,8 +2553,8 @@ namespace JalvoRia.ExcelCreator.Xls {
 						else
 						{
 							RectangleF valRect = new RectangleF(dx + rtX, dy + rtY, clip.Width - (x + ofsHrzn), clip.Height - (y + ofsVert));
-							valRect.Width = valRect.X + size2.Width;
-							valRect.Height = valRect.Y + size2.Height;
+							valRect.Width = valRect.X + charSize.Width;
+							valRect.Height = valRect.Y + charSize.Height;
 							graphics.DrawString(ms, drawfont, new SolidBrush(color), valRect);
 						}
 						// アンダーライン処理
@@ -2563,7 +2563,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 							{
 								basePt[0] = new Point(x + hSpace[nCount] * wh_per / 1000, y);
 							}
-							basePt[1] = new Point(basePt[0].X, y + size2.Height);
+							basePt[1] = new Point(basePt[0].X, y + charSize.Height);
 							if (fontuline == 2)
 							{
 								PolylineEx(basePt, 2, sizeLine * 2, 33u, color, Color.White, null);
@@ -2591,7 +2591,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 					}
 
 					pos++;
-					y += size2.Height;
+					y += charSize.Height;
 
 					if (alcV == (int)Valign.vlcJustify)
 					{
