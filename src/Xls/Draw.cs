@@ -1756,7 +1756,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 			int fontstyle = textInfo[0].fontStyle != 0 ? textInfo[0].fontStyle : fontStyle;
 			int fontuline = textInfo[0].fontULine != 0 ? textInfo[0].fontULine : fontULine;
 
-			double dpoint2;
+			double dpoint;
 			bool isMbcs = true;
 			bool isInfo = false;
 
@@ -1834,10 +1834,10 @@ namespace JalvoRia.ExcelCreator.Xls {
 				text += textInfo[len2].text;
 			}
 
-			dpoint2 = dpointD;
+			dpoint = dpointD;
 			if (((fontstyle & FONT_SUPER) != 0) || ((fontstyle & FONT_SUB) != 0))
 			{
-				dpoint2 = (dpoint2 * 2.0) / 3.0;
+				dpoint = (dpoint * 2.0) / 3.0;
 			}
 
 			fs = FontStyle.Regular;
@@ -1855,7 +1855,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 			}
 
 			font.Dispose();
-			size = (int)(dpiX * zoom / 100 * dpoint2 / 72);
+			size = (int)(dpiX * zoom / 100 * dpoint / 72);
 			font = GetFontObject(fontname, (size > 0 ? size : 1), fs, GraphicsUnit.Pixel, (isMbcs ? (byte)128 : (byte)0));
 
 			len2 = 0;
@@ -1893,10 +1893,10 @@ namespace JalvoRia.ExcelCreator.Xls {
 					dpointD = textInfo[len2].fontPoint != 0 ? textInfo[len2].fontPoint : fontPoint;
 					fontstyle = textInfo[len2].fontStyle != 0 ? textInfo[len2].fontStyle : fontStyle;
 					fontuline = textInfo[len2].fontULine != 0 ? textInfo[len2].fontULine : fontULine;
-					dpoint2 = dpointD;
+					dpoint = dpointD;
 					if (((fontstyle & FONT_SUPER) != 0) || ((fontstyle & FONT_SUB) != 0))
 					{
-						dpoint2 = (dpoint2 * 2.0) / 3.0;
+						dpoint = (dpoint * 2.0) / 3.0;
 					}
 
 					fs = FontStyle.Regular;
@@ -1914,7 +1914,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 					}
 
 					font.Dispose();
-					size = (int)(dpiX * zoom / 100 * dpoint2 / 72);
+					size = (int)(dpiX * zoom / 100 * dpoint / 72);
 					font = GetFontObject(fontname, (size > 0 ? size : 1), fs, GraphicsUnit.Pixel, (isMbcs ? (byte)128 : (byte)0));
 					continue;
 				}
@@ -1932,10 +1932,10 @@ namespace JalvoRia.ExcelCreator.Xls {
 				}
 				if (isInfo) {
 					isInfo = false;
-					dpoint2 = dpointD;
+					dpoint = dpointD;
 					if (((fontstyle & FONT_SUPER) != 0) || ((fontstyle & FONT_SUB) != 0))
 					{
-						dpoint2 = (dpoint2 * 2.0) / 3.0;
+						dpoint = (dpoint * 2.0) / 3.0;
 					}
 
 					fs = FontStyle.Regular;
@@ -1953,7 +1953,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 					}
 
 					font.Dispose();
-					size = (int)(dpiX * zoom / 100 * dpoint2 / 72);
+					size = (int)(dpiX * zoom / 100 * dpoint / 72);
 					font = GetFontObject(fontname, (size > 0 ? size : 1), fs, GraphicsUnit.Pixel, (isMbcs ? (byte)128 : (byte)0));
 
 					fp = graphics.MeasureCharacterRanges("0123456789", font);
@@ -2177,10 +2177,10 @@ namespace JalvoRia.ExcelCreator.Xls {
 					// 文字間隔の取得
 					if (isInfo) {
 						isInfo = false;
-						dpoint2 = dpointD;
+						dpoint = dpointD;
 						if (((fontstyle & FONT_SUPER) != 0) || ((fontstyle & FONT_SUB) != 0))
 						{
-							dpoint2 = (dpoint2 * 2.0) / 3.0;
+							dpoint = (dpoint * 2.0) / 3.0;
 						}
 
 						fs = FontStyle.Regular;
@@ -2198,7 +2198,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 						}
 
 						font.Dispose();
-						size = (int)(dpiX * zoom / 100 * dpoint2 / 72);
+						size = (int)(dpiX * zoom / 100 * dpoint / 72);
 						font = GetFontObject(fontname, (size > 0 ? size : 1), fs, GraphicsUnit.Pixel, (isMbcs ? (byte)128 : (byte)0));
 
 						fp = graphics.MeasureCharacterRanges("■", font);
@@ -2468,10 +2468,10 @@ namespace JalvoRia.ExcelCreator.Xls {
 					if (isInfo) {
 						basePt[0].X = basePt[0].Y = basePt[1].X = basePt[1].Y = int.MaxValue;
 						isInfo = false;
-						dpoint2 = dpointD;
+						dpoint = dpointD;
 						if (((fontstyle & FONT_SUPER) != 0) || ((fontstyle & FONT_SUB) != 0))
 						{
-							dpoint2 = (dpoint2 * 2.0) / 3.0;
+							dpoint = (dpoint * 2.0) / 3.0;
 						}
 
 						fs = FontStyle.Regular;
@@ -2489,7 +2489,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 						}
 
 						font.Dispose();
-						size = (int)(dpiY * zoom / 100 * dpoint2 / 72 * wh_per / 1000.0);
+						size = (int)(dpiY * zoom / 100 * dpoint / 72 * wh_per / 1000.0);
 						font = GetFontObject(fontname, (size > 0 ? size : 1), fs, GraphicsUnit.Pixel, (isMbcs ? (byte)128 : (byte)0));
 					}
 					len = 1;
