@@ -576,18 +576,18 @@ namespace JalvoRia.ExcelCreator.Xls {
 				double dp = textInfo[n].fontPoint != 0 ? textInfo[n].fontPoint : fontPoint;
 				int fst = textInfo[n].fontStyle != 0 ? textInfo[n].fontStyle : fontStyle;
 
-				FontStyle fs2 = FontStyle.Regular;
+				FontStyle runStyle = FontStyle.Regular;
 				if ((fst & FONT_BOLD) != 0)
 				{
-					fs2 |= FontStyle.Bold;
+					runStyle |= FontStyle.Bold;
 				}
 				if ((fst & FONT_ITALIC) != 0)
 				{
-					fs2 |= FontStyle.Italic;
+					runStyle |= FontStyle.Italic;
 				}
 				if ((fst & FONT_STRIKE) != 0)
 				{
-					fs2 |= FontStyle.Strikeout;
+					runStyle |= FontStyle.Strikeout;
 				}
 
 				if (((fst & FONT_SUPER) != 0) || ((fst & FONT_SUB) != 0))
@@ -595,17 +595,17 @@ namespace JalvoRia.ExcelCreator.Xls {
 					dp = (dp * 2.0) / 3.0;
 				}
 
-				int size3 = (int)(dpiX * zoom / 100 * dp / 72);
-				Font font2 = GetFontObject(fn, (size3 > 0 ? size3 : 1), fs2, GraphicsUnit.Pixel,
+				int runSize = (int)(dpiX * zoom / 100 * dp / 72);
+				Font runFont = GetFontObject(fn, (runSize > 0 ? runSize : 1), runStyle, GraphicsUnit.Pixel,
 					(isMbcs ? (byte)128 : (byte)0));
 
-				fp = graphics.MeasureCharacterRanges(textInfo[n].text, font2);
+				fp = graphics.MeasureCharacterRanges(textInfo[n].text, runFont);
 				hSpace[n] = (int)fp.Width;
 				szMBC[n] = (int)fp.X;
 
 				if (graphics.GraphicsMode == GraphicsMode.Pdf)
 				{
-					hSpace[n] = (int)graphics.GetTextSize(textInfo[n].text, font2);
+					hSpace[n] = (int)graphics.GetTextSize(textInfo[n].text, runFont);
 				}
 			}
 
