@@ -4028,23 +4028,23 @@ namespace JalvoRia.ExcelCreator.Xls {
 			}
 
 			Rectangle rcValue;
-			SolidBrush SolidBrushValue;
+			SolidBrush solidBrushValue;
 			switch (type)
 			{
 			case 1:
 				for (int it = 0;it < dh2;it += count)
 				{
-					SolidBrushValue = new SolidBrush(Color.FromArgb(red1 + (red2 - red1) * it / dh2,green1 + (green2 - green1) * it / dh2,blue1 + (blue2 - blue1) * it / dh2));
+					solidBrushValue = new SolidBrush(Color.FromArgb(red1 + (red2 - red1) * it / dh2,green1 + (green2 - green1) * it / dh2,blue1 + (blue2 - blue1) * it / dh2));
 					rcValue = new Rectangle(rc.X,rc.Y + dh1 + it,rc.Width,rc.Y + dh1 + it + count);
-					graphics.FillRectangle(SolidBrushValue, rcValue.X, rcValue.Y, rcValue.Width - rcValue.X, rcValue.Height - rcValue.Y);
+					graphics.FillRectangle(solidBrushValue, rcValue.X, rcValue.Y, rcValue.Width - rcValue.X, rcValue.Height - rcValue.Y);
 				}
 				break;
 			case 2:
 				for (int it = 0;it < dw2;it += count)
 				{
-					SolidBrushValue = new SolidBrush(Color.FromArgb(red1 + (red2 - red1) * it / dw2,green1 + (green2 - green1) * it / dw2,blue1 + (blue2 - blue1) * it / dw2));
+					solidBrushValue = new SolidBrush(Color.FromArgb(red1 + (red2 - red1) * it / dw2,green1 + (green2 - green1) * it / dw2,blue1 + (blue2 - blue1) * it / dw2));
 					rcValue = new Rectangle(rc.X + dw1 + it,rc.Y,rc.X + dw1 + it + count,rc.Height);
-					graphics.FillRectangle(SolidBrushValue, rcValue.X, rcValue.Y, rcValue.Width - rcValue.X, rcValue.Height - rcValue.Y);
+					graphics.FillRectangle(solidBrushValue, rcValue.X, rcValue.Y, rcValue.Width - rcValue.X, rcValue.Height - rcValue.Y);
 				}
 				break;
 			case 3:
@@ -4084,41 +4084,41 @@ namespace JalvoRia.ExcelCreator.Xls {
 			case 5:
 				for (int it = 0;it < dh2;it += count)
 				{
-					SolidBrushValue = new SolidBrush(Color.FromArgb(red1 + (red2 - red1) * it / dh2,green1 + (green2 - green1) * it / dh2,blue1 + (blue2 - blue1) * it / dh2));
+					solidBrushValue = new SolidBrush(Color.FromArgb(red1 + (red2 - red1) * it / dh2,green1 + (green2 - green1) * it / dh2,blue1 + (blue2 - blue1) * it / dh2));
 					rcValue = new Rectangle(rc.X,rc.Y + dh1 + it,rc.X + dw1 + dw2 * it / dh2,rc.Y + dh1 + it + count);
-					graphics.FillRectangle(SolidBrushValue, rcValue.X, rcValue.Y, rcValue.Width - rcValue.X, rcValue.Height - rcValue.Y);
+					graphics.FillRectangle(solidBrushValue, rcValue.X, rcValue.Y, rcValue.Width - rcValue.X, rcValue.Height - rcValue.Y);
 					Rectangle rc2 = new Rectangle(rc.X + dw1 + dw2 * it / dh2,rc.Y,rc.X + dw1 + dw2 * (it + count) / dh2,rc.Y + dh1 + it + count);
-					graphics.FillRectangle(SolidBrushValue, rc2.X, rc2.Y, rc2.Width - rc2.X, rc2.Height - rc2.Y);
+					graphics.FillRectangle(solidBrushValue, rc2.X, rc2.Y, rc2.Width - rc2.X, rc2.Height - rc2.Y);
 				}
 				break;
 			case 6:
 				for (int it = 0;it < dh2;it += count)
 				{
-					SolidBrushValue = new SolidBrush(Color.FromArgb(red1 + (red2 - red1) * it / dh2,green1 + (green2 - green1) * it / dh2,blue1 + (blue2 - blue1) * it / dh2));
+					solidBrushValue = new SolidBrush(Color.FromArgb(red1 + (red2 - red1) * it / dh2,green1 + (green2 - green1) * it / dh2,blue1 + (blue2 - blue1) * it / dh2));
 					rcValue = new Rectangle(rc.Width - (dw1 + dw2 * (it + count) / dh2),rc.Y,rc.Width - (dw1 + dw2 * it / dh2),rc.Y + dh1 + it);
-					graphics.FillRectangle(SolidBrushValue, rcValue.X, rcValue.Y, rcValue.Width - rcValue.X, rcValue.Height - rcValue.Y);
+					graphics.FillRectangle(solidBrushValue, rcValue.X, rcValue.Y, rcValue.Width - rcValue.X, rcValue.Height - rcValue.Y);
 					Rectangle rc2 = new Rectangle(rc.Width - (dw1 + dw2 * (it + count) / dh2),rc.Y + dh1 + it,rc.Width,rc.Y + dh1 + it + count);
-					graphics.FillRectangle(SolidBrushValue, rc2.X, rc2.Y, rc2.Width - rc2.X, rc2.Height - rc2.Y);
+					graphics.FillRectangle(solidBrushValue, rc2.X, rc2.Y, rc2.Width - rc2.X, rc2.Height - rc2.Y);
 				}
 				break;
 			case 7:
 				for (int it = 0;it < dh2;it += count)
 				{
-					SolidBrushValue = new SolidBrush(Color.FromArgb(red1 + (red2 - red1) * it / dh2,green1 + (green2 - green1) * it / dh2,blue1 + (blue2 - blue1) * it / dh2));
+					solidBrushValue = new SolidBrush(Color.FromArgb(red1 + (red2 - red1) * it / dh2,green1 + (green2 - green1) * it / dh2,blue1 + (blue2 - blue1) * it / dh2));
 					rcValue = new Rectangle(rc.Width - (dw1 + dw2 * (it + count) / dh2),rc.Height - (dh1 + it),rc.Width - (dw1 + dw2 * it / dh2),rc.Height);
-					graphics.FillRectangle(SolidBrushValue, rcValue.X, rcValue.Y, rcValue.Width - rcValue.X, rcValue.Height - rcValue.Y);
+					graphics.FillRectangle(solidBrushValue, rcValue.X, rcValue.Y, rcValue.Width - rcValue.X, rcValue.Height - rcValue.Y);
 					Rectangle rc2 = new Rectangle(rc.Width - (dw1 + dw2 * (it + count) / dh2),rc.Height - (dh1 + it + count),rc.Width,rc.Height - (dh1 + it));
-					graphics.FillRectangle(SolidBrushValue, rc2.X, rc2.Y, rc2.Width - rc2.X, rc2.Height - rc2.Y);
+					graphics.FillRectangle(solidBrushValue, rc2.X, rc2.Y, rc2.Width - rc2.X, rc2.Height - rc2.Y);
 				}
 				break;
 			case 8:
 				for (int it = 0;it < dh2;it += count)
 				{
-					SolidBrushValue = new SolidBrush(Color.FromArgb(red1 + (red2 - red1) * it / dh2,green1 + (green2 - green1) * it / dh2,blue1 + (blue2 - blue1) * it / dh2));
+					solidBrushValue = new SolidBrush(Color.FromArgb(red1 + (red2 - red1) * it / dh2,green1 + (green2 - green1) * it / dh2,blue1 + (blue2 - blue1) * it / dh2));
 					rcValue = new Rectangle(rc.X,rc.Height - (dh1 + it + count),rc.X + dw1 + dw2 * (it + count) / dh2,rc.Height - (dh1 + it));
-					graphics.FillRectangle(SolidBrushValue, rcValue.X, rcValue.Y, rcValue.Width - rcValue.X, rcValue.Height - rcValue.Y);
+					graphics.FillRectangle(solidBrushValue, rcValue.X, rcValue.Y, rcValue.Width - rcValue.X, rcValue.Height - rcValue.Y);
 					Rectangle rc2 = new Rectangle(rc.X + dw1 + dw2 * it / dh2,rc.Height - (dh1 + it),rc.X + dw1 + dw2 * (it + count) / dh2,rc.Height);
-					graphics.FillRectangle(SolidBrushValue, rc2.X, rc2.Y, rc2.Width - rc2.X, rc2.Height - rc2.Y);
+					graphics.FillRectangle(solidBrushValue, rc2.X, rc2.Y, rc2.Width - rc2.X, rc2.Height - rc2.Y);
 				}
 				break;
 			case 9:
@@ -4126,9 +4126,9 @@ namespace JalvoRia.ExcelCreator.Xls {
 				{
 					for (int it = 0;it < dh2;it += count)
 					{
-						SolidBrushValue = new SolidBrush(Color.FromArgb(red1 + (red2 - red1) * it / dh2,green1 + (green2 - green1) * it / dh2,blue1 + (blue2 - blue1) * it / dh2));
+						solidBrushValue = new SolidBrush(Color.FromArgb(red1 + (red2 - red1) * it / dh2,green1 + (green2 - green1) * it / dh2,blue1 + (blue2 - blue1) * it / dh2));
 						rcValue = new Rectangle(rc.X + dw1 + dw2 * it / dh2,rc.Y + dh1 + it,rc.Width - (dw1 + dw2 * it / dh2),rc.Height - (dh1 + it));
-						graphics.FillRectangle(SolidBrushValue, rcValue.X, rcValue.Y, rcValue.Width - rcValue.X, rcValue.Height - rcValue.Y);
+						graphics.FillRectangle(solidBrushValue, rcValue.X, rcValue.Y, rcValue.Width - rcValue.X, rcValue.Height - rcValue.Y);
 					}
 				}
 				else
@@ -4140,9 +4140,9 @@ namespace JalvoRia.ExcelCreator.Xls {
 					}
 					for (int it = 0;it < dw2;it += count)
 					{
-						SolidBrushValue = new SolidBrush(Color.FromArgb(red1 + (red2 - red1) * it / dw2,green1 + (green2 - green1) * it / dw2,blue1 + (blue2 - blue1) * it / dw2));
+						solidBrushValue = new SolidBrush(Color.FromArgb(red1 + (red2 - red1) * it / dw2,green1 + (green2 - green1) * it / dw2,blue1 + (blue2 - blue1) * it / dw2));
 						rcValue = new Rectangle(rc.X + dw1 + it,rc.Y + dh1 + dh2 * it / dw2,rc.Width - (dw1 + it),rc.Height - (dh1 + dh2 * it / dw2));
-						graphics.FillRectangle(SolidBrushValue, rcValue.X, rcValue.Y, rcValue.Width - rcValue.X, rcValue.Height - rcValue.Y);
+						graphics.FillRectangle(solidBrushValue, rcValue.X, rcValue.Y, rcValue.Width - rcValue.X, rcValue.Height - rcValue.Y);
 					}
 				}
 				break;
