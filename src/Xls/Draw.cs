@@ -4406,10 +4406,10 @@ namespace JalvoRia.ExcelCreator.Xls {
 			pcnt++;
 
 			// 最後
-			Point val1 = p[0];
-			Point val2 = p[pcnt - 1];
-			if ((val1.X != val2.X) || (val1.Y != val2.Y)) {
-				p.Add(val1);
+			Point firstPt = p[0];
+			Point lastPt = p[pcnt - 1];
+			if ((firstPt.X != lastPt.X) || (firstPt.Y != lastPt.Y)) {
+				p.Add(firstPt);
 				pcnt++;
 			}
 
