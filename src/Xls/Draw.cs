@@ -4269,7 +4269,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 					}
 					siki /= 2;
 				}
-				double r = (siki == 0) ? 0 : Math.Abs((double)off / Math.Sin(siki)) + 0.5;
+				double r = (siki == 0) ? 0 : Math.Abs(off / Math.Sin(siki)) + 0.5;
 				double deg = ang + ((flg == true) ?
 				((isMinus == true) ? rad * 2 - siki : siki) :
 				((isMinus == true) ? -siki : rad * 2 + siki));
