@@ -2035,9 +2035,7 @@ namespace JalvoRia.ExcelCreator.Xls {
 					{
 						hSpace[lnCount] = charSize.Width;
 					}
-					List<Size> pPtr = ptPos[lnCount];
-					pPtr.Add(charSize);
-					ptPos[lnCount] = pPtr;
+					ptPos[lnCount].Add(charSize);
 					if (c == 10) {
 						nCount--;
 					}
