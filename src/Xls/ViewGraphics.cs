@@ -1279,14 +1279,14 @@ namespace JalvoRia.ExcelCreator.Xls
             Matrix transform = viewGraphics.Transform;
             float[] matrix = transform.Elements;
             transform.Dispose();
-            RectangleF _clipBounds = viewGraphics.ClipBounds;
+            RectangleF clipBounds = viewGraphics.ClipBounds;
 
             PointF[] pagePoints = ConvertPagePoints(points, matrix);
             RectangleF drawArea = GetDrawArea(pagePoints);
-            if (!drawArea.IntersectsWith(_clipBounds))
+            if (!drawArea.IntersectsWith(clipBounds))
                 return;
 
-            drawArea.Intersect(_clipBounds);
+            drawArea.Intersect(clipBounds);
                 if (rcBounds.IsEmpty)
                     rcBounds = drawArea;
                 else
