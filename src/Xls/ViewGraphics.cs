@@ -1233,8 +1233,8 @@ namespace JalvoRia.ExcelCreator.Xls
             StringBuilder sb = new StringBuilder();
             foreach (uint c in value)
             {
-                uint[] str = UVSString.GetCodeWithUVS(c);
-                sb.Append(UVSString.ConvertFromUtf32(str[0]));
+                uint[] codePoints = UVSString.GetCodeWithUVS(c);
+                sb.Append(UVSString.ConvertFromUtf32(codePoints[0]));
             }
 
             string useCharactor = sb.ToString();
@@ -1388,8 +1388,8 @@ namespace JalvoRia.ExcelCreator.Xls
                 StringBuilder sb = new StringBuilder();
                 foreach (uint c in uvsString)
                 {
-                    uint[] str = UVSString.GetCodeWithUVS(c);
-                    sb.Append(UVSString.ConvertFromUtf32(str[0]));
+                    uint[] codePoints = UVSString.GetCodeWithUVS(c);
+                    sb.Append(UVSString.ConvertFromUtf32(codePoints[0]));
                 }
                 s = sb.ToString();
             }
