@@ -862,17 +862,17 @@ namespace JalvoRia.ExcelCreator.Xls
             MemoryStream memStream = new MemoryStream(imageBinary);
             Bitmap bitmap = new Bitmap(memStream); //Bitmapに読みこむ。
 
-            Bitmap bitmap2 = new Bitmap(bitmap, width, height);
+            Bitmap resized = new Bitmap(bitmap, width, height);
 
-            MemoryStream memStream2 = new MemoryStream();
+            MemoryStream pngStream = new MemoryStream();
 
-            bitmap2.Save(memStream2, ImageFormat.Png); //PNGにして出力。
+            resized.Save(pngStream, ImageFormat.Png); //PNGにして出力。
 
-            byte[] ret = memStream2.ToArray();
+            byte[] ret = pngStream.ToArray();
 
-            memStream2.Close();
-            memStream2.Dispose();
-            bitmap2.Dispose();
+            pngStream.Close();
+            pngStream.Dispose();
+            resized.Dispose();
             bitmap.Dispose();
             memStream.Close();
             memStream.Dispose();
