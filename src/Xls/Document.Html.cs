@@ -85,7 +85,7 @@ namespace JalvoRia.ExcelCreator.Xls
 		/// </summary>
 		private void ReadHtmlData(ISheet sheet, ViewData vd)
 		{
-			IFormulaEvaluator check = workbook.GetCreationHelper().CreateFormulaEvaluator();
+			IFormulaEvaluator cellEvaluator = workbook.GetCreationHelper().CreateFormulaEvaluator();
 			Dictionary<long, CellData> cells = new Dictionary<long, CellData>();
 			foreach (CellData data in vd.cellData)
 			{
@@ -94,7 +94,7 @@ namespace JalvoRia.ExcelCreator.Xls
 				{
 					try
 					{
-						data.isValidFormula = check.Evaluate(sheet.GetRow(data.start.Y).GetCell(data.start.X)) != null;
+						data.isValidFormula = cellEvaluator.Evaluate(sheet.GetRow(data.start.Y).GetCell(data.start.X)) != null;
 					}
 					catch
 					{
@@ -186,7 +186,7 @@ namespace JalvoRia.ExcelCreator.Xls
 
 			// 条件付き書式（セルの値の比較と数式の規則を評価し、成り立つセルを集める）
 			ISheetConditionalFormatting sheetFormatting = sheet.SheetConditionalFormatting;
-			WorkbookEvaluator cfEvaluator = ((IWorkbookEvaluatorProvider)check).GetWorkbookEvaluator();
+			WorkbookEvaluator cfEvaluator = ((IWorkbookEvaluatorProvider)cellEvaluator).GetWorkbookEvaluator();
 			IFormulaParsingWorkbook parsing = workbook is XSSFWorkbook ? (IFormulaParsingWorkbook)XSSFEvaluationWorkbook.Create(workbook) : HSSFEvaluationWorkbook.Create(workbook);
 			vd.conditionalFormattings = new ConditionalFormatting[sheetFormatting.NumConditionalFormattings];
 			for (int i = 0; i < vd.conditionalFormattings.Length; i++)
@@ -206,7 +206,7 @@ namespace JalvoRia.ExcelCreator.Xls
 								try
 								{
 									IRow row = sheet.GetRow(y);
-									if (Holds(cfEvaluator, check, parsing, cfRule, row == null ? null : row.GetCell(x), new CellReference(sheet.SheetName, y, x, false, false), range))
+									if (Holds(cfEvaluator, cellEvaluator, parsing, cfRule, row == null ? null : row.GetCell(x), new CellReference(sheet.SheetName, y, x, false, false), range))
 									{
 										fit.Add(new Point(x, y));
 									}
