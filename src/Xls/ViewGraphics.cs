@@ -862,17 +862,17 @@ namespace JalvoRia.ExcelCreator.Xls
             MemoryStream memStream = new MemoryStream(imageBinary);
             Bitmap bitmap = new Bitmap(memStream); //Bitmapに読みこむ。
 
-            Bitmap bitmap2 = new Bitmap(bitmap, width, height);
+            Bitmap resized = new Bitmap(bitmap, width, height);
 
-            MemoryStream memStream2 = new MemoryStream();
+            MemoryStream pngStream = new MemoryStream();
 
-            bitmap2.Save(memStream2, ImageFormat.Png); //PNGにして出力。
+            resized.Save(pngStream, ImageFormat.Png); //PNGにして出力。
 
-            byte[] ret = memStream2.ToArray();
+            byte[] ret = pngStream.ToArray();
 
-            memStream2.Close();
-            memStream2.Dispose();
-            bitmap2.Dispose();
+            pngStream.Close();
+            pngStream.Dispose();
+            resized.Dispose();
             bitmap.Dispose();
             memStream.Close();
             memStream.Dispose();
@@ -1233,8 +1233,8 @@ namespace JalvoRia.ExcelCreator.Xls
             StringBuilder sb = new StringBuilder();
             foreach (uint c in value)
             {
-                uint[] str = UVSString.GetCodeWithUVS(c);
-                sb.Append(UVSString.ConvertFromUtf32(str[0]));
+                uint[] codePoints = UVSString.GetCodeWithUVS(c);
+                sb.Append(UVSString.ConvertFromUtf32(codePoints[0]));
             }
 
             string useCharactor = sb.ToString();
@@ -1279,14 +1279,14 @@ namespace JalvoRia.ExcelCreator.Xls
             Matrix transform = viewGraphics.Transform;
             float[] matrix = transform.Elements;
             transform.Dispose();
-            RectangleF _clipBounds = viewGraphics.ClipBounds;
+            RectangleF clipBounds = viewGraphics.ClipBounds;
 
             PointF[] pagePoints = ConvertPagePoints(points, matrix);
             RectangleF drawArea = GetDrawArea(pagePoints);
-            if (!drawArea.IntersectsWith(_clipBounds))
+            if (!drawArea.IntersectsWith(clipBounds))
                 return;
 
-            drawArea.Intersect(_clipBounds);
+            drawArea.Intersect(clipBounds);
                 if (rcBounds.IsEmpty)
                     rcBounds = drawArea;
                 else
@@ -1388,8 +1388,8 @@ namespace JalvoRia.ExcelCreator.Xls
                 StringBuilder sb = new StringBuilder();
                 foreach (uint c in uvsString)
                 {
-                    uint[] str = UVSString.GetCodeWithUVS(c);
-                    sb.Append(UVSString.ConvertFromUtf32(str[0]));
+                    uint[] codePoints = UVSString.GetCodeWithUVS(c);
+                    sb.Append(UVSString.ConvertFromUtf32(codePoints[0]));
                 }
                 s = sb.ToString();
             }
